@@ -1,0 +1,25 @@
+/*
+ * Autumn play theme. StartPlayEnvSound starts a coroutine that waits 0.8 seconds and then plays
+ * the autumn environment effect at full volume from the effect sounds folder.
+ */
+using System.Collections;
+using UnityEngine;
+using EvroVan.Manager.Audio;
+using Elvinex.Util;
+
+public class AutumnPlay : ThemeBase
+{
+    // Start is called before the first frame update
+    void Start()
+    {
+    }
+
+    public override void StartPlayEnvSound() {
+        StartCoroutine(DelayPlayEnvSound());
+    }
+
+    IEnumerator DelayPlayEnvSound() {
+        yield return new WaitForSeconds(0.8f);
+        EffectAudioManager.playSound(EffectSound.FallPlaySceneEnvSound, volume: 1f, path: "audios/effect_sounds");
+    }
+}

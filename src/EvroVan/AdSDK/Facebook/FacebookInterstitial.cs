@@ -1,0 +1,110 @@
+using System;
+using AudienceNetwork;
+using EvroVan.AdSDK.Common;
+using UnityEngine;
+
+namespace EvroVan.AdSDK.Facebook
+{
+    public class FacebookInterstitial : IFacebookAd
+    {
+        private Action<SingleAdLoadState> adLoadCallback;
+        private Action<AdShowResult> adShowCallback;
+        private InterstitialAd interstitialAd;
+
+        public FacebookInterstitial(string adKey)
+        {
+            this.adKey = adKey;
+            loadState = SingleAdLoadState.LoadFail;
+        }
+
+        public string adKey { get; set; }
+        public SingleAdLoadState loadState { get; set; }
+
+        public void RequestAd(Action<SingleAdLoadState> adLoadCallback)
+        {
+            this.adLoadCallback = adLoadCallback;
+
+            if (loadState == default(SingleAdLoadState)) return;
+            
+            Debug.LogFormat("FacebookInterstitial, RequestAd adId = {0}", this.adKey);
+
+            try
+            {
+                loadState = SingleAdLoadState.Loading;
+                if (interstitialAd != null) interstitialAd.Dispose();
+                
+                interstitialAd = new InterstitialAd(adKey);
+                BindEventHandler();
+                interstitialAd.Register(GameObject.Find("AdGameObject"));
+                interstitialAd.LoadAd();
+            }
+            catch (Exception e)
+            {
+                loadState = SingleAdLoadState.LoadFail;
+                if (adLoadCallback != null) adLoadCallback(loadState);
+                Debug.LogError(e);
+            }
+        }
+
+        public void Show(Action<AdShowResult> adShowCallback)
+        {
+            this.adShowCallback = adShowCallback;
+
+            try
+            {
+                if (loadState == SingleAdLoadState.LoadSuccess || loadState == SingleAdLoadState.Owned)
+                {
+                    Debug.LogFormat("=======  开始调用Facebook 插屏广告的Show方法, adId: {0}", adKey);
+                    
+                    interstitialAd.Show();
+                    adShowCallback(AdShowResult.Show);
+                }
+                else
+                {
+                    Debug.LogFormat("=======  开始调用Facebook 插屏广告的Show方法, 但广告未准备好, adId: {0}, loadState = {1}", adKey, loadState);
+                    adShowCallback(AdShowResult.Failed);
+                }
+            }
+            catch (Exception e)
+            {
+                Debug.LogError(e);
+                adShowCallback(AdShowResult.Failed);
+            }
+        }
+
+        private void BindEventHandler()
+        {
+            interstitialAd.InterstitialAdDidLoad += HandleAdDidLoad;
+            interstitialAd.InterstitialAdDidFailWithError += HandleAdDidFailWhitError;
+            interstitialAd.InterstitialAdDidClose += HandleAdDidClose;
+        }
+
+        void HandleAdDidLoad()
+        {
+            Debug.LogFormat("Facebook 插屏广告加载成功, adId = {0}", this.adKey);
+            loadState = SingleAdLoadState.LoadSuccess;
+            if (adLoadCallback != null) adLoadCallback(loadState);
+        }
+
+        void HandleAdDidFailWhitError(string error)
+        {
+            Debug.LogFormat("Facebook 插屏广告加载失败，adId: {0}, 原因：{1}", adKey, error);
+            loadState = SingleAdLoadState.LoadFail;
+            if (adLoadCallback != null) adLoadCallback(loadState);
+        }
+
+        void HandleAdDidClose()
+        {
+            Debug.LogFormat("Facebook 插屏广告已被关闭, adId: {0}", this.adKey);
+            
+            loadState = SingleAdLoadState.LoadFail;
+            if (adShowCallback != null) adShowCallback(AdShowResult.Success);
+        }
+
+        public void Clear()
+        {
+            loadState = SingleAdLoadState.LoadFail;
+            if (interstitialAd) interstitialAd.Dispose();
+        }
+    }
+}

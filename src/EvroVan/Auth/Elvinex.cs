@@ -1,0 +1,8 @@
+using UnityEngine;
+
+namespace EvroVan.Auth
+{
+    public class Elvinex
+    {
+    }
+}

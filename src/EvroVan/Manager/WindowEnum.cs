@@ -1,0 +1,5 @@
+namespace EvroVan.Manager {
+    public static class WindowEnum {
+        public static string getPower = "GetPower";
+    }
+}

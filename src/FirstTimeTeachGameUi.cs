@@ -1,0 +1,68 @@
+using DG.Tweening;
+using EvroVan.Common.Constant.Facade;
+using UnityEngine;
+using UnityEngine.UI;
+
+public class FirstTimeTeachGameUi : MonoBehaviour
+{
+    public Text teachContentText;
+    public GameObject clickPoint;
+    public GameObject hitLineOnUi;
+    public Image fingerImg;
+    public Sprite[] fingerSpretes;
+    private int fingerSpriteIndex = 1;
+
+    // Use this for initialization
+    void Start()
+    {
+        PlayClickPointAnim();
+        PlayFingerAnim();
+    }
+
+    public void PlayClickPointAnim()
+    {
+        clickPoint.transform.DOScale(0.8f, 0.5f)
+            .SetLoops(-1, LoopType.Yoyo);
+    }
+
+    public void PlayFingerAnim()
+    {
+        Vector3 localPosition = fingerImg.transform.localPosition;
+        localPosition.x += 20;
+        localPosition.y -= 20;
+        fingerImg.transform.DOLocalMove(localPosition, 0.5f, false)
+            .From()
+            .SetLoops(-1, LoopType.Yoyo);
+    }
+
+    public void SetData(Transform hitLineTransform)
+    {
+        float y = hitLineTransform.position.y;
+        Vector3 localPosition = clickPoint.transform.position;
+        localPosition.y = y;
+        clickPoint.transform.position = localPosition;
+        Vector3 hitLinePoisiotn = hitLineOnUi.transform.position;
+        hitLinePoisiotn.y = y;
+        hitLineOnUi.transform.position = hitLinePoisiotn;
+        hitLineOnUi.GetComponent<Image>()
+            .DOFade(0,0.5f)
+            .From()
+            .SetLoops(-1, LoopType.Yoyo);
+
+        teachContentText.text = LanguageService.GetBaseShowName("ClickOnTheLine");
+        
+        Vector3 fingerImgPosition = fingerImg.transform.position;
+        fingerImgPosition.y = y;
+        fingerImg.transform.position = fingerImgPosition;
+    }
+
+    public void ShowLongKeyNodeWord()
+    {
+        teachContentText.text = LanguageService.GetBaseShowName("ClickTheLongKeyNode");
+    }
+    
+    public void ShowReadyWord()
+    {
+        teachContentText.text = LanguageService.GetBaseShowName("WellDoneAndStartNow");
+    }
+}

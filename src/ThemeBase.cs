@@ -1,0 +1,18 @@
+/*
+ * Base for the play-scene themes; StartPlayEnvSound does nothing unless a subclass overrides it.
+ */
+using UnityEngine;
+using EvroVan.Manager.Audio;
+using Elvinex.Util;
+
+public class ThemeBase : MonoBehaviour
+{
+    private float envSoundDelay = 0.8f;
+
+    void Start()
+    {
+    }
+
+    public virtual void StartPlayEnvSound() {
+    }
+}
