@@ -4,9 +4,7 @@ using UnityEngine.UI;
 using DG.Tweening;
 using EvroVan.Manager;
 using EvroVan.VO;
-using EvroVan.Common.Utils;
-using EvroVan.Common.Constant;
-using EvroVan.Common.Constant.Facade;
+using static EvroVan.Common.Constant;
 using EvroVan.Manager.Audio;
 
 public class FirstTimeGameOverPage : WindowBase {
@@ -118,8 +116,8 @@ public class FirstTimeGameOverPage : WindowBase {
 	}
 
 	public void setLanguge() {
-		enterGameText.text = LanguageService.GetBaseShowName("EnterGame");
-		startMusicalJourneyText.text = LanguageService.GetBaseShowName("StartMusicalJourney");
+		enterGameText.text = Facade.LanguageService.GetBaseShowName("EnterGame");
+		startMusicalJourneyText.text = Facade.LanguageService.GetBaseShowName("StartMusicalJourney");
 	}
 
 	public void updateCoinText() {

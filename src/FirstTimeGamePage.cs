@@ -1,16 +1,13 @@
 using System;
 using Elvinex.UI;
 using Elvinex.Util;
-using EvroVan.Common.Constant.Facade;
+using static EvroVan.Common.Constant;
 using EvroVan.Manager;
 using EvroVan.VO;
 using UnityEngine;
 using UnityEngine.Events;
 using UnityEngine.UI;
-using UnityEngine.UI.Extensions;
-using UnityStandardAssets.ImageEffects;
 using DG.Tweening;
-using EvroVan.Holder;
 using Random = UnityEngine.Random;
 
 public class FirstTimeGamePage : WindowBase
@@ -32,8 +29,8 @@ public class FirstTimeGamePage : WindowBase
     void Start()
     {
         LogTimeUtil logTime = new LogTimeUtil("FTGP.Start", 10);
-        PlayFirstSong.text = LanguageService.GetBaseShowName("PlayFirstSong");
-        PlayText.text = LanguageService.GetBaseShowName("Play");
+        PlayFirstSong.text = Facade.LanguageService.GetBaseShowName("PlayFirstSong");
+        PlayText.text = Facade.LanguageService.GetBaseShowName("Play");
         logTime.Log("Get Language");
 
         SetAllContentOriginStatus();

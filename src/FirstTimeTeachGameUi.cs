@@ -1,5 +1,5 @@
 using DG.Tweening;
-using EvroVan.Common.Constant.Facade;
+using static EvroVan.Common.Constant;
 using UnityEngine;
 using UnityEngine.UI;
 
@@ -49,7 +49,7 @@ public class FirstTimeTeachGameUi : MonoBehaviour
             .From()
             .SetLoops(-1, LoopType.Yoyo);
 
-        teachContentText.text = LanguageService.GetBaseShowName("ClickOnTheLine");
+        teachContentText.text = Facade.LanguageService.GetBaseShowName("ClickOnTheLine");
         
         Vector3 fingerImgPosition = fingerImg.transform.position;
         fingerImgPosition.y = y;
@@ -58,11 +58,11 @@ public class FirstTimeTeachGameUi : MonoBehaviour
 
     public void ShowLongKeyNodeWord()
     {
-        teachContentText.text = LanguageService.GetBaseShowName("ClickTheLongKeyNode");
+        teachContentText.text = Facade.LanguageService.GetBaseShowName("ClickTheLongKeyNode");
     }
     
     public void ShowReadyWord()
     {
-        teachContentText.text = LanguageService.GetBaseShowName("WellDoneAndStartNow");
+        teachContentText.text = Facade.LanguageService.GetBaseShowName("WellDoneAndStartNow");
     }
 }

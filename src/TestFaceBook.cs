@@ -7,20 +7,16 @@
  * reloads user info from the server; failed requests are only logged.
  */
 using System.Collections.Generic;
-using Facebook.MiniJSON;
 using Facebook.Unity;
-using EvroVan.Common.Constant;
-using EvroVan.Manager.GameConfig;
+using static EvroVan.Common.Constant;
 using EvroVan.Auth;
 using UnityEngine;
 using EvroVan.Common.Event;
 using EvroVan.Service;
 using EvroVan.Manager.Http;
 using EvroVan.Manager.Http.Result;
-using EvroVan.Common.Event.Event;
 using EvroVan.UI;
 using EvroVan.Common;
-using EvroVan.UI.Common;
 
 public class TestFacebook: MonoBehaviour
 {

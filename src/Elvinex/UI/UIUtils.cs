@@ -4,7 +4,7 @@ using UnityEngine.UI;
 
 namespace Elvinex.UI
 {
-    public class UIUtils
+    public static class UIUtils
     {
         /// <summary>
         /// 単純に自分のgameObjectのものを
@@ -13,7 +13,7 @@ namespace Elvinex.UI
         /// <param name="endValue">0から1の値</param>
         /// <param name="duration">演出の秒数</param>
         /// <param name="complete">終了時のコールバック</param>
-        public static Tweener FadeAll(Transform transform, float endValue, float duration, TweenCallback complete = null)
+        public static Tweener FadeAll(this Transform transform, float endValue, float duration, TweenCallback complete = null)
         {
             Tweener t = null;
 
@@ -81,13 +81,13 @@ namespace Elvinex.UI
         /// </summary>
         /// <param name="color">対象のColor</param>
         /// <param name="alpha">透過度 0から1の値 </param>
-        public static Color getTransparentColor(Color color, float alpha = 0)
+        public static Color getTransparentColor(this Color color, float alpha = 0)
         {
             color.a = alpha;
             return color;
         }
 
-        public static void setImgOpacity(Image img, float opaticy)
+        public static void setImgOpacity(this Image img, float opaticy)
         {
             Color imageColor = img.color;
             imageColor.a = opaticy;

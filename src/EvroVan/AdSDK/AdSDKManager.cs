@@ -90,7 +90,7 @@ namespace EvroVan.AdSDK
             {
                 var configResourceName = ConfigResourceName.AdKeyAndroid;
                 adConfig = JsonManager.Load<AdConfig>(configResourceName);
-                Debug.LogFormat("AdConfig is {0}", adConfig.SerializeToString());
+                Debug.LogFormat("AdConfig is {0}", JsonUtil.SerializeToString(adConfig));
                 rewardedPlatformKeys = adConfig.rewarded;
                 interstitialPlatformKeys = adConfig.interstitial;
                 bannerPlatformKeys = adConfig.banner;

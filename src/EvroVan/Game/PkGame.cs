@@ -6,12 +6,8 @@ using EvroVan.Enumeration;
 using DragonBones;
 using UnityEngine.Events;
 using DG.Tweening;
-using DG.Tweening.Core;
-using EvroVan.Game.MUGUFramework.Utils;
 using EvroVan.Manager;
 using EvroVan.Manager.Audio;
-using EvroVan.Manager.Purchase;
-using EvroVan.Net.Proto.Lib;
 using EvroVan.VO;
 
 namespace EvroVan.Game
@@ -294,7 +290,7 @@ namespace EvroVan.Game
 					var longNoteCount = 1;
 					for (var i = createKeyIndex + 1; i < createSection.keys.Count; i++)
 					{
-						if ((KeyType)createSection.keys[i] == KeyType.LongBody)
+						if ((KeyType)createSection.keys[i] == KeyType.LongTail)
 						{
 							longNoteCount++;
 							var hit = false;
@@ -389,7 +385,7 @@ namespace EvroVan.Game
 					var longNoteCount = 1;
 					for (var i = pauseCreateKeyIndex + 1; i < createSection.keys.Count; i++)
 					{
-						if ((KeyType)createSection.keys[i] == KeyType.LongBody)
+						if ((KeyType)createSection.keys[i] == KeyType.LongTail)
 						{
 							longNoteCount++;
 							var hit = false;

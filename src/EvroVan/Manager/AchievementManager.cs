@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using Elvinex.Util;
-using EvroVan.Common.Constant;
+using static EvroVan.Common.Constant;
 using EvroVan.Enumeration;
 using EvroVan.Model;
 using EvroVan.Service;

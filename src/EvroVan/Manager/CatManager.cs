@@ -8,8 +8,6 @@ using EvroVan.DTO;
 using EvroVan.Enumeration.Resource;
 using EvroVan.Enumeration.Resource.Type;
 using EvroVan.Service;
-using EvroVan.Config.Initialize;
-using EvroVan.Config.Initialize.Item;
 
 namespace EvroVan.Manager
 {

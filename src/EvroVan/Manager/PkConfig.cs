@@ -4,6 +4,7 @@ using Elvinex.Util;
 using EvroVan.Common.Event;
 using EvroVan.DTO;
 using EvroVan.Enumeration.Resource;
+using EvroVan.Manager.Http;
 using EvroVan.Manager.Resource;
 using EvroVan.Model;
 
@@ -44,7 +45,7 @@ namespace EvroVan.Manager {
                         new Rect(0, 0, tex.width, tex.height),
                         new Vector2(0, 0));
                     dUserHead[userId] = sprite;
-                    PkEvent.loadRemoteHeadImgComplete(userId);
+                    PkEvent.loadRemoteHeadImgComplete.Invoke(userId);
                 });
             } else {
                 if (string.IsNullOrEmpty(url)) {
@@ -55,7 +56,7 @@ namespace EvroVan.Manager {
                         new Rect(0, 0, tex.width, tex.height),
                         new Vector2(0, 0));
                     dUserHead[userId] = sprite;
-                    PkEvent.loadRemoteHeadImgComplete(userId);
+                    PkEvent.loadRemoteHeadImgComplete.Invoke(userId);
                     Debug.Log("lily -> 头像加载完毕~~~~~~");
                 });
             }

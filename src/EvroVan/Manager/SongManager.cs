@@ -12,7 +12,7 @@ using UnityEngine;
 using EvroVan.Service;
 using System.Text.RegularExpressions;
 using EvroVan.Game;
-using EvroVan.Common.Constant;
+using static EvroVan.Common.Constant;
 using EvroVan.VO;
 using EvroVan.Enumeration.Resource;
 using EvroVan.Manager.Audio;

@@ -8,7 +8,7 @@ using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 using Image = UnityEngine.UI.Image;
 
-using EvroVan.Common.Constant;
+using static EvroVan.Common.Constant;
 using EvroVan.Manager.Resource;
 using EvroVan.UI.Controller;
 using EvroVan.UI.Game;

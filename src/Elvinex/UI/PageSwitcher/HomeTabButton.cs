@@ -3,7 +3,6 @@
  * an optional icon flip or rotation and a squash on every click.
  */
 using DG.Tweening;
-using DG.Tweening.Plugins.Options;
 using UnityEngine;
 using UnityEngine.UI;
 

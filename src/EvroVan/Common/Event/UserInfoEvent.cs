@@ -2,7 +2,6 @@
  * Declares shared events for changes to player info. One passes the whole UserInfo object and the
  * other passes the trophy count as an int.
  */
-using EvroVan.Auxiliary;
 using EvroVan.Enumeration;
 using EvroVan.Model;
 using UnityEngine;

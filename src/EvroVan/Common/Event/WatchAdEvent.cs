@@ -1,4 +1,3 @@
-using EvroVan.Auxiliary;
 using EvroVan.Manager;
 using EvroVan.Model;
 using UnityEngine;

@@ -10,7 +10,7 @@ namespace EvroVan.Manager.Audio
 {
 	public static class BgAudioManager
 	{
-		public static void playSound (BgSound bgSoundName, float volume = 1f, string bundlePath = "audios/bg_sounds")
+		public static void playSound (BgSound bgSoundName, float volume = 1f, string path = "audios/bg_sounds")
 		{
 			if (!Common.Constant.Facade.UserService.Get().soundOn) {
 				return;
@@ -18,7 +18,7 @@ namespace EvroVan.Manager.Audio
 			int id = (int)bgSoundName;
 			Debug.LogFormat ("bgaudio -> {0}", id);
 
-			bgSoundsPlaying.Add (AudioManager.Instance.BGMPlay (bundlePath, "" + id, volume));
+			bgSoundsPlaying.Add (AudioManager.Instance.BGMPlay (path, "" + id, volume));
 		}
 
 

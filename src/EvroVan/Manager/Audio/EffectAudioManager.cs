@@ -4,7 +4,7 @@ namespace EvroVan.Manager.Audio
 {
 	public class EffectAudioManager
 	{
-		public static void playSound (EffectSound soundName, float volume = 1f, string bundlePath = "audios/effect_sounds")
+		public static void playSound (EffectSound soundName, float volume = 1f, string path = "audios/effect_sounds")
 		{
 			if (!Common.Constant.Facade.UserService.Get().soundOn) {
 				return;
@@ -16,7 +16,7 @@ namespace EvroVan.Manager.Audio
 				return;
 			}
 
-			AudioManager.Instance.EffectPlay (bundlePath, "" + id, volume);
+			AudioManager.Instance.EffectPlay (path, "" + id, volume);
 		}
 	}
 }

@@ -19,6 +19,10 @@ namespace EvroVan.Manager.Audio
         /// </summary>
         CommonClickPianoSound = 1,
         /// <summary>
+        /// Piano click played as the next note of the button-sound song
+        /// </summary>
+        CorrectNoteTone = CommonClickPianoSound,
+        /// <summary>
         /// 首页点击开始游戏按钮
         /// </summary>
         HomeClickPlayBtn = 1,

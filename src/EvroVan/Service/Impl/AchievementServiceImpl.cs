@@ -15,6 +15,7 @@ using UnityEngine.Events;
 
 namespace EvroVan.Service.Impl
 {
+    [Service]
     public class AchievementServiceImpl : IInnerAchievementService
     {
         [Autowired(Type = typeof(RewardServiceImpl))]
@@ -43,7 +44,7 @@ namespace EvroVan.Service.Impl
             {
                 var achievementVO = new AchievementVO();
                 ModelUtil.CopyProperties(achievement, ref achievementVO);
-                achievementVO.state = userAchievementListCache.Exists(a => a.achievementId == achievement.id) ? AchievementState.Reached : AchievementState.UnReach;
+                achievementVO.state = userAchievementListCache.Exists(a => a.achievementId == achievement.id) ? AchievementState.Reach : AchievementState.Unreached;
                 achievementVO.totalProgress = achievement.value;
                 achievementVO.currentProgress = achievementSummaryDictCache[achievement.key] > achievementVO.totalProgress ? achievementVO.totalProgress : achievementSummaryDictCache[achievement.key];
                 achievementVOList.Add(achievementVO);

@@ -332,7 +332,7 @@ namespace EvroVan.Service.Impl
         public void Init()
         {
             advertisementCache =
-                ServiceDataUtil.Get<Advertisement>(ServiceData.Advertisement) ??
+                ServiceDataUtil.Get<Advertisement>(StorageKey.ADVERTISEMENT) ??
                 CreateAndSaveDefaultAdvertisement();
             giftBoxRewardConfigListCache = LoadGameEndGiftBoxConfigList();
         }
@@ -345,7 +345,7 @@ namespace EvroVan.Service.Impl
                 lastObtainExtraRewardTimestamp = 0
             };
             
-            ServiceDataUtil.Save(ServiceData.Advertisement, advertisement);
+            ServiceDataUtil.Save(StorageKey.ADVERTISEMENT, advertisement);
             return advertisement;
         }
         
@@ -357,7 +357,7 @@ namespace EvroVan.Service.Impl
         
         private void SyncStorage()
         {
-            ServiceDataUtil.Save(ServiceData.Advertisement, advertisementCache);
+            ServiceDataUtil.Save(StorageKey.ADVERTISEMENT, advertisementCache);
         }
         
         #endregion

@@ -2,6 +2,7 @@ using EvroVan.Manager.Http;
 using EvroVan.Manager.Http.Result;
 using EvroVan.Service;
 using EvroVan.Service.Common;
+using EvroVan.Enumeration;
 using UnityEngine;
 
 namespace EvroVan.Service.Impl
@@ -33,7 +34,7 @@ namespace EvroVan.Service.Impl
         {
             if (token == null)
             {
-                token = ServiceDataUtil.Get<string>(ServiceData.Token);
+                token = ServiceDataUtil.Get<string>(StorageKey.TOKEN);
             }
 
             return token;
@@ -48,12 +49,12 @@ namespace EvroVan.Service.Impl
         public void clearToken()
         {
             this.token = null;
-            ServiceDataUtil.Del(ServiceData.Token);
+            ServiceDataUtil.Del(StorageKey.TOKEN);
         }
 
         private void SyncStorage()
         {
-            ServiceDataUtil.Save(ServiceData.Token, token);
+            ServiceDataUtil.Save(StorageKey.TOKEN, token);
         }
     }
 }

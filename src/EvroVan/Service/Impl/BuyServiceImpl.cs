@@ -2,7 +2,6 @@ using System;
 using Elvinex.BeanContainer;
 using Elvinex.Util;
 using EvroVan.Enumeration;
-using EvroVan.JsonConf;
 using EvroVan.Manager;
 using EvroVan.Model;
 using EvroVan.Service.Common;

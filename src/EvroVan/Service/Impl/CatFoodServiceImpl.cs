@@ -1,5 +1,4 @@
 using EvroVan.Common.Event;
-using EvroVan.Enumeration.PlayRecord;
 using EvroVan.Manager;
 using EvroVan.Model;
 using EvroVan.Service.Common;
@@ -60,7 +59,7 @@ namespace EvroVan.Service.Impl
                 Debug.LogFormat("Add watchAd catFood = {0}, currentOwnedWatchAdCount = {1}", 
                     GameConfig.WatchCatFoodAdReward[rewardIndex], catFoodCache.ownedWatchAdCount);
                 
-                WatchAdEvent.onWatchAdCatFoodChange(catFoodCache);
+                WatchAdEvent.onWatchAdCatFoodChange.Invoke(catFoodCache);
 
                 SyncStorage();
                 return true;

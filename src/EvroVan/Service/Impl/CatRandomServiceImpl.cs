@@ -1,5 +1,4 @@
 using EvroVan.Common.Event;
-using EvroVan.Enumeration.PlayRecord;
 using EvroVan.Manager;
 using EvroVan.Model;
 using EvroVan.Service.Common;

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using EvroVan.Common.Event;
 using EvroVan.Enumeration;
-using EvroVan.Enumeration.PlayRecord;
 using EvroVan.Enumeration.Resource;
 using EvroVan.Manager;
 using EvroVan.Manager.Resource;

@@ -4,7 +4,6 @@ using System.Collections.Generic;
 using Elvinex.Util;
 using UnityEngine;
 using EvroVan.Common.Event;
-using EvroVan.Enumeration.PlayRecord;
 using EvroVan.Manager;
 using EvroVan.Model;
 using EvroVan.Service.Common;
@@ -49,7 +48,7 @@ namespace EvroVan.Service.Impl
                 checkInCache.continueCheckInCount ++;
                 checkInCache.totalCheckInCount++;
 
-                UserBehaviorEvent.onBehaviorAction(new BehaviorData().CheckIn(checkInCache.totalCheckInCount));
+                UserBehaviorEvent.onBehaviorAction.Invoke(new BehaviorData().CheckIn(checkInCache.totalCheckInCount));
                 SyncStorage();
                 return true;
             }
@@ -75,7 +74,7 @@ namespace EvroVan.Service.Impl
             checkInCache = checkIn;
             SyncStorage();
             
-            BackupEvent.onCheckInChange(checkIn);
+            BackupEvent.onCheckInChange.Invoke(checkIn);
         }
 
         [Init]
@@ -114,7 +113,7 @@ namespace EvroVan.Service.Impl
             checkInCache = checkIn;
             ServiceDataUtil.Save("CheckIn", checkIn);
             
-            BackupEvent.onCheckInChange(checkIn);
+            BackupEvent.onCheckInChange.Invoke(checkIn);
             return checkIn;
         }
 

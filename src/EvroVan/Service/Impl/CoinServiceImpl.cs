@@ -1,5 +1,4 @@
 using EvroVan.Common.Event;
-using EvroVan.Enumeration.PlayRecord;
 using EvroVan.Manager;
 using EvroVan.Model;
 using EvroVan.Service.Common;
@@ -60,7 +59,7 @@ namespace EvroVan.Service.Impl
                 Debug.LogFormat("Add watchAd coin = {0}, currentOwnedWatchAdCount = {1}", 
                     GameConfig.WatchCoinAdReward[rewardIndex], coinCache.ownedWatchAdCount);
                 
-                WatchAdEvent.onWatchAdCoinChange(coinCache);
+                WatchAdEvent.onWatchAdCoinChange.Invoke(coinCache);
 
                 SyncStorage();
                 return true;
@@ -77,7 +76,7 @@ namespace EvroVan.Service.Impl
             RecoverWatchAdCount();
             SyncStorage();
             
-            BackupEvent.onCoinChange(coin);
+            BackupEvent.onCoinChange.Invoke(coin);
         }
         
         private bool CanRecoverOwnedWatchAdCount()
@@ -161,7 +160,7 @@ namespace EvroVan.Service.Impl
             coinCache = coin;
             ServiceDataUtil.Save("Coin", coin);
             
-            BackupEvent.onCoinChange(coin);
+            BackupEvent.onCoinChange.Invoke(coin);
             return coin;
         }
         

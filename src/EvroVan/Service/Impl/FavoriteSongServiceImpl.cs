@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using EvroVan.Common.Event;
-using EvroVan.Enumeration.PlayRecord;
 using EvroVan.Model;
 using EvroVan.Service.Common;
 using EvroVan.Service.InnerInterface;

@@ -105,7 +105,7 @@ namespace EvroVan.Service.Impl
             }
             itemOwnListCache = list;
             SyncStorage();
-            BackupEvent.onItemOwnListChange(list);
+            BackupEvent.onItemOwnListChange.Invoke(list);
         }
 
         [Init]
@@ -125,16 +125,16 @@ namespace EvroVan.Service.Impl
             switch (itemOwn.type)
             {
                 case ItemType.Song:
-                    ItemEvent.onSongChange(new ChangeData(nowCount, itemOwn.count));
+                    ItemEvent.onSongChange.Invoke(new ChangeData(nowCount, itemOwn.count));
                     break;
                 case ItemType.Cat:
-                    ItemEvent.onCatChange(new ChangeData(nowCount, itemOwn.count));
+                    ItemEvent.onCatChange.Invoke(new ChangeData(nowCount, itemOwn.count));
                     break;
                 case ItemType.CatPiece:
-                    ItemEvent.onCatPieceChange(new ChangeData(nowCount, itemOwn.count));
+                    ItemEvent.onCatPieceChange.Invoke(new ChangeData(nowCount, itemOwn.count));
                     break;
                 case ItemType.Theme:
-                    ItemEvent.onThemeChange(new ChangeData(nowCount, itemOwn.count));
+                    ItemEvent.onThemeChange.Invoke(new ChangeData(nowCount, itemOwn.count));
                     break;
                 default: Debug.LogWarningFormat("Unknown item event = {0}", itemOwn.type); break;
             }
@@ -159,7 +159,7 @@ namespace EvroVan.Service.Impl
 
             itemOwnListCache = itemOwnList;
             ServiceDataUtil.Save(StorageName, itemOwnList);
-            BackupEvent.onItemOwnListChange(itemOwnList);
+            BackupEvent.onItemOwnListChange.Invoke(itemOwnList);
             return itemOwnList;
         }
 
@@ -260,7 +260,7 @@ namespace EvroVan.Service.Impl
                 case ItemType.CatPiece: return ItemType.Cat;
             }
             Debug.LogWarningFormat("Unknown piece item type = {0}", pieceType);
-            return ItemType.Unknown;
+            return default(ItemType);
         }
 
         private void SyncStorage()

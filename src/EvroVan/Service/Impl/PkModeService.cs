@@ -2,7 +2,7 @@ using System.Collections.Generic;
 using Elvinex.BeanContainer;
 using Elvinex.Socket;
 using Elvinex.Util;
-using EvroVan.Common.Constant;
+using EvroVan.Common;
 using EvroVan.Common.Event;
 using EvroVan.Model;
 using EvroVan.Protocol;
@@ -108,7 +108,7 @@ namespace EvroVan.Service.Impl
                 room.StopCheckOverTimeTimer();
             }
 
-            PkEvent.networkDisconect();
+            PkEvent.networkDisconect.Invoke();
             Debug.Log("网络断开");
         }
 
@@ -242,7 +242,7 @@ namespace EvroVan.Service.Impl
         public void CLogin(c_login loginData)
         {
             hasLogin = true;
-            PkEvent.login();
+            PkEvent.login.Invoke();
         }
 
         //获取进入的房间
@@ -252,7 +252,7 @@ namespace EvroVan.Service.Impl
             PkHeadImgManager.LoadRemoteHeadImg(Constant.Facade.UserInfoService.Get().avatarUrl,myPkUserData.userId, myPkUserData.catId);
             myPkUserData.isAlive = true;
             room = new PkRoom(myPkUserData, (int)enterRoomData.RoomId);
-            PkEvent.enterRoom();
+            PkEvent.enterRoom.Invoke();
         }
 
         public void CUserIn(c_user_in cUserIn)
@@ -291,14 +291,14 @@ namespace EvroVan.Service.Impl
 
             room.UserIn(tempPkUserData);
 
-            PkEvent.userIn(tempPkUserData);
+            PkEvent.userIn.Invoke(tempPkUserData);
         }
 
         public void CUserOut(c_user_out userOutData)
         {
             int outUserId = (int) userOutData.UserId;
             room.UserOut(outUserId);
-            PkEvent.userOut(outUserId);
+            PkEvent.userOut.Invoke(outUserId);
         }
 
         public void CUserReady(c_user_ready userReadyData)
@@ -313,7 +313,7 @@ namespace EvroVan.Service.Impl
                 countDownSecond = (int) cAllReady.CountDownSecond,
             };
             room.AllReady((int)cAllReady.SongId);
-            PkEvent.allReady(tempAllReadyData);
+            PkEvent.allReady.Invoke(tempAllReadyData);
         }
 
         public void CGameStart(c_game_start gameStartData)
@@ -323,7 +323,7 @@ namespace EvroVan.Service.Impl
                 return;
             }
             room.GameStart();
-            PkEvent.gameStart();
+            PkEvent.gameStart.Invoke();
         }
 
         public void CScoreSync(c_score_sync cScoreSync)
@@ -334,7 +334,7 @@ namespace EvroVan.Service.Impl
             {
                 room.SyncScore(userId, score);
             }
-            PkEvent.scoreSync(new  PkScoreSyncData()
+            PkEvent.scoreSync.Invoke(new  PkScoreSyncData()
             {
                 userId = userId,
                 score = score
@@ -365,13 +365,13 @@ namespace EvroVan.Service.Impl
                 Settlement(tempOverUserData);
             }
             room.UserOver(tempOverUserData);
-            PkEvent.userOver(tempOverUserData);
+            PkEvent.userOver.Invoke(tempOverUserData);
         }
 
         public void CGameOver(c_game_over gameOverData)
         {
             room.GameOver();
-            PkEvent.gameOver();
+            PkEvent.gameOver.Invoke();
         }
 
         #endregion Socket接收事件
@@ -407,7 +407,7 @@ namespace EvroVan.Service.Impl
                     {
                         continue;
                     }
-                    PkEvent.userIn(roomData);
+                    PkEvent.userIn.Invoke(roomData);
                 }
             }
         }
@@ -442,7 +442,7 @@ namespace EvroVan.Service.Impl
                     return;
                 }
                 Settlement(tempUserOverData);
-                PkEvent.userOver(tempUserOverData);
+                PkEvent.userOver.Invoke(tempUserOverData);
             }
         }
 

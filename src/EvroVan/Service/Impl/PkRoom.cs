@@ -70,7 +70,7 @@ namespace EvroVan.Service.Impl {
             if (roomStatus == PkRoomStatus.GameRunning)
             {
                 Debug.Log("pkdev -> find wait game start over time, start the game now");
-                PkEvent.waitingGameStartOverTime();
+                PkEvent.waitingGameStartOverTime.Invoke();
             }
         }
 
@@ -90,7 +90,7 @@ namespace EvroVan.Service.Impl {
             {
                 Debug.Log("pkdev -> get score but game not start");
                 GameStart();
-                PkEvent.waitingGameStartOverTime();
+                PkEvent.waitingGameStartOverTime.Invoke();
             }
             PkUserData tempUserData = dRoomUserData[userId];
             tempUserData.score = score;
@@ -278,7 +278,7 @@ namespace EvroVan.Service.Impl {
             UnityMainThreadDispatcher.Instance().Enqueue(() =>
             {
                 Debug.LogFormat("pkdev -> waiting user in over time, current user num is {0}", dRoomUserData.Count);
-                PkEvent.waitingUserInOverTime();
+                PkEvent.waitingUserInOverTime.Invoke();
             });
         }
 
@@ -293,7 +293,7 @@ namespace EvroVan.Service.Impl {
             UnityMainThreadDispatcher.Instance().Enqueue(() =>
             {
                 Debug.Log("pkdev -> waiting all ready over time");
-                PkEvent.waitingAllReadyOverTime();
+                PkEvent.waitingAllReadyOverTime.Invoke();
             });
         }
         
@@ -308,7 +308,7 @@ namespace EvroVan.Service.Impl {
             UnityMainThreadDispatcher.Instance().Enqueue(() =>
             {
                 Debug.Log("pkdev -> waiting game start over time");
-                PkEvent.waitingGameStartOverTime();
+                PkEvent.waitingGameStartOverTime.Invoke();
             });
         }
 

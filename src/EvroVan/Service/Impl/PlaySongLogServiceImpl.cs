@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using Elvinex.BeanContainer;
 using Elvinex.Util;
-using EvroVan.Common.Constant.Facade;
+using static EvroVan.Common.Constant;
 using EvroVan.Common.Event;
 using EvroVan.Manager;
 using EvroVan.Model;
@@ -66,8 +66,8 @@ namespace EvroVan.Service.Impl
 
                 songService.CreateNewHomeSongVo();
                 
-                UserBehaviorEvent.onBehaviorAction(new BehaviorData().PlaySong(songId, star));
-                CatRandomService.TriggerCatRandom();
+                UserBehaviorEvent.onBehaviorAction.Invoke(new BehaviorData().PlaySong(songId, star));
+                Facade.CatRandomService.TriggerCatRandom();
 
                 SyncStorage();
 

@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 using Elvinex.BeanContainer;
 using Elvinex.Util;
-using EvroVan.Common.Constant.Facade;
+using static EvroVan.Common.Constant;
 using EvroVan.Manager;
 using EvroVan.Manager.Http;
 using EvroVan.Manager.Http.Result;
@@ -61,8 +61,8 @@ namespace EvroVan.Service.Impl
             {
                 if (playSeason != null && playSeason.seasonId == lastSeasonId && !playSeason.awarded)
                 {
-                    var level = TrophyService.LevelByCup(playSeason.cup);
-                    var title = TrophyService.TitleByCup(playSeason.cup);
+                    var level = Facade.TrophyService.LevelByCup(playSeason.cup);
+                    var title = Facade.TrophyService.TitleByCup(playSeason.cup);
                     var coin = PkConfig.RatingRuleCoins[level];
                     var catFood = PkConfig.RatingRuleCatFoods[level];
 
@@ -127,7 +127,7 @@ namespace EvroVan.Service.Impl
 
         public void GetPlaySeason(Action<PlaySeason> callback = null)
         {
-            var userInfo = UserInfoService.Get();
+            var userInfo = Facade.UserInfoService.Get();
             if (userInfo == null)
             {
                 return;

@@ -1,6 +1,5 @@
 using Elvinex.BeanContainer;
 using Elvinex.Util;
-using EvroVan.Common.Constant;
 using EvroVan.Common.Event;
 using EvroVan.DTO;
 using EvroVan.Enumeration;
@@ -18,6 +17,7 @@ using UnityEngine.Events;
 
 namespace EvroVan.Service.Impl
 {
+    [Service]
     public class TaskServiceImpl : IInnerTaskService, ITaskService
     {
         private List<EvroVan.Model.Task> allTaskListCache;

@@ -1,6 +1,6 @@
 using Elvinex.BeanContainer;
 using Elvinex.Util;
-using EvroVan.Common.Constant;
+using static EvroVan.Common.Constant;
 using EvroVan.Common.Event;
 using EvroVan.Manager;
 using EvroVan.Model;

@@ -2,6 +2,7 @@ using System.Collections.Generic;
 using Elvinex.BeanContainer;
 using Elvinex.Util;
 using EvroVan.Common.Event;
+using EvroVan.Enumeration;
 using EvroVan.Manager;
 using EvroVan.Model;
 using EvroVan.Service.Common;
@@ -126,7 +127,7 @@ namespace EvroVan.Service.Impl
         public void Init()
         {
             userCatDictionaryCache = ServiceDataUtil.Get<Dictionary<int, UserCat>>(
-                StorageConstant.UserCat) ?? CreateAndSaveDefaultUserCat();
+                StorageKey.USER_CAT) ?? CreateAndSaveDefaultUserCat();
         }
 
         public Dictionary<int, UserCat> CreateAndSaveDefaultUserCat()
@@ -148,13 +149,13 @@ namespace EvroVan.Service.Impl
             }
 
             userCatDictionaryCache = map;
-            ServiceDataUtil.Save(StorageConstant.UserCat, map);
+            ServiceDataUtil.Save(StorageKey.USER_CAT, map);
             return map;
         }
 
         private void SyncStorage()
         {
-            ServiceDataUtil.Save(StorageConstant.UserCat, userCatDictionaryCache);
+            ServiceDataUtil.Save(StorageKey.USER_CAT, userCatDictionaryCache);
         }
     }
 }

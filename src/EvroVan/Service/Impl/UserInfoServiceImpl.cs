@@ -5,10 +5,10 @@ using EvroVan.Model;
 using EvroVan.Service.Common;
 using EvroVan.Manager.Http;
 using EvroVan.Manager.Http.Result;
-using EvroVan.Common.Constant.Facade;
+using static EvroVan.Common.Constant;
 using Elvinex.Util;
-using EvroVan.Common.Constant;
 using EvroVan.Common.Event;
+using EvroVan.Enumeration;
 using EvroVan.Service.InnerInterface;
 
 namespace EvroVan.Service.Impl
@@ -24,7 +24,7 @@ namespace EvroVan.Service.Impl
         public void InitUserInfo()
         {
             // 判断token是否存在，如果存在就校验，如果校验失败或不存在，进行一次登录
-            string token = AuthService.GetToken();
+            string token = Facade.AuthService.GetToken();
             if (token != null)
             {
                 CheckToken();
@@ -39,7 +39,7 @@ namespace EvroVan.Service.Impl
         {
             Debug.Log("SaveUserInfo:" + userInfo);
             this.userInfo = userInfo;
-            TrophyService.Save(userInfo.cup);
+            Facade.TrophyService.Save(userInfo.cup);
             this.userHeadTexture = null;
             SyncStorage();
             InitUserHead( tex =>
@@ -93,7 +93,7 @@ namespace EvroVan.Service.Impl
 
         public UserInfo Get()
         {
-            return userInfo ?? (userInfo = ServiceDataUtil.Get<UserInfo>(StorageConstant.UserInfo));
+            return userInfo ?? (userInfo = ServiceDataUtil.Get<UserInfo>(StorageKey.USER_INFO));
         }
 
         /// <summary>
@@ -105,6 +105,7 @@ namespace EvroVan.Service.Impl
             if (userHeadTexture == null)
             {
                 InitUserHead(callback);
+                return;
             }
             
             callback?.Invoke(userHeadTexture);
@@ -134,12 +135,12 @@ namespace EvroVan.Service.Impl
         {
             userInfo = null;
             userHeadTexture = null;
-            ServiceDataUtil.Del(StorageConstant.UserInfo);
+            ServiceDataUtil.Del(StorageKey.USER_INFO);
         }
 
         private void SyncStorage()
         {
-            ServiceDataUtil.Save(StorageConstant.UserInfo, userInfo);
+            ServiceDataUtil.Save(StorageKey.USER_INFO, userInfo);
         }
 
         private void CheckToken()
@@ -159,7 +160,7 @@ namespace EvroVan.Service.Impl
                                 if (result.data.tokenRefreshed)
                                 {
                                     //保存刷新的token
-                                    AuthService.SaveToken(result.data.newToken);
+                                    Facade.AuthService.SaveToken(result.data.newToken);
                                     GetFromServer();
                                 }
                                 else
@@ -173,7 +174,7 @@ namespace EvroVan.Service.Impl
                     {
                         Debug.Log("requestFail code->" + code + " msg->" + msg);
                     });
-            AuthService.CheckToken(baseResultWRResult);
+            Facade.AuthService.CheckToken(baseResultWRResult);
         }
 
         private void UserLogin()
@@ -185,7 +186,7 @@ namespace EvroVan.Service.Impl
                         Debug.Log("loginSuccess result->" + result);
                         if (result.code == 0)
                         {
-                            AuthService.SaveToken(result.data.token);
+                            Facade.AuthService.SaveToken(result.data.token);
                             GetFromServer();
                         }
                     },
@@ -193,7 +194,7 @@ namespace EvroVan.Service.Impl
                     {
                         Debug.Log("requestFail code->" + code + " msg->" + msg);
                     });
-            AuthService.UserLogin(baseResultWRResult);
+            Facade.AuthService.UserLogin(baseResultWRResult);
         }
     }
 }

@@ -7,6 +7,7 @@ using EvroVan.Model;
 using EvroVan.Manager;
 using EvroVan.ThirdPart;
 using EvroVan.Common.Event;
+using EvroVan.Enumeration;
 using EvroVan.Service.InnerInterface;
 
 
@@ -219,7 +220,7 @@ namespace EvroVan.Service.Impl
 
         private User LoadAndRefreshLoginTimestamp()
         {
-            User user = ServiceDataUtil.Get<User>(StorageConstant.User);
+            User user = ServiceDataUtil.Get<User>(StorageKey.USER);
             if (user == null)
             {
                 userDailyFirstLoginCache = true;
@@ -229,7 +230,7 @@ namespace EvroVan.Service.Impl
             userDailyFirstLoginCache = user.lastLoginTimestamp < TimeUtil.GetTodayMinTimestamp();
             user.lastLoginTimestamp = TimeUtil.GetTimeStampNow();
             UpdateOldUserCreateTimestamp(user);
-            ServiceDataUtil.Save(StorageConstant.User, user);
+            ServiceDataUtil.Save(StorageKey.USER, user);
             return user;
         }
 
@@ -250,7 +251,7 @@ namespace EvroVan.Service.Impl
                 catFood = 0
             };
             userCache = user;
-            ServiceDataUtil.Save(StorageConstant.User, user);
+            ServiceDataUtil.Save(StorageKey.USER, user);
             BackupEvent.onUserChange.Invoke(user);
             return user;
         }
@@ -265,7 +266,7 @@ namespace EvroVan.Service.Impl
 
         private void SyncStorage()
         {
-            ServiceDataUtil.Save(StorageConstant.User, userCache);
+            ServiceDataUtil.Save(StorageKey.USER, userCache);
         }
     }
 }

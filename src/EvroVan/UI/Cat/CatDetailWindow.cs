@@ -1,6 +1,5 @@
 using EvroVan.Common;
 using EvroVan.Common.Event;
-using EvroVan.Common.Util;
 using EvroVan.ThirdPart;
 using EvroVan.UI.Cat.Item;
 using EvroVan.UI.Home;

@@ -1,14 +1,12 @@
 using Elvinex.UI.List;
 using EvroVan.Common;
 using EvroVan.Common.Event;
-using EvroVan.Common.Util;
 using EvroVan.Manager;
 using EvroVan.Service;
 using UnityEngine;
 using UnityEngine.UI;
 using UnityEngine.Events;
 using DG.Tweening;
-using EvroVan.Abstract;
 
 namespace EvroVan.UI.Cat
 {

@@ -4,7 +4,7 @@ using UnityEngine.UI;
 using UnityEngine.Events;
 using DG.Tweening;
 using EvroVan.VO;
-using EvroVan.Common.Constant;
+using static EvroVan.Common.Constant;
 using EvroVan.Manager;
 using EvroVan.Manager.Audio;
 using EvroVan.Manager.Native;

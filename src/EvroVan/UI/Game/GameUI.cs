@@ -2,7 +2,7 @@ using DG.Tweening;
 using Elvinex.UI;
 using EvroVan.AdSDK;
 using EvroVan.AdSDK.Common;
-using EvroVan.Common.Constant;
+using static EvroVan.Common.Constant;
 using EvroVan.Enumeration;
 using EvroVan.Game;
 using EvroVan.Manager;

@@ -1,7 +1,7 @@
 using DG.Tweening;
 using Elvinex.UI;
 using EvroVan.AdSDK;
-using EvroVan.Common.Constant;
+using static EvroVan.Common.Constant;
 using EvroVan.Game;
 using EvroVan.Manager;
 using EvroVan.Manager.Audio;

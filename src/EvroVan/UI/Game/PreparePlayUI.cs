@@ -10,7 +10,7 @@ using EvroVan.Game;
 using EvroVan.Model;
 using EvroVan.AdSDK;
 using UnityEngine.Advertisements;
-using EvroVan.Common.Constant;
+using static EvroVan.Common.Constant;
 using EvroVan.Manager.Audio;
 using EvroVan.ThirdPart;
 

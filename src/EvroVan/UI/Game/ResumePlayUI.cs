@@ -4,7 +4,7 @@ using Elvinex.UI;
 using DG.Tweening;
 using UnityEngine.Events;
 using EvroVan.VO;
-using EvroVan.Common.Constant;
+using static EvroVan.Common.Constant;
 
 namespace EvroVan.UI.Game {
 	public class ResumePlayUI : WindowBase {

@@ -4,7 +4,7 @@ using Elvinex.UI;
 using EvroVan.AdSDK;
 using EvroVan.AdSDK.Common;
 using EvroVan.Common;
-using EvroVan.Common.Constant;
+using static EvroVan.Common.Constant;
 using EvroVan.Manager;
 using EvroVan.Manager.Audio;
 using EvroVan.Model;

@@ -1,6 +1,5 @@
 using DG.Tweening;
 using Elvinex.UI;
-using EvroVan.Common.Constant;
 using EvroVan.Manager.Audio;
 using EvroVan.VO;
 using UnityEngine;

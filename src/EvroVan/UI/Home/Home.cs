@@ -7,7 +7,6 @@ using Elvinex.UI.PageSwitcher;
 using EvroVan.Common;
 using static EvroVan.Common.Constant;
 using EvroVan.Common.Event;
-using EvroVan.ContentConfig.VO;
 using EvroVan.Manager;
 using EvroVan.Manager.Audio;
 using EvroVan.Model;

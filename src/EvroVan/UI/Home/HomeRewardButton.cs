@@ -1,5 +1,5 @@
 using EvroVan.AdSDK;
-using EvroVan.Common.Constant;
+using static EvroVan.Common.Constant;
 using EvroVan.Common.Event;
 using EvroVan.Manager;
 using EvroVan.Manager.Audio;

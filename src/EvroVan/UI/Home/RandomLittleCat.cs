@@ -1,7 +1,7 @@
 using System.Collections;
 using System.Collections.Generic;
 using Elvinex.Util;
-using EvroVan.Common.Constant;
+using static EvroVan.Common.Constant;
 using UnityEngine;
 
 public static class CatRandomAnimationName

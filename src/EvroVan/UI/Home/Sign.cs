@@ -1,4 +1,4 @@
-using EvroVan.Common.Constant;
+using static EvroVan.Common.Constant;
 using EvroVan.Manager;
 using EvroVan.Service;
 using Elvinex.UI;

@@ -1,4 +1,4 @@
-using EvroVan.Common.Constant;
+using static EvroVan.Common.Constant;
 using EvroVan.UI.Home;
 using EvroVan.VO;
 using System.Collections.Generic;
@@ -9,7 +9,6 @@ using EvroVan.ThirdPart;
 using EvroVan.Service.Impl;
 using EvroVan.Manager.Http;
 using EvroVan.Manager.Http.Result;
-using EvroVan.Manager.Time;
 using EvroVan.Manager;
 using EvroVan.Auth;
 
@@ -117,7 +116,7 @@ namespace EvroVan.UI.RankList
         {
             TransOut(() =>
             {
-                OnWindowRemove(this, true);
+                OnWindowRemove.Invoke(this, true);
                 Destroy(gameObject);
             });
         }
@@ -152,7 +151,7 @@ namespace EvroVan.UI.RankList
             var callback = new BaseResultWebRequestResult<ElvinexLoginResult>((result) =>
             {
                 WindowManager.HideLoading();
-                if (result.code != ResultCode.OK)
+                if (result.code != ResultCode.SUCCESS)
                 {
                     return;
                 }

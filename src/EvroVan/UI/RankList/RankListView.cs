@@ -1,5 +1,5 @@
 using Elvinex.UI.List;
-using EvroVan.Common.Constant;
+using static EvroVan.Common.Constant;
 using System;
 using UnityEngine;
 

@@ -1,6 +1,6 @@
 using DG.Tweening;
 using Elvinex.UI;
-using EvroVan.Common.Constant;
+using static EvroVan.Common.Constant;
 using EvroVan.UI.Home;
 using UnityEngine;
 using UnityEngine.UI;
@@ -42,7 +42,7 @@ namespace EvroVan.UI.RankList
         {
             Facade.UserService.IncreaseCoin(int.Parse(coinText.text));
             Facade.UserService.IncreaseCatFood(int.Parse(foodText.text));
-            OnWindowRemove(this, true);
+            OnWindowRemove.Invoke(this, true);
             Destroy(gameObject);
             FindObjectOfType<Home.Home>().CheckAnimOrWindowShowOrNot();
             

@@ -1,6 +1,6 @@
 using DG.Tweening;
 using Elvinex.UI;
-using EvroVan.Common.Constant;
+using static EvroVan.Common.Constant;
 using EvroVan.Service;
 using EvroVan.Service.Impl;
 using UnityEngine;
@@ -65,7 +65,7 @@ namespace EvroVan.UI.Rule
           public override void Remove()
         {
             TransOut(()=>{
-                OnWindowRemove(this, true);
+                OnWindowRemove.Invoke(this, true);
                 Destroy(gameObject);
             });
         }

@@ -1,4 +1,4 @@
-using EvroVan.Common.Constant;
+using static EvroVan.Common.Constant;
 using EvroVan.Service.Impl;
 using UnityEngine;
 using UnityEngine.UI;

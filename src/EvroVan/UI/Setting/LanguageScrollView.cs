@@ -1,5 +1,5 @@
 using System.Collections.Generic;
-using EvroVan.Common.Constant;
+using static EvroVan.Common.Constant;
 using EvroVan.Enumeration;
 using EvroVan.Service;
 using UnityEngine;

@@ -1,5 +1,5 @@
 using Elvinex.UI;
-using EvroVan.Common.Constant;
+using static EvroVan.Common.Constant;
 using EvroVan.Manager;
 using UnityEngine;
 using UnityEngine.UI;
@@ -30,7 +30,7 @@ namespace EvroVan.UI.Setting
         public override void Remove()
         {
             GameEvent.OnLanguageChanged.RemoveListener(LanguageText);
-            OnWindowRemove(this, false);
+            OnWindowRemove.Invoke(this, false);
             Destroy(gameObject);
         }
     }

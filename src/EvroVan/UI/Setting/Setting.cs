@@ -1,11 +1,10 @@
 using UnityEngine;
 using DG.Tweening;
 using Elvinex.UI;
-using EvroVan.UI.Component;
 using EvroVan.Manager;
 using EvroVan.Model;
 using UnityEngine.UI;
-using EvroVan.Common.Constant;
+using static EvroVan.Common.Constant;
 using System;
 using EvroVan.Service;
 using EvroVan.Enumeration;
@@ -361,7 +360,7 @@ namespace EvroVan.UI.Setting
 
         public override void Remove()
         {
-            OnWindowRemove(this, true);
+            OnWindowRemove.Invoke(this, true);
             Destroy(gameObject);
         }
 
@@ -419,7 +418,7 @@ namespace EvroVan.UI.Setting
             BaseResultWebRequestResult<ElvinexLoginResult> webRequestResult = new BaseResultWebRequestResult<ElvinexLoginResult>((BaseResult<ElvinexLoginResult> res) =>
             {
                 WindowManager.HideLoading();
-                if (res.code != ResultCode.Success)
+                if (res.code != ResultCode.SUCCESS)
                 {
                     return;
                 }

@@ -2,10 +2,9 @@ using EvroVan.Manager;
 using EvroVan.Manager.Audio;
 using DG.Tweening;
 using Elvinex.UI;
-using EvroVan.UI.Component;
 using UnityEngine;
 using UnityEngine.UI;
-using EvroVan.Common.Constant;
+using static EvroVan.Common.Constant;
 using EvroVan.Common.Event;
 using EvroVan.ThirdPart;
 using EvroVan.Manager.Http;
@@ -59,7 +58,7 @@ namespace EvroVan.UI.Setting
         public override void Remove()
         {
             GameEvent.OnLanguageChanged.RemoveListener(LanguageText);
-            OnWindowRemove(this, false);
+            OnWindowRemove.Invoke(this, false);
             Destroy(gameObject);
         }
 

@@ -2,7 +2,7 @@ using UnityEngine;
 using UnityEngine.UI;
 using DG.Tweening;
 using System.Collections.Generic;
-using EvroVan.Common.Constant;
+using static EvroVan.Common.Constant;
 using EvroVan.Service;
 using EvroVan.Manager;
 using EvroVan.ThirdPart;

@@ -1,7 +1,7 @@
 using System.Collections.Generic;
 using DG.Tweening;
 using Elvinex.UI;
-using EvroVan.Common.Constant;
+using static EvroVan.Common.Constant;
 using EvroVan.Enumeration;
 using EvroVan.Manager;
 using EvroVan.Service;

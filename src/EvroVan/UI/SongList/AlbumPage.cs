@@ -1,4 +1,4 @@
-using EvroVan.Common.Constant;
+using static EvroVan.Common.Constant;
 using EvroVan.UI.SongList.Item;
 using EvroVan.VO;
 using UnityEngine;

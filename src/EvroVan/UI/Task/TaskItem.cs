@@ -1,13 +1,12 @@
 using System;
 using DG.Tweening;
 using Elvinex.UI;
-using EvroVan.Common.Constant;
+using static EvroVan.Common.Constant;
 using EvroVan.Enumeration;
 using EvroVan.Manager;
 using EvroVan.Manager.Audio;
 using EvroVan.Service;
 using EvroVan.UI.Home;
-using EvroVan.UI.Store.Scripts;
 using UnityEngine;
 using UnityEngine.UI;
 

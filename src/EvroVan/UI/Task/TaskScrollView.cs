@@ -9,7 +9,7 @@
 using System;
 using System.Collections.Generic;
 using UnityEngine;
-using EvroVan.Common.Constant;
+using static EvroVan.Common.Constant;
 using EvroVan.Common.Event;
 using EvroVan.VO;
 using EvroVan.Service;

@@ -5,7 +5,7 @@
  */
 using DG.Tweening;
 using Elvinex.UI;
-using EvroVan.Common.Constant;
+using static EvroVan.Common.Constant;
 using UnityEngine;
 using UnityEngine.UI;
 
@@ -34,7 +34,7 @@ namespace EvroVan.UI.Task
 
         public override void Remove()
         {
-            OnWindowRemove(this, true);
+            OnWindowRemove.Invoke(this, true);
             Destroy(gameObject);
         }
     }

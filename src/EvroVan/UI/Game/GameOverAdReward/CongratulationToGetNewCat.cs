@@ -1,5 +1,5 @@
 using DG.Tweening;
-using EvroVan.Common.Constant.Facade;
+using static EvroVan.Common.Constant;
 using EvroVan.Manager;
 using UnityEngine;
 using UnityEngine.UI;
@@ -16,9 +16,9 @@ namespace EvroVan.UI.Game.GameOverAdReward
         public Text OkText;
         void Start()
         {
-            CongratulationsText.text = LanguageService.GetBaseShowName("Congratulations");
-            YouGetANewCat.text = LanguageService.GetBaseShowName("YouGetANewCat");
-            OkText.text = LanguageService.GetBaseShowName("Ok");
+            CongratulationsText.text = Facade.LanguageService.GetBaseShowName("Congratulations");
+            YouGetANewCat.text = Facade.LanguageService.GetBaseShowName("YouGetANewCat");
+            OkText.text = Facade.LanguageService.GetBaseShowName("Ok");
             bindEvent();
             bgLight.transform.DOLocalRotate(new Vector3(0, 0, 300), 7f, RotateMode.Fast)
                 .SetEase(Ease.Linear)

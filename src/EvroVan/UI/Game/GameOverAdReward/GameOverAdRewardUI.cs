@@ -3,7 +3,7 @@ using DG.Tweening;
 using Elvinex.UI;
 using EvroVan.AdSDK;
 using EvroVan.AdSDK.Common;
-using EvroVan.Common.Constant.Facade;
+using static EvroVan.Common.Constant;
 using EvroVan.Manager;
 using EvroVan.Manager.Audio;
 using UnityEngine;
@@ -50,9 +50,9 @@ namespace EvroVan.UI.Game.GameOverAdReward
 
         void Start ()
         {
-            TitleText.text = LanguageService.GetBaseShowName("CatPackage");
-            CloseText.text = LanguageService.GetBaseShowName("Close");
-            OpenText.text = LanguageService.GetBaseShowName("Open");
+            TitleText.text = Facade.LanguageService.GetBaseShowName("CatPackage");
+            CloseText.text = Facade.LanguageService.GetBaseShowName("Close");
+            OpenText.text = Facade.LanguageService.GetBaseShowName("Open");
             SetSeeAdGetCatFoodNum();
             bindEvent();
         }
@@ -71,7 +71,7 @@ namespace EvroVan.UI.Game.GameOverAdReward
         public void SetData(int boxCount) {
             giftBoxCount = boxCount;
             CheckIsShowDoubleBoxTips();
-            AdvertisementService.GetGiftBoxCatFood(boxCount);
+            Facade.AdvertisementService.GetGiftBoxCatFood(boxCount);
         }
 
         public void startAnimation()
@@ -241,7 +241,7 @@ namespace EvroVan.UI.Game.GameOverAdReward
                     UnityMainThreadDispatcher.Instance().Enqueue(() =>
                     {
                         EffectAudioManager.playSound(EffectSound.SongListUnlockCoinSong);
-                        AdvertisementService.GetAdvertisementRewardCatFood();
+                        Facade.AdvertisementService.GetAdvertisementRewardCatFood();
                         getAdRewardBtn.gameObject.SetActive(false);
                         firstGift.transform.localScale = new Vector3(1.3f, 1.3f, 1.3f);
                         firstGift.transform.DOScale(1, 0.5f);
@@ -308,7 +308,7 @@ namespace EvroVan.UI.Game.GameOverAdReward
 
         public override void Remove()
         {
-            OnWindowRemove(this, true);
+            OnWindowRemove.Invoke(this, true);
 
             this.onGameOverAdRewardDestroy.Invoke();
             Destroy(this.gameObject);

@@ -3,7 +3,7 @@ using DG.Tweening;
 using Elvinex.UI;
 using EvroVan.AdSDK;
 using EvroVan.AdSDK.Common;
-using EvroVan.Common.Constant.Facade;
+using static EvroVan.Common.Constant;
 using EvroVan.Manager;
 using EvroVan.Manager.Audio;
 using EvroVan.ThirdPart;
@@ -44,10 +44,10 @@ namespace EvroVan.UI.Game.GameOverLuckyTime
     }
 
         void LanguageText() {
-            LuckyTimeText.text = LanguageService.GetBaseShowName("LuckyTime");
-            SkipText.text = LanguageService.GetBaseShowName("Skip");
-            GetNowText.text = LanguageService.GetBaseShowName("GetNow");
-             LoadingText.text = LanguageService.GetBaseShowName("Loading");
+            LuckyTimeText.text = Facade.LanguageService.GetBaseShowName("LuckyTime");
+            SkipText.text = Facade.LanguageService.GetBaseShowName("Skip");
+            GetNowText.text = Facade.LanguageService.GetBaseShowName("GetNow");
+             LoadingText.text = Facade.LanguageService.GetBaseShowName("Loading");
             
     }
 
@@ -105,7 +105,7 @@ namespace EvroVan.UI.Game.GameOverLuckyTime
         void seeAdOnFinished()
     {
             Debug.Log("see ad finished");
-            CoinCount = AdvertisementService.ObtainLuckyAdReward();
+            CoinCount = Facade.AdvertisementService.ObtainLuckyAdReward();
             CloseBtn.gameObject.SetActive(false);
             SeeAdToOpenBtn.gameObject.SetActive(false);
             CloseBtn.gameObject.SetActive(false);

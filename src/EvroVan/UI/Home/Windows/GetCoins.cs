@@ -5,7 +5,7 @@ using Elvinex.UI;
 using Elvinex.Util;
 using EvroVan.AdSDK;
 using EvroVan.AdSDK.Common;
-using EvroVan.Common.Constant;
+using static EvroVan.Common.Constant;
 using EvroVan.Manager;
 using EvroVan.Manager.Audio;
 using EvroVan.Service;

@@ -2,7 +2,7 @@ using DG.Tweening;
 using Elvinex.UI;
 using Elvinex.Util;
 using Newtonsoft.Json.Linq;
-using EvroVan.Common.Constant;
+using static EvroVan.Common.Constant;
 using EvroVan.Manager;
 using EvroVan.Manager.Audio;
 using EvroVan.Model;

@@ -1,6 +1,6 @@
 using DG.Tweening;
 using Elvinex.UI;
-using EvroVan.Common.Constant;
+using static EvroVan.Common.Constant;
 using EvroVan.Manager;
 using EvroVan.Manager.Audio;
 using UnityEngine;

@@ -2,9 +2,8 @@ using System.Collections.Generic;
 using System.Linq;
 
 using DG.Tweening;
-using DG.Tweening.Core;
 using Elvinex.UI;
-using EvroVan.Common.Constant;
+using static EvroVan.Common.Constant;
 using EvroVan.Manager;
 using EvroVan.Manager.Audio;
 using EvroVan.Service;

@@ -1,13 +1,9 @@
 using DG.Tweening;
-using DG.Tweening.Core;
-using DG.Tweening.Plugins.Options;
 using Elvinex.UI;
-using EvroVan.Common.Constant;
+using static EvroVan.Common.Constant;
 using EvroVan.Manager;
 using EvroVan.Manager.Audio;
 using EvroVan.ThirdPart;
-using EvroVan.UI.Common;
-using EvroVan.Util;
 using EvroVan.VO;
 using UnityEngine;
 using UnityEngine.UI;

@@ -1,5 +1,4 @@
 using Elvinex.UI.List;
-using EvroVan.Common.Constant;
 using EvroVan.Enumeration;
 using EvroVan.Manager.Http;
 using EvroVan.VO;

@@ -1,6 +1,5 @@
-using Basement.OEPFramework.UnityEngine;
 using Elvinex.UI.List;
-using EvroVan.Common.Constant;
+using static EvroVan.Common.Constant;
 using EvroVan.Common.Event;
 using EvroVan.Enumeration;
 using EvroVan.VO;

@@ -1,11 +1,8 @@
 using DG.Tweening;
 using Elvinex.UI.List;
-using EvroVan.Common.Constant;
 using EvroVan.Common.Event;
 using EvroVan.Manager;
-using EvroVan.Service.SongService;
 using EvroVan.ThirdPart;
-using EvroVan.UI.Common;
 using EvroVan.VO;
 using UnityEngine;
 using UnityEngine.UI;

@@ -1,0 +1,29 @@
+// Stand-in for Unity's EventSystems: the event data and the pointer/drag handler interfaces; a driver calls the handlers.
+namespace UnityEngine.EventSystems {
+    public class EventSystem : UIBehaviour {
+        public static EventSystem current { get; set; }
+    }
+
+    public class BaseEventData {
+        public BaseEventData(EventSystem eventSystem) { }
+    }
+
+    public struct RaycastResult {
+        public GameObject gameObject;
+        public Vector3 worldPosition;
+    }
+
+    public class PointerEventData : BaseEventData {
+        public PointerEventData(EventSystem eventSystem) : base(eventSystem) { }
+        public Vector2 delta { get; set; }
+        public RaycastResult pointerCurrentRaycast { get; set; }
+    }
+
+    public interface IEventSystemHandler { }
+    public interface IPointerDownHandler : IEventSystemHandler { void OnPointerDown(PointerEventData eventData); }
+    public interface IPointerUpHandler : IEventSystemHandler { void OnPointerUp(PointerEventData eventData); }
+    public interface IPointerClickHandler : IEventSystemHandler { void OnPointerClick(PointerEventData eventData); }
+    public interface IBeginDragHandler : IEventSystemHandler { void OnBeginDrag(PointerEventData eventData); }
+    public interface IDragHandler : IEventSystemHandler { void OnDrag(PointerEventData eventData); }
+    public interface IEndDragHandler : IEventSystemHandler { void OnEndDrag(PointerEventData eventData); }
+}
