@@ -6,10 +6,8 @@ using System.Text.Json;
 
 namespace UnityEngine {
     public enum LogType { Error = 0, Assert = 1, Warning = 2, Log = 3, Exception = 4 }
-    public enum RuntimePlatform { OSXEditor = 0, OSXPlayer = 1, WindowsPlayer = 2, WindowsEditor = 7, IPhonePlayer = 8, Android = 11, LinuxPlayer = 13, LinuxEditor = 16, WebGLPlayer = 17 }
-    public enum NetworkReachability { NotReachable = 0, ReachableViaCarrierDataNetwork = 1, ReachableViaLocalAreaNetwork = 2 }
-    public enum SystemLanguage { Afrikaans, Arabic, Basque, Belarusian, Bulgarian, Catalan, Chinese, Czech, Danish, Dutch, English, Estonian, Faroese, Finnish, French, German, Greek, Hebrew, Hugarian, Icelandic, Indonesian, Italian, Japanese, Korean, Latvian, Lithuanian, Norwegian, Polish, Portuguese, Romanian, Russian, SerboCroatian, Slovak, Slovenian, Spanish, Swedish, Thai, Turkish, Ukrainian, Vietnamese, ChineseSimplified, ChineseTraditional, Unknown, Hungarian = 18 }
-    public enum ScreenOrientation { Portrait = 1, PortraitUpsideDown = 2, LandscapeLeft = 3, LandscapeRight = 4, AutoRotation = 5 }
+    public enum RuntimePlatform { IPhonePlayer = 8, Android = 11, LinuxPlayer = 13 }
+    public enum SystemLanguage { Chinese = 6, English = 10, ChineseSimplified = 40, ChineseTraditional = 41, Unknown = 42 }
 
     public static class SleepTimeout { public const int NeverSleep = -1; public const int SystemSetting = -2; }
 
@@ -18,13 +16,9 @@ namespace UnityEngine {
         public static float deltaTime { get; private set; }
         public static float unscaledTime { get; private set; }
         public static float unscaledDeltaTime { get; private set; }
-        public static float timeSinceLevelLoad => time - levelStart;
-        public static float realtimeSinceStartup => unscaledTime;
-        public static float fixedDeltaTime { get; set; } = 0.02f;
         public static int frameCount { get; private set; }
         public static float timeScale { get; set; } = 1f;
-        internal static float levelStart;
-        internal static void Reset() { time = deltaTime = unscaledTime = unscaledDeltaTime = levelStart = 0; frameCount = 0; timeScale = 1f; }
+        internal static void Reset() { time = deltaTime = unscaledTime = unscaledDeltaTime = 0; frameCount = 0; timeScale = 1f; }
         internal static void Advance(float dt) {
             unscaledDeltaTime = dt; unscaledTime += dt;
             deltaTime = dt * timeScale; time += deltaTime;
@@ -41,19 +35,12 @@ namespace UnityEngine {
         }
         static string S(object o) => o?.ToString() ?? "Null";
         public static void Log(object message) => Write(LogType.Log, S(message), "");
-        public static void Log(object message, Object context) => Log(message);
         public static void LogFormat(string format, params object[] args) => Log(string.Format(format, args));
-        public static void LogFormat(Object context, string format, params object[] args) => LogFormat(format, args);
         public static void LogWarning(object message) => Write(LogType.Warning, S(message), "");
-        public static void LogWarning(object message, Object context) => LogWarning(message);
         public static void LogWarningFormat(string format, params object[] args) => LogWarning(string.Format(format, args));
-        public static void LogWarningFormat(Object context, string format, params object[] args) => LogWarningFormat(format, args);
         public static void LogError(object message) => Write(LogType.Error, S(message), "");
-        public static void LogError(object message, Object context) => LogError(message);
         public static void LogErrorFormat(string format, params object[] args) => LogError(string.Format(format, args));
-        public static void LogErrorFormat(Object context, string format, params object[] args) => LogErrorFormat(format, args);
         public static void LogException(Exception exception) => Write(LogType.Exception, exception.GetType().Name + ": " + exception.Message, exception.StackTrace ?? "", exception);
-        public static void LogException(Exception exception, Object context) => LogException(exception);
         public static void Assert(bool condition) { if (!condition) Write(LogType.Assert, "Assertion failed", ""); }
         public static void Assert(bool condition, object message) { if (!condition) Write(LogType.Assert, S(message), ""); }
     }
@@ -61,9 +48,7 @@ namespace UnityEngine {
     public static class Application {
         public delegate void LogCallback(string condition, string stackTrace, LogType type);
         public static event LogCallback logMessageReceived;
-        public static event LogCallback logMessageReceivedThreaded;
         internal static void RaiseLog(string msg, string stack, LogType type) {
-            logMessageReceivedThreaded?.Invoke(msg, stack, type);
             logMessageReceived?.Invoke(msg, stack, type);
         }
 
@@ -74,22 +59,14 @@ namespace UnityEngine {
         internal static void SetPersistentDataPath(string path) { persistent = Path.GetFullPath(path); Directory.CreateDirectory(persistent); }
         public static string dataPath => Path.Combine(AppContext.BaseDirectory, "Assets");
         public static string streamingAssetsPath => Path.Combine(dataPath, "StreamingAssets");
-        public static string temporaryCachePath { get { var p = Path.Combine(persistentDataPath, "Cache"); Directory.CreateDirectory(p); return p; } }
         public static RuntimePlatform platform => RuntimePlatform.LinuxPlayer;
         public static bool isEditor => false;
         public static bool isMobilePlatform => false;
         public static bool isPlaying => true;
-        public static bool isFocused => true;
         public static string version => "1.0.0";
-        public static string identifier => "com.evrovan.game";
-        public static string bundleIdentifier => identifier;
-        public static string productName => "Game";
-        public static string companyName => "EvroVan";
-        public static string unityVersion => "2017.4.0f1";
         public static SystemLanguage systemLanguage => SystemLanguage.English;
         public static int targetFrameRate { get; set; } = -1;
         public static bool runInBackground { get; set; }
-        public static NetworkReachability internetReachability => NetworkReachability.ReachableViaLocalAreaNetwork;
         public static void OpenURL(string url) => Debug.Log("OpenURL: " + url);
         public static void Quit() { Debug.Log("Application.Quit"); Engine.quitRequested = true; }
     }
@@ -99,20 +76,6 @@ namespace UnityEngine {
         public static int height => 1920;
         public static float dpi => 440f;
         public static int sleepTimeout { get; set; } = SleepTimeout.SystemSetting;
-        public static ScreenOrientation orientation { get; set; } = ScreenOrientation.Portrait;
-    }
-
-    public static class SystemInfo {
-        public static string deviceUniqueIdentifier {
-            get {
-                var f = Path.Combine(Application.persistentDataPath, "device_id");
-                if (!File.Exists(f)) File.WriteAllText(f, Guid.NewGuid().ToString("N"));
-                return File.ReadAllText(f).Trim();
-            }
-        }
-        public static string deviceModel => "Standalone PC";
-        public static string deviceName => Environment.MachineName;
-        public static string operatingSystem => Environment.OSVersion.ToString();
     }
 
     // Kept as JSON in <persistentDataPath>/PlayerPrefs.json, written on every change.

@@ -2,7 +2,7 @@
 // View format, file <folder>/<AssetName>.json (name case-insensitive), one node:
 //   {"name":"X", "active":true, "tag":"T", "components":["Full.Type", {"type":"Full.Type", "enabled":true, "fields":{"f":VALUE}}], "children":[node, ...]}
 // Every node carries a RectTransform. Types: full name, "Full.Type, Assembly", or plain class name.
-// VALUE: number/string/bool (enum by number or name; Vector2/3/4, Color, Rect as [numbers]); [VALUE, ...] for arrays/lists;
+// VALUE: number/string/bool (enum by number or name; Vector2/3 and Color as [numbers]); [VALUE, ...] for arrays/lists;
 //   {"$ref":"a/b"} the GameObject at that path under the view root ("" = root), or its component of the field's type;
 //   {"$view":"Other"} another view of this bundle; {"$asset":"name"} an asset of the field's type from this bundle; {...} a [Serializable] object.
 // Unset serialized UnityEngine.Object fields of game components get blank placeholders, as an authored prefab has.
@@ -59,13 +59,11 @@ namespace UnityEngine {
         }
 
         public T[] LoadAllAssets<T>() where T : Object => LoadAllAssets(typeof(T)).Cast<T>().ToArray();
-        public Object[] LoadAllAssets() => LoadAllAssets(typeof(Object));
-        public Object[] LoadAllAssets(Type type) {
+        Object[] LoadAllAssets(Type type) {
             if (destroyed) return new Object[0];
             return Directory.GetFiles(folder).OrderBy(f => f, StringComparer.Ordinal)
                 .Select(f => LoadAsset(Path.GetFileName(f), type)).Where(o => o != null && type.IsInstanceOfType(o)).ToArray();
         }
-        public string[] GetAllAssetNames() => Directory.GetFiles(folder).Select(f => Path.GetFileName(f).ToLowerInvariant()).ToArray();
 
         public void Unload(bool unloadAllLoadedObjects) {
             if (unloadAllLoadedObjects) foreach (var o in cache.Values) Engine.DestroyNow(o);
@@ -147,13 +145,11 @@ namespace UnityEngine {
             switch (v.ValueKind) {
                 case JsonValueKind.Null: return null;
                 case JsonValueKind.Array:
-                    if (type == typeof(Vector2) || type == typeof(Vector3) || type == typeof(Vector4) || type == typeof(Color) || type == typeof(Rect)) {
+                    if (type == typeof(Vector2) || type == typeof(Vector3) || type == typeof(Color)) {
                         var n = v.EnumerateArray().Select(e => e.GetSingle()).Concat(Enumerable.Repeat(type == typeof(Color) ? 1f : 0f, 4)).ToArray();
                         if (type == typeof(Vector2)) return new Vector2(n[0], n[1]);
                         if (type == typeof(Vector3)) return new Vector3(n[0], n[1], n[2]);
-                        if (type == typeof(Vector4)) return new Vector4(n[0], n[1], n[2], n[3]);
-                        if (type == typeof(Color)) return new Color(n[0], n[1], n[2], n[3]);
-                        return new Rect(n[0], n[1], n[2], n[3]);
+                        return new Color(n[0], n[1], n[2], n[3]);
                     }
                     Type et = type.IsArray ? type.GetElementType() : type.GetGenericArguments()[0];
                     var items = v.EnumerateArray().Select(e => Value(e, et, root)).ToArray();

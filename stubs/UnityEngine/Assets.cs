@@ -15,23 +15,16 @@ namespace UnityEngine {
         public override string ToString() => text;
     }
 
-    public enum TextureFormat { Alpha8 = 1, RGB24 = 3, RGBA32 = 4, ARGB32 = 5, RGB565 = 7, ETC_RGB4 = 34, ETC2_RGBA8 = 47 }
-    public enum FilterMode { Point = 0, Bilinear = 1, Trilinear = 2 }
-    public enum TextureWrapMode { Repeat = 0, Clamp = 1 }
 
     public class Texture : Object {
         internal int w = 2, h = 2;
         public virtual int width { get => w; set => w = value; }
         public virtual int height { get => h; set => h = value; }
-        public FilterMode filterMode { get; set; } = FilterMode.Bilinear;
-        public TextureWrapMode wrapMode { get; set; }
     }
 
     public class Texture2D : Texture {
         byte[] encoded;
-        public TextureFormat format { get; private set; } = TextureFormat.RGBA32;
         public Texture2D(int width, int height) { w = width; h = height; }
-        public Texture2D(int width, int height, TextureFormat format, bool mipChain) : this(width, height) { this.format = format; }
         // Reads the size from a PNG or JPEG header; the pixels are not decoded.
         public bool LoadImage(byte[] data) {
             if (data == null || data.Length < 24) return false;
@@ -50,37 +43,28 @@ namespace UnityEngine {
             return true;
         }
         public void Apply() { }
-        public void Apply(bool updateMipmaps) { }
         public byte[] EncodeToPNG() => encoded ?? new byte[0];
-        public byte[] EncodeToJPG() => encoded ?? new byte[0];
     }
 
-    public enum SpriteMeshType { FullRect = 0, Tight = 1 }
 
     public sealed class Sprite : Object {
         public Texture2D texture { get; private set; }
         public Rect rect { get; private set; }
         public Vector2 pivot { get; private set; }
         public float pixelsPerUnit { get; private set; } = 100f;
-        public Bounds bounds => new Bounds(Vector3.zero, new Vector3(rect.width / pixelsPerUnit, rect.height / pixelsPerUnit, 0));
         Sprite() { texture = new Texture2D(2, 2); rect = new Rect(0, 0, 2, 2); }
         public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot) => Create(texture, rect, pivot, 100f);
         public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot, float pixelsPerUnit) =>
             new Sprite { texture = texture, rect = rect, pivot = pivot, pixelsPerUnit = pixelsPerUnit, name = texture?.name ?? "" };
-        public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot, float pixelsPerUnit, uint extrude, SpriteMeshType meshType) => Create(texture, rect, pivot, pixelsPerUnit);
     }
 
-    public sealed class Shader : Object {
-        Shader() { }
-        public static Shader Find(string name) => new Shader { name = name };
-    }
+    public sealed class Shader : Object { }
 
     public class Material : Object {
         public Shader shader { get; set; }
-        public Color color { get; set; } = Color.white;
         public Texture mainTexture { get; set; }
         public Material(Shader shader) { this.shader = shader; }
-        public Material(Material source) { shader = source.shader; color = source.color; mainTexture = source.mainTexture; name = source.name; }
+        Material() { }
     }
 
     public static class Resources {
@@ -101,6 +85,5 @@ namespace UnityEngine {
             if (!systemTypeInstance.IsAssignableFrom(typeof(TextAsset))) return null;
             return new TextAsset(File.ReadAllBytes(f)) { name = Path.GetFileNameWithoutExtension(f) };
         }
-        public static AsyncOperation UnloadUnusedAssets() { var op = new AsyncOperation(); op.MarkDone(); return op; }
     }
 }

@@ -8,7 +8,6 @@ namespace UnityEngine {
     public class YieldInstruction { }
     public sealed class WaitForSeconds : YieldInstruction { internal readonly float seconds; public WaitForSeconds(float seconds) { this.seconds = seconds; } }
     public sealed class WaitForEndOfFrame : YieldInstruction { }
-    public sealed class WaitForFixedUpdate : YieldInstruction { }
 
     public abstract class CustomYieldInstruction : IEnumerator {
         public abstract bool keepWaiting { get; }
@@ -21,24 +20,12 @@ namespace UnityEngine {
         public WaitForSecondsRealtime(float time) { until = Time.unscaledTime + time; }
         public override bool keepWaiting => Time.unscaledTime < until;
     }
-    public sealed class WaitUntil : CustomYieldInstruction {
-        readonly Func<bool> predicate;
-        public WaitUntil(Func<bool> predicate) { this.predicate = predicate; }
-        public override bool keepWaiting => !predicate();
-    }
-    public sealed class WaitWhile : CustomYieldInstruction {
-        readonly Func<bool> predicate;
-        public WaitWhile(Func<bool> predicate) { this.predicate = predicate; }
-        public override bool keepWaiting => predicate();
-    }
-
     public class AsyncOperation : YieldInstruction {
         volatile bool done;
         float prog;
         Action<AsyncOperation> onCompleted;
         public virtual bool isDone => done;
         public virtual float progress => done ? 1f : prog;
-        public int priority { get; set; }
         public bool allowSceneActivation { get; set; } = true;
         public event Action<AsyncOperation> completed {
             add { if (isDone) value(this); else onCompleted += value; }
@@ -58,7 +45,6 @@ namespace UnityEngine {
         internal MonoBehaviour owner;
         internal readonly Stack<IEnumerator> stack = new Stack<IEnumerator>();
         internal IEnumerator root;
-        internal string methodName;
         internal bool done;
         internal object wait;
         internal float resumeAt;
@@ -67,19 +53,19 @@ namespace UnityEngine {
     }
 
     internal static class Coroutines {
-        internal enum Phase { Fixed, Update, EndOfFrame }
+        internal enum Phase { Update, EndOfFrame }
         static readonly List<Coroutine> running = new List<Coroutine>();
         static Phase current = Phase.Update;
 
         internal static void Clear() => running.Clear();
 
-        internal static Coroutine Start(MonoBehaviour owner, IEnumerator routine, string methodName = null) {
+        internal static Coroutine Start(MonoBehaviour owner, IEnumerator routine) {
             if (routine == null) { Debug.LogError("StartCoroutine: routine is null"); return null; }
             if (!owner.go.Live) {
                 Debug.LogError($"Coroutine couldn't be started because the the game object '{owner.name}' is inactive!");
                 return null;
             }
-            var co = new Coroutine { owner = owner, root = routine, methodName = methodName };
+            var co = new Coroutine { owner = owner, root = routine };
             co.stack.Push(routine);
             running.Add(co);
             Advance(co);
@@ -113,7 +99,6 @@ namespace UnityEngine {
         static bool Ready(Coroutine co, Phase phase) {
             switch (co.wait) {
                 case WaitForEndOfFrame _: return phase == Phase.EndOfFrame && Time.frameCount > co.yieldFrame;
-                case WaitForFixedUpdate _: return phase == Phase.Fixed && Time.frameCount > co.yieldFrame;
                 case WaitForSeconds _: return phase == Phase.Update && Time.time >= co.resumeAt;
                 case Coroutine other: return phase == Phase.Update && (other.done || other.owner.destroyed);
                 case AsyncOperation op: return phase == Phase.Update && op.isDone;
@@ -133,7 +118,7 @@ namespace UnityEngine {
 
         internal static void Stop(MonoBehaviour owner, object key) {
             foreach (var co in running.ToArray())
-                if (co.owner == owner && (ReferenceEquals(co, key) || ReferenceEquals(co.root, key) || (key is string s && co.methodName == s))) {
+                if (co.owner == owner && (ReferenceEquals(co, key) || ReferenceEquals(co.root, key))) {
                     co.done = true; running.Remove(co);
                 }
         }

@@ -40,7 +40,6 @@ namespace UnityEngine {
             foreach (var b in behaviours.ToArray())
                 if (b.live && !b.started && !b.destroyed) { b.started = true; CallStart(b); }
             Broadcast(m => m.FixedUpdate);
-            Coroutines.Tick(Coroutines.Phase.Fixed);
             Broadcast(m => m.Update);
             Invokes.Tick();
             Coroutines.Tick(Coroutines.Phase.Update);
@@ -74,6 +73,11 @@ namespace UnityEngine {
         }
 
         // Runs an action on the main thread at the start of the next frame (now when already there).
+        // The app going to the background (true) and back (false): OnApplicationPause to every live behaviour.
+        public static void ApplicationPause(bool paused) {
+            foreach (var b in behaviours.ToArray()) if (b.live && !b.destroyed) Messages.Call(b, "OnApplicationPause", paused);
+        }
+
         internal static void Post(Action a) {
             if (IsMainThread) { a(); return; }
             lock (mainQueue) mainQueue.Enqueue(a);
@@ -106,6 +110,8 @@ namespace UnityEngine {
             if (type == null || !typeof(Component).IsAssignableFrom(type) || type.IsAbstract) {
                 Debug.LogError($"AddComponent: {type} is not a component type"); return null;
             }
+            foreach (RequireComponent r in type.GetCustomAttributes(typeof(RequireComponent), true))
+                if (go.GetComponent(r.m_Type0) == null) go.AddComponent(r.m_Type0);
             if (typeof(Transform).IsAssignableFrom(type)) {
                 var old = go.transform;
                 if (old.GetType() == type) return old;

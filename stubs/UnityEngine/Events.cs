@@ -7,7 +7,6 @@ namespace UnityEngine.Events {
     public delegate void UnityAction<T0>(T0 arg0);
     public delegate void UnityAction<T0, T1>(T0 arg0, T1 arg1);
     public delegate void UnityAction<T0, T1, T2>(T0 arg0, T1 arg1, T2 arg2);
-    public delegate void UnityAction<T0, T1, T2, T3>(T0 arg0, T1 arg1, T2 arg2, T3 arg3);
 
     // A listener that throws is logged and the others still run.
     [Serializable]
@@ -16,7 +15,6 @@ namespace UnityEngine.Events {
         protected void Add(Delegate d) { if (d != null) listeners.Add(d); }
         protected void Remove(Delegate d) { int i = listeners.LastIndexOf(d); if (i >= 0) listeners.RemoveAt(i); }
         public void RemoveAllListeners() => listeners.Clear();
-        public int GetListenerCount() => listeners.Count;
         protected void Raise<TD>(Action<TD> call) where TD : Delegate {
             foreach (var d in listeners.ToArray()) {
                 try { call((TD)d); } catch (Exception e) { Debug.LogException(e); }

@@ -4,7 +4,6 @@ using System.Collections;
 using System.Collections.Generic;
 
 namespace UnityEngine {
-    public enum Space { World = 0, Self = 1 }
 
     public class Transform : Component, IEnumerable {
         internal Transform parentT;
@@ -17,12 +16,12 @@ namespace UnityEngine {
         public void SetParent(Transform p) => SetParent(p, true);
         public void SetParent(Transform p, bool worldPositionStays) {
             if (p == this) return;
-            Vector3 wp = position; Quaternion wr = rotation;
+            Vector3 wp = position;
             bool was = go.Live;
             parentT?.children.Remove(this);
             parentT = p;
             p?.children.Add(this);
-            if (worldPositionStays) { position = wp; rotation = wr; }
+            if (worldPositionStays) position = wp;
             bool now = go.Live;
             if (was != now) Engine.PropagateActive(go, now);
         }
@@ -40,8 +39,6 @@ namespace UnityEngine {
             }
             return t;
         }
-        public Transform FindChild(string n) => Find(n);
-        public bool IsChildOf(Transform p) { for (var t = this; t != null; t = t.parentT) if (t == p) return true; return false; }
         public IEnumerator GetEnumerator() => children.ToArray().GetEnumerator();
         public void SetAsFirstSibling() => SetSiblingIndex(0);
         public void SetAsLastSibling() => SetSiblingIndex(int.MaxValue);
@@ -59,37 +56,22 @@ namespace UnityEngine {
             set => localPos = parentT == null ? value : value - parentT.position;
         }
         public Quaternion localRotation { get => localRot; set => localRot = value; }
-        public Quaternion rotation {
-            get => parentT == null ? localRot : parentT.rotation * localRot;
-            set => localRot = parentT == null ? value : Quaternion.Inverse(parentT.rotation) * value;
-        }
+        public Quaternion rotation { get => localRot; set => localRot = value; } // parents' rotation ignored
         public Vector3 eulerAngles { get => rotation.eulerAngles; set => rotation = Quaternion.Euler(value); }
         public Vector3 localEulerAngles { get => localRot.eulerAngles; set => localRot = Quaternion.Euler(value); }
         public Vector3 localScale { get => localScl; set => localScl = value; }
-        public Vector3 lossyScale => parentT == null ? localScl : Vector3.Scale(parentT.lossyScale, localScl);
-        public Vector3 up => rotation * Vector3.up;
-        public Vector3 right => rotation * Vector3.right;
-        public Vector3 forward => rotation * Vector3.forward;
-        public void Translate(Vector3 translation) => position += translation;
-        public void Translate(float x, float y, float z) => Translate(new Vector3(x, y, z));
-        public void Rotate(Vector3 eulers) => localRot = localRot * Quaternion.Euler(eulers);
-        public void Rotate(float x, float y, float z) => Rotate(new Vector3(x, y, z));
-        public Vector3 TransformPoint(Vector3 p) => position + p;
-        public Vector3 InverseTransformPoint(Vector3 p) => p - position;
 
         internal virtual void CopyFrom(Transform o) { localPos = o.localPos; localRot = o.localRot; localScl = o.localScl; }
     }
 
     public sealed class RectTransform : Transform {
         public enum Axis { Horizontal = 0, Vertical = 1 }
-        public enum Edge { Left = 0, Right = 1, Top = 2, Bottom = 3 }
         public Vector2 anchorMin { get; set; } = new Vector2(0.5f, 0.5f);
         public Vector2 anchorMax { get; set; } = new Vector2(0.5f, 0.5f);
         public Vector2 pivot { get; set; } = new Vector2(0.5f, 0.5f);
         public Vector2 sizeDelta { get; set; } = new Vector2(100, 100);
 
         public Vector2 anchoredPosition { get => localPos; set => localPos = new Vector3(value.x, value.y, localPos.z); }
-        public Vector3 anchoredPosition3D { get => localPos; set => localPos = value; }
         Vector2 ParentSize => parentT is RectTransform p ? p.rect.size : Vector2.zero;
         public Rect rect {
             get {
@@ -110,11 +92,6 @@ namespace UnityEngine {
             int i = (int)axis; Vector2 ps = ParentSize; Vector2 s = sizeDelta;
             s[i] = size - ps[i] * (anchorMax[i] - anchorMin[i]);
             sizeDelta = s;
-        }
-        public void GetWorldCorners(Vector3[] corners) {
-            Rect r = rect; Vector3 p = position;
-            corners[0] = p + new Vector3(r.xMin, r.yMin); corners[1] = p + new Vector3(r.xMin, r.yMax);
-            corners[2] = p + new Vector3(r.xMax, r.yMax); corners[3] = p + new Vector3(r.xMax, r.yMin);
         }
         internal override void CopyFrom(Transform o) {
             base.CopyFrom(o);

@@ -10,8 +10,6 @@ namespace UnityEngine.SceneManagement {
         internal string sceneName; internal int index;
         public string name => sceneName;
         public int buildIndex => index;
-        public bool isLoaded => sceneName != null;
-        public bool IsValid() => sceneName != null;
         public override string ToString() => sceneName;
     }
 
@@ -25,8 +23,6 @@ namespace UnityEngine.SceneManagement {
         static readonly List<LoadOp> pending = new List<LoadOp>();
         static Scene active;
         public static event UnityAction<Scene, LoadSceneMode> sceneLoaded;
-        public static event UnityAction<Scene> sceneUnloaded;
-        public static int sceneCount => 1;
 
         internal static void ResetScenes() { pending.Clear(); active = Named("Init"); }
         static Scene Named(string name) {
@@ -64,11 +60,8 @@ namespace UnityEngine.SceneManagement {
         }
         static void Activate(LoadOp op) {
             if (op.mode == LoadSceneMode.Single) {
-                var old = active;
                 Engine.UnloadScene();
-                if (old.isLoaded) sceneUnloaded?.Invoke(old);
                 active = op.scene;
-                Time.levelStart = Time.time;
             }
             Debug.Log("Load scene " + op.scene.name);
             op.Finish();

@@ -87,9 +87,9 @@ namespace EvroVan.UI.Cat
 
         private void LanguageText()
         {
-            usingBtn.GetComponentInChildren<Text>().text = Common.Constant.Facade.LanguageService.GetBaseShowName("Using");
-            useBtn.GetComponentInChildren<Text>().text = Common.Constant.Facade.LanguageService.GetBaseShowName("Use");
-            noneBtn.GetComponentInChildren<Text>().text = Common.Constant.Facade.LanguageService.GetBaseShowName("None");
+            usingBtn.GetComponentInChildren<Text>(true).text = Common.Constant.Facade.LanguageService.GetBaseShowName("Using");
+            useBtn.GetComponentInChildren<Text>(true).text = Common.Constant.Facade.LanguageService.GetBaseShowName("Use");
+            noneBtn.GetComponentInChildren<Text>(true).text = Common.Constant.Facade.LanguageService.GetBaseShowName("None");
             UpgradeText.text = Common.Constant.Facade.LanguageService.GetBaseShowName("Upgrade");
             MusicTrain.GetComponent<Text>().text = Common.Constant.Facade.LanguageService.GetBaseShowName("CatUpgradeAttribute");
             MusicTrainUnlock.GetComponent<Text>().text = Common.Constant.Facade.LanguageService.GetBaseShowName("CatUpgradeAttribute");

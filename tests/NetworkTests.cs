@@ -1,0 +1,358 @@
+extern alias server;
+// The jobs that talk to the servers, run through the game's own classes against the test run's server stand-in.
+using System;
+using System.Collections.Concurrent;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Net.Sockets;
+using System.Text;
+using EvroVan.Common.Event;
+using EvroVan.DTO;
+using EvroVan.Enumeration.Resource;
+using EvroVan.Manager;
+using EvroVan.Manager.Http;
+using EvroVan.Manager.Http.Result;
+using EvroVan.Manager.Resource;
+using EvroVan.Model;
+using EvroVan.Model.Resource;
+using EvroVan.VO;
+using Google.Protobuf;
+using Xunit;
+using static EvroVan.Common.Constant;
+using static GameServerFixture;
+using Proto = server::EvroVan.Protocol;
+
+public class NetworkTests : IClassFixture<NetworkTests.BootedGame>
+{
+    /// <summary>The game is booted once for these tests, as one player's session.</summary>
+    public class BootedGame
+    {
+        public BootedGame() => BootGame();
+    }
+
+    public NetworkTests(BootedGame game)
+    {
+    }
+
+    static server::GameServer.State State => Server.State;
+
+    static T OnServer<T>(Func<server::GameServer.State, T> read)
+    {
+        lock (State.Sync)
+            return read(State);
+    }
+
+    static UserInfo SignInAsGuest()
+    {
+        Facade.AuthService.clearToken();
+        Facade.UserInfoService.clearUserInfo();
+        Facade.UserInfoService.InitUserInfo();
+        RunUntil(() => Facade.UserInfoService.Get() != null);
+        return Facade.UserInfoService.Get();
+    }
+
+    static void SignInWithFacebook(string facebookId)
+    {
+        Facade.AuthService.clearToken();
+        Facade.UserInfoService.clearUserInfo();
+        Facade.AuthService.FacebookLogin(facebookId, "token-" + facebookId, new BaseResultWebRequestResult<ElvinexLoginResult>(res =>
+        {
+            Facade.AuthService.SaveToken(res.data.token);
+            Facade.UserInfoService.SaveUserInfo(res.data.user);
+        }, null));
+        RunUntil(() => Facade.UserInfoService.Get() != null);
+    }
+
+    [Fact]
+    public void GuestLoginThenTokenCheckKeepsTheAccount()
+    {
+        var guest = SignInAsGuest();
+        var token = Facade.AuthService.GetToken();
+        var account = OnServer(s => s.UserOf(token));
+        Assert.Equal(UserType.temp, guest.type);
+        Assert.Equal(account.Id, guest.id);
+        Assert.Equal(account.Nickname, guest.nickname);
+        Assert.Equal(OnServer(s => s.CurrentCups(guest.id)), Facade.TrophyService.Get().Count);
+
+        Facade.UserInfoService.clearUserInfo();
+        Facade.UserInfoService.InitUserInfo(); // the saved token is checked, then the info loaded again
+        RunUntil(() => Facade.UserInfoService.Get() != null);
+        Assert.Equal(guest.id, Facade.UserInfoService.Get().id);
+        Assert.Equal(token, Facade.AuthService.GetToken());
+    }
+
+    [Fact]
+    public void ExpiredTokenIsRefreshedForTheSameAccount()
+    {
+        State.TokenLifetime = TimeSpan.FromSeconds(2);
+        UserInfo guest;
+        try { guest = SignInAsGuest(); }
+        finally { State.TokenLifetime = TimeSpan.FromDays(30); }
+        var expired = Facade.AuthService.GetToken();
+        RunUntil(() => OnServer(s => s.UserOf(expired)) == null);
+
+        Facade.UserInfoService.clearUserInfo();
+        Facade.UserInfoService.InitUserInfo();
+        RunUntil(() => Facade.UserInfoService.Get() != null);
+        Assert.Equal(guest.id, Facade.UserInfoService.Get().id);
+        Assert.NotEqual(expired, Facade.AuthService.GetToken());
+        Assert.Equal(guest.id, OnServer(s => s.UserOf(Facade.AuthService.GetToken())).Id);
+    }
+
+    [Fact]
+    public void UnknownTokenIsRefusedAndTheClientSignsInAgain()
+    {
+        Facade.UserInfoService.clearUserInfo();
+        Facade.AuthService.SaveToken("never-issued");
+        int failCode = 0;
+        Facade.UserInfoService.GetFromServer(_ => { }, (code, msg) => failCode = code);
+        RunUntil(() => failCode != 0);
+        Assert.Equal(-1, failCode); // the server answered NOT_LOGIN
+
+        Facade.UserInfoService.InitUserInfo();
+        RunUntil(() => Facade.UserInfoService.Get() != null);
+        Assert.NotEqual("never-issued", Facade.AuthService.GetToken());
+        Assert.Equal(UserType.temp, Facade.UserInfoService.Get().type);
+    }
+
+    [Fact]
+    public void FacebookLoginFromSettingsBindsTheAccountAndKeepsABackup()
+    {
+        SignInAsGuest();
+        var page = (EvroVan.UI.Setting.Setting)WindowManager.Show("SettingPage", 0.2f, 0f);
+        try
+        {
+            page.OnFacebookLoginClicked();
+            RunUntil(() => Facade.UserInfoService.Get()?.type == UserType.normal);
+            var facebookId = Facebook.Unity.AccessToken.CurrentAccessToken.UserId;
+            var me = Facade.UserInfoService.Get();
+            var account = OnServer(s => s.FindByBinding(1, facebookId));
+            Assert.Equal(account.Id, me.id);
+            Assert.Equal(UserBindType.facebook, me.bindType);
+            Assert.Equal(account.Id, OnServer(s => s.UserOf(Facade.AuthService.GetToken())).Id);
+            RunUntil(() => OnServer(_ => account.Backup) != null); // a new account backs the device's data up
+        }
+        finally
+        {
+            page.Remove();
+        }
+    }
+
+    [Fact]
+    public void BackupThenRestoreBringsBackTheSavedData()
+    {
+        SignInWithFacebook("backup-" + Guid.NewGuid().ToString("N"));
+        var account = OnServer(s => s.UserOf(Facade.AuthService.GetToken()));
+        var coins = Facade.UserService.Get().coin;
+
+        Facade.BackupService.BackupToServer();
+        RunUntil(() => OnServer(_ => account.Backup) != null);
+        Assert.Equal(coins, (int)System.Text.Json.Nodes.JsonNode.Parse(account.Backup)["user"]["coin"]);
+
+        Facade.UserService.IncreaseCoin(37);
+        Facade.BackupService.RecoverFromServer();
+        RunUntil(() => Facade.UserService.Get().coin == coins);
+    }
+
+    [Fact]
+    public void RankListsOfTheCurrentAndLastSeasonComeFromTheRecordedCups()
+    {
+        SignInAsGuest();
+        var season = OnServer(s => s.CurrentSeasonId());
+        var (leader, runnerUp, former) = OnServer(s => (s.NewUser(1, "Leader"), s.NewUser(1, "RunnerUp"), s.NewUser(1, "Former")));
+        lock (State.Sync)
+        {
+            State.AddCups(leader.Id, season, 5000);
+            State.AddCups(runnerUp.Id, season, 4000);
+            State.AddCups(former.Id, season - 1, 3000);
+        }
+        bool loaded = false;
+        Facade.SeasonService.LoadDataFromServer(() => loaded = true);
+        RunUntil(() => loaded);
+
+        List<RankingVO> current = null, last = null;
+        Facade.RankingService.CurrentSeasonRankList(list => current = list);
+        Facade.RankingService.LastSeasonRankList(list => last = list);
+        RunUntil(() => current != null && last != null);
+
+        Assert.Equal(Enumerable.Range(1, current.Count), current.Select(r => r.Order));
+        Assert.Equal(current.Select(r => r.Trophies).OrderByDescending(t => t), current.Select(r => r.Trophies));
+        var names = current.Select(r => r.Nickname).ToList();
+        Assert.Contains("Leader", names);
+        Assert.True(names.IndexOf("Leader") < names.IndexOf("RunnerUp"));
+        Assert.DoesNotContain("Former", names);
+        Assert.Contains(last, r => r.Nickname == "Former" && r.Trophies == OnServer(s => s.GetCups(season - 1, former.Id).Cup));
+    }
+
+    [Fact]
+    public void CurrentSeasonAndLastSeasonRewardClaimedOnce()
+    {
+        var me = SignInAsGuest();
+        bool loaded = false;
+        Facade.SeasonService.LoadDataFromServer(() => loaded = true);
+        RunUntil(() => loaded);
+        var season = OnServer(s => s.CurrentSeasonId());
+        Assert.Equal(season, Facade.SeasonService.CurrentSeason().id);
+        Assert.Equal(season - 1, Facade.SeasonService.LastSeasonId());
+
+        var cups = PkConfig.RatingRuleCups[PkConfig.RatingRuleCups.Length - 1];
+        OnServer(s => s.AddCups(me.id, season - 1, cups - s.DefaultCups()));
+        var level = Facade.TrophyService.LevelByCup(cups);
+        var rewards = new List<(string title, int coin, int catFood)>();
+        Facade.SeasonService.GetLastSeasonReward((title, coin, catFood) => rewards.Add((title, coin, catFood)));
+        RunUntil(() => rewards.Count == 1 && OnServer(s => s.GetCups(season - 1, me.id).Awarded));
+        Assert.Equal((Facade.TrophyService.TitleByCup(cups), PkConfig.RatingRuleCoins[level], PkConfig.RatingRuleCatFoods[level]), rewards[0]);
+
+        Facade.SeasonService.GetLastSeasonReward((title, coin, catFood) => rewards.Add((title, coin, catFood)));
+        UnityEngine.Engine.Run(null, 1f);
+        Assert.Single(rewards);
+    }
+
+    [Fact]
+    public void HotUpdateDownloadsTheNewerConfigFromTheCdn()
+    {
+        var pkPath = ConfigResourceName.Pk.GetLocalPath();
+        ConfigResource<List<ResourceItem>> manifest = null;
+        List<CommonConfigDTO> downloaded = null;
+        RunUntil(() => (manifest = JsonManager.LoadFromLocalStorage<ConfigResource<List<ResourceItem>>>(ConfigResourceName.ResourcesVersion.GetLocalPath())) != null
+            && (downloaded = JsonManager.LoadFromLocalStorage<List<CommonConfigDTO>>(pkPath)) != null);
+
+        var cdnManifest = System.Text.Json.JsonDocument.Parse(File.ReadAllText(Path.Combine(CdnRoot, "configs", "resources_version.json")));
+        Assert.Equal(cdnManifest.RootElement.GetProperty("version").GetInt64(), manifest.version);
+        string Cost(List<CommonConfigDTO> rows) => rows.Single(r => r.id == "PkEnergyCost").value;
+        Assert.Equal((PkConfig.PkEnergyCost + 1).ToString(), Cost(downloaded)); // the game started on the shipped copy
+        Assert.Equal(PkConfig.PkEnergyCost.ToString(), Cost(JsonManager.LoadFromPackage<List<CommonConfigDTO>>(pkPath)));
+    }
+
+    [Fact]
+    public void PkDuelAgainstAnotherPlayer()
+    {
+        var me = SignInAsGuest();
+        using var rival = new RoomBot();
+        rival.Send("s_enter_room", new Proto.s_enter_room { CatId = 202 });
+        rival.Expect("c_enter_room");
+
+        PkAllReadyData allReady = null;
+        bool started = false, over = false;
+        var joined = new List<int>();
+        var overs = new List<PkUserOverData>();
+        UnityEngine.Events.UnityAction<PkUserData> onUserIn = d => joined.Add(d.userId);
+        UnityEngine.Events.UnityAction<PkAllReadyData> onAllReady = d => allReady = d;
+        UnityEngine.Events.UnityAction onStart = () => started = true, onOver = () => over = true;
+        UnityEngine.Events.UnityAction<PkUserOverData> onUserOver = overs.Add;
+        PkEvent.userIn.AddListener(onUserIn);
+        PkEvent.allReady.AddListener(onAllReady);
+        PkEvent.gameStart.AddListener(onStart);
+        PkEvent.userOver.AddListener(onUserOver);
+        PkEvent.gameOver.AddListener(onOver);
+        var pk = Facade.PkModeService;
+        try
+        {
+            pk.ConnectPkServer(_ => { });
+            RunUntil(() => pk.GetIsHasLogin());
+            pk.SEnterRoom();
+            RunUntil(() => joined.Contains(rival.UserId));
+            Assert.Equal((uint)me.id, Proto.c_user_in.Parser.ParseFrom(rival.Expect("c_user_in")).UserId);
+
+            rival.Send("s_user_ready", new Proto.s_user_ready());
+            pk.SReady();
+            RunUntil(() => allReady != null);
+            Assert.Contains(allReady.songId, OnServer(s => s.SongIds()));
+            Assert.Equal(4, pk.GetRoomAllUserData().Count); // the client fills the room with its own players
+
+            rival.Send("s_loading_complete", new Proto.s_loading_complete());
+            pk.SLoadingComplete();
+            RunUntil(() => started);
+
+            pk.SLocalUserScoreSync(120);
+            var synced = Proto.c_score_sync.Parser.ParseFrom(rival.Expect("c_score_sync"));
+            Assert.Equal(((uint)me.id, 120u), (synced.UserId, synced.Score));
+            rival.Send("s_score_sync", new Proto.s_score_sync { Score = 80 });
+            RunUntil(() => pk.GetScoreByUserId(rival.UserId) == 80);
+
+            rival.Send("s_user_over", new Proto.s_user_over { Finish = false });
+            RunUntil(() => overs.Any(o => o.userId == rival.UserId));
+            pk.SGameOver(true);
+            RunUntil(() => over);
+
+            var mine = overs.First(o => o.userId == me.id);
+            Assert.Equal((1, true), (mine.ranking, mine.isFinished));
+            Assert.Equal(2, overs.First(o => o.userId == rival.UserId).ranking);
+            Assert.Equal(me.id, pk.GetPkGameOverRinkingData()[0].userId);
+            Assert.Equal(PkConfig.WinCupRewards[0], pk.GetSettlementData().cup);
+            var season = OnServer(s => s.CurrentSeasonId());
+            Assert.Equal(OnServer(s => s.DefaultCups()) + PkConfig.WinCupRewards[0], OnServer(s => s.GetCups(season, me.id).Cup));
+        }
+        finally
+        {
+            PkEvent.userIn.RemoveListener(onUserIn);
+            PkEvent.allReady.RemoveListener(onAllReady);
+            PkEvent.gameStart.RemoveListener(onStart);
+            PkEvent.userOver.RemoveListener(onUserOver);
+            PkEvent.gameOver.RemoveListener(onOver);
+            pk.SExitRoom();
+            pk.DisConnectPkServer();
+        }
+    }
+
+    /// <summary>Another player in the PK room, speaking the room protocol straight to the server.</summary>
+    sealed class RoomBot : IDisposable
+    {
+        readonly TcpClient client;
+        readonly NetworkStream stream;
+        readonly BlockingCollection<(string name, byte[] body)> received = new BlockingCollection<(string, byte[])>();
+        public int UserId { get; }
+
+        public RoomBot()
+        {
+            var (user, token) = OnServer(s => { var u = s.NewUser(2, "Rival"); return (u, s.IssueToken(u)); });
+            UserId = user.Id;
+            client = new TcpClient("127.0.0.1", SocketPort);
+            stream = client.GetStream();
+            new System.Threading.Thread(Read) { IsBackground = true }.Start();
+            Send("s_login", new Proto.s_login { UserId = (uint)UserId, Token = token });
+            Expect("c_login");
+        }
+
+        public void Send(string name, IMessage message)
+        {
+            var payload = Encoding.UTF8.GetBytes(name + "|").Concat(message.ToByteArray()).ToArray();
+            var length = BitConverter.GetBytes(payload.Length);
+            Array.Reverse(length);
+            stream.Write(length.Concat(payload).ToArray());
+        }
+
+        /// <summary>The body of the next message of that name (others are skipped).</summary>
+        public byte[] Expect(string name)
+        {
+            while (received.TryTake(out var message, TimeSpan.FromSeconds(10)))
+                if (message.name == name)
+                    return message.body;
+            throw new TimeoutException("no " + name);
+        }
+
+        void Read()
+        {
+            try
+            {
+                var header = new byte[4];
+                while (true)
+                {
+                    stream.ReadExactly(header);
+                    Array.Reverse(header);
+                    var frame = new byte[BitConverter.ToInt32(header)];
+                    stream.ReadExactly(frame);
+                    var split = Array.IndexOf(frame, (byte)'|');
+                    received.Add((Encoding.UTF8.GetString(frame, 0, split), frame.Skip(split + 1).ToArray()));
+                }
+            }
+            catch (Exception) { }
+        }
+
+        public void Dispose()
+        {
+            client.Close();
+        }
+    }
+}

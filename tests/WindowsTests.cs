@@ -1,0 +1,106 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using EvroVan.AdSDK.Facebook;
+using EvroVan.Manager;
+using EvroVan.UI.Cat;
+using EvroVan.UI.Game;
+using EvroVan.UI.Game.GameOverAdReward;
+using EvroVan.UI.Game.GameOverLuckyTime;
+using EvroVan.UI.Home;
+using EvroVan.UI.Home.Windows;
+using EvroVan.UI.Pk;
+using EvroVan.UI.RankList;
+using EvroVan.UI.Rule;
+using EvroVan.UI.Setting;
+using EvroVan.UI.Controller;
+using EvroVan.UI.SongList.Item;
+using UnityEngine;
+using UnityEngine.UI;
+using Xunit;
+
+public class WindowsTests
+{
+    // Every window the code shows by name, with the class its code casts it to.
+    static readonly (string name, Type type)[] Windows =
+    {
+        ("AdRewardPage", typeof(GameOverAdRewardUI)), ("CatDetailWindow", typeof(CatDetailWindow)),
+        ("CatRandomWindow", typeof(CatRandomWindow)), ("CoinUnlockPage", typeof(UnlockSongPage)),
+        ("CommonTip", typeof(CommonTip)), ("FacebookNativeAd", typeof(FacebookNativeAd)),
+        ("FightDescriptionPage", typeof(FightDescriptionPage)), ("FirstTimeGameOverUIPage", typeof(FirstTimeGameOverPage)),
+        ("GameFirstTimePage", typeof(FirstTimeGamePage)), ("GameOverUI", typeof(GameOverUI)),
+        ("GetCatFood", typeof(GetCatFood)), ("GetCoins", typeof(GetCoins)), ("GetPower", typeof(GetPower)),
+        ("LanguageWindow", typeof(LanguageWindow)), ("LevelUnlockPage", typeof(LevelUnlockPage)),
+        ("LuckyTimeUI", typeof(LuckyTimeUI)), ("PkGameOverPage", typeof(PkGameOverPage)),
+        ("PkPreparePlayUI", typeof(PkPreparePlayUi)), ("PkPrepareRoomPage", typeof(PkRoomPage)),
+        ("PKPrepareRoomPage", typeof(PkRoomPage)), ("PreparePlayUI", typeof(PreparePlayUI)),
+        ("RankListPage", typeof(RankListPage)), ("ResumePlayUI", typeof(ResumePlayUI)), ("ReviveUI", typeof(ReviveUI)),
+        ("SeasonRewardWindow", typeof(SeasonRewardWindow)), ("SettingPage", typeof(Setting)),
+        ("ShowSongNamePage", typeof(ShowSongNamePage)), ("Sign", typeof(Sign)), ("SignOutWindow", typeof(SignOutWindow)),
+    };
+
+    // GameObject fields (or each row of a GameObject[] field) whose component, or whose child's at a path, the code reads.
+    static readonly (string window, string field, string path, Type component)[] Carried =
+    {
+        ("CatDetailWindow", "useBtn", "", typeof(Text)), ("CatDetailWindow", "MusicTrain", "", typeof(Text)),
+        ("CatDetailWindow", "catPreview", "", typeof(Image)), ("SettingPage", "starCount", "", typeof(Text)),
+        ("SettingPage", "showPlayFX", "Value", typeof(Text)), ("SettingPage", "versionInfo", "", typeof(Text)),
+        ("SignOutWindow", "sureBtn", "", typeof(Text)), ("SeasonRewardWindow", "sureBtn", "", typeof(Text)),
+        ("PkPrepareRoomPage", "vsImageGameObject", "", typeof(Image)), ("PkPrepareRoomPage", "playerItem", "BorderImg/Mask/HeadImg", typeof(Image)),
+        ("PkPrepareRoomPage", "playerItem", "LvName", typeof(Text)), ("PkGameOverPage", "rankingItem", "ScoreText", typeof(Text)),
+        ("AdRewardPage", "rewardItemPrefab", "", typeof(GameOverAdRewardItem)), ("FightDescriptionPage", "lvTemplate", "", typeof(LvTemplate)),
+        ("LevelUnlockPage", "songItemPrefab", "", typeof(SongItemRender)),
+    };
+
+    [Fact]
+    public void EveryWindowOpensFromItsViewWithWhatItsCodeUses()
+    {
+        var viewErrors = new List<string>();
+        Application.LogCallback onLog = (msg, stack, type) => { if (type == LogType.Error && msg.StartsWith("View")) viewErrors.Add(msg); };
+        Application.logMessageReceived += onLog;
+        try
+        {
+            GameServerFixture.BootGame();
+            Engine.Run(() => GameManager.inited && WindowManager.instance && !WindowManager.instance.isSceneLoading, 10f);
+            Assert.True(WindowManager.instance, "the start made no WindowManager");
+
+            foreach (var (name, type) in Windows)
+            {
+                var window = WindowManager.Show(name);
+                Assert.True(window != null && window.GetType() == type, name + " does not carry " + type.Name);
+                foreach (var f in SerializedObjectFields(type))
+                {
+                    var value = f.GetValue(window);
+                    Assert.True(value is Array a ? a.Length > 0 && a.Cast<object>().All(e => e is UnityEngine.Object o && o) : value is UnityEngine.Object o && o,
+                        $"{name}.{f.Name} is not set");
+                }
+                foreach (var (_, field, path, component) in Carried.Where(c => c.window == name))
+                {
+                    var value = type.GetField(field).GetValue(window);
+                    foreach (var go in value as GameObject[] ?? new[] { (GameObject)value })
+                        Assert.True((path == "" ? go.transform : go.transform.Find(path))?.GetComponent(component), $"{name}.{field} lacks {path} {component.Name}");
+                }
+            }
+            var rankList = (RankListPage)WindowManager.Show("RankListPage");
+            Assert.True(rankList.rankListView.content && rankList.seasonSwitchBar.buttons.Count == 2);
+            Assert.IsType<Tip>(WindowManager.ShowTip("Saved"));
+            Assert.True(WindowManager.ShowLoading());
+            foreach (var id in Enumerable.Range(1, 6))
+                Assert.True(ThemeManager.getThemeByID(id).id == id && ThemeManager.getThemeByID(id).PlayBackground.GetComponent<ThemeBase>());
+            Assert.True(CatManager.CurrentCat.HomeCat.GetComponent<HomeCatBase>());
+            Assert.Empty(viewErrors);
+        }
+        finally
+        {
+            Application.logMessageReceived -= onLog;
+        }
+    }
+
+    // Serialized fields holding engine objects (or arrays of them), as Unity's serializer sees them.
+    static IEnumerable<FieldInfo> SerializedObjectFields(Type type) =>
+        type.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic)
+            .Where(f => (f.IsPublic || f.IsDefined(typeof(SerializeField))) && !f.IsDefined(typeof(NonSerializedAttribute)) && !f.IsDefined(typeof(HideInInspector)))
+            .Where(f => typeof(UnityEngine.Object).IsAssignableFrom(f.FieldType.IsArray ? f.FieldType.GetElementType() : f.FieldType));
+}
