@@ -1,3 +1,4 @@
+using System.Linq;
 using System;
 using System.IO;
 using System.Threading;
@@ -84,11 +85,13 @@ public class MissingClassesTests
         CatListItemRender.onCatItemClickEvent.AddListener(OnClick);
         Engine.Step();
 
+        var openBefore = Object.FindObjectsOfType<CatDetailWindow>();
         row.GetComponent<Button>().onClick.Invoke();
         CatListItemRender.onCatItemClickEvent.RemoveListener(OnClick);
         Engine.Step();
 
         Assert.Same(cat, clicked);
-        Assert.Equal(cat.showName, Object.FindObjectOfType<CatDetailWindow>().catName.text);
+        var opened = Object.FindObjectsOfType<CatDetailWindow>().Except(openBefore).Single();
+        Assert.Equal(cat.showName, opened.catName.text);
     }
 }
