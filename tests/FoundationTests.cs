@@ -1,6 +1,10 @@
 using Elvinex.Socket;
 using Elvinex.Util;
 using EvroVan.Manager;
+using System.Linq;
+using System.Reflection;
+using Elvinex.BeanContainer;
+using EvroVan.Service.Impl;
 using Xunit;
 
 public class FoundationTests {
@@ -33,5 +37,18 @@ public class FoundationTests {
         JsonUtil.SetValue(typeof(GameConfig), "WatchCoinAdReward", "[10,20]");
         Assert.Equal(7, GameConfig.MaxEnergy);
         Assert.Equal(new[] {10, 20}, GameConfig.WatchCoinAdReward);
+    }
+
+    [Fact]
+    public void BeanContainerFillsEveryAutowiredFieldOfTheServicesAndRunsTheirInit() {
+        GameServerFixture.BootGame();
+        foreach (var service in new object[] {BeanContainer.Resolve<TaskServiceImpl>(), BeanContainer.Resolve<AchievementServiceImpl>()}) {
+            Assert.NotNull(service);
+            var wired = service.GetType().GetFields(BindingFlags.NonPublic | BindingFlags.Public | BindingFlags.Instance)
+                .Where(f => f.GetCustomAttribute<AutowiredAttribute>() != null).ToList();
+            Assert.NotEmpty(wired);
+            Assert.All(wired, f => Assert.NotNull(f.GetValue(service)));
+        }
+        Assert.NotEmpty(BeanContainer.Resolve<TaskServiceImpl>().ListAllTaskVo());
     }
 }
