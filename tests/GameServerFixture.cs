@@ -37,7 +37,7 @@ public static class GameServerFixture
         SocketPort = FreePort();
         File.WriteAllText(Path.Combine(configs, "servers.json"), new JsonObject {
             ["http"] = new JsonArray($"http://127.0.0.1:{httpPort}"), ["socket"] = new JsonArray($"127.0.0.1:{SocketPort}"),
-            ["cdn"] = new JsonArray($"http://127.0.0.1:{httpPort}")}.ToJsonString());
+            ["cdn"] = new JsonArray($"http://127.0.0.1:{httpPort}"), ["facebook"] = new JsonArray($"http://127.0.0.1:{httpPort}/facebook/")}.ToJsonString());
 
         CdnRoot = Path.Combine(Path.GetTempPath(), "network-tests-cdn-" + Environment.ProcessId);
         Directory.CreateDirectory(Path.Combine(CdnRoot, "configs"));

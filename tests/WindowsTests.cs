@@ -95,6 +95,9 @@ public class WindowsTests
         finally
         {
             Application.logMessageReceived -= onLog;
+            WindowManager.ClearAllWindows(false); // the tests after this one meet no window of this one
+            WindowManager.HideLoading();
+            Engine.Step();
         }
     }
 

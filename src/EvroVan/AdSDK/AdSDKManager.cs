@@ -540,7 +540,7 @@ namespace EvroVan.AdSDK
 
         public void CheckFacebookConnect()
         {
-            HttpManager.Get(FACEBOOK_URL, null, new RequestFacebookCallback(), null, 5);
+            HttpManager.Get(ServerConfig.GetFirstServerUrl(ServerConfig.ServerType.Facebook) ?? FACEBOOK_URL, null, new RequestFacebookCallback(), null, 5);
         }
 
         private class RequestFacebookCallback : IWebRequestCallback

@@ -23,6 +23,8 @@ namespace EvroVan.Manager
             public static readonly ServerType Cdn = new ServerType("cdn");
             public static readonly ServerType Http = new ServerType("http");
             public static readonly ServerType Socket = new ServerType("socket");
+            // The address of the Facebook reachability check, so that a setting can point it at this machine.
+            public static readonly ServerType Facebook = new ServerType("facebook");
 
             private readonly string type;
 

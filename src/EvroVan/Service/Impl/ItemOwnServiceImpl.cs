@@ -192,6 +192,10 @@ namespace EvroVan.Service.Impl
             {
                 songService.UpdateSongVoIsOwned(itemOwn.itemId, true);
             }
+            else if (itemOwn.type == ItemType.Cat)
+            {
+                catService.SetCatIsOwnById(itemOwn.itemId);
+            }
         }
 
         private void UpdateItemCount(ItemOwn itemOwn)
