@@ -103,9 +103,9 @@ public static class GameServerFixture
         Engine.Run(null, 1f);
     }
 
-    public static void RunUntil(Func<bool> done, float seconds = 10f)
+    public static void RunUntil(Func<bool> done, float seconds = 10f, bool realTime = true)
     {
-        Engine.Run(done, seconds);
+        Engine.Run(done, seconds, realTime);
         Assert.True(done(), "the game did not get there in " + seconds + " s");
     }
 }

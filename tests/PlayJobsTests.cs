@@ -101,11 +101,8 @@ public class PlayJobsTests
         }
     }
 
-    static void Until(Func<bool> done, float seconds = 30, bool realTime = false)
-    {
-        Engine.Run(done, seconds, realTime);
-        Assert.True(done(), "the game did not get there in " + seconds + " s");
-    }
+    // Screens run in virtual time here, unless a test waits for the network or an ad.
+    static void Until(Func<bool> done, float seconds = 30, bool realTime = false) => GameServerFixture.RunUntil(done, seconds, realTime);
 
     static T Wait<T>(float seconds = 30, bool realTime = false) where T : Object
     {
