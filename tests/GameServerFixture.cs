@@ -63,7 +63,7 @@ public static class GameServerFixture
         return port;
     }
 
-    /// <summary>The CDN's pk.json gets PkEnergyCost + 1, and the CDN manifest a newer version of it.</summary>
+    /// <summary>The CDN's pk.json gets PkEnergyCost + 1, and the CDN manifest (which lists itself) a newer version of both.</summary>
     static void PublishNewPkConfig()
     {
         var pkPath = Path.Combine(CdnRoot, "configs", "pk.json");
@@ -78,10 +78,13 @@ public static class GameServerFixture
         var version = (long)manifest["version"] + 1;
         manifest["version"] = version;
         var items = manifest["data"].AsArray();
-        var old = System.Linq.Enumerable.FirstOrDefault(items, item => (string)item["name"] == "pk");
-        if (old != null)
-            items.Remove(old);
-        items.Add(new JsonObject { ["name"] = "pk", ["type"] = "configs", ["version"] = version, ["remotePath"] = "configs/pk.json" });
+        foreach (var name in new[] { "pk", "resources_version" })
+        {
+            var old = System.Linq.Enumerable.FirstOrDefault(items, item => (string)item["name"] == name);
+            if (old != null)
+                items.Remove(old);
+            items.Add(new JsonObject { ["name"] = name, ["type"] = "configs", ["version"] = version, ["remotePath"] = $"configs/{name}.json" });
+        }
         File.WriteAllText(manifestPath, manifest.ToJsonString());
     }
 
