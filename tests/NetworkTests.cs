@@ -221,8 +221,7 @@ public class NetworkTests : IClassFixture<NetworkTests.BootedGame>
         var cdnManifest = System.Text.Json.JsonDocument.Parse(File.ReadAllText(Path.Combine(CdnRoot, "configs", "resources_version.json")));
         Assert.Equal(cdnManifest.RootElement.GetProperty("version").GetInt64(), manifest.version);
         string Cost(List<CommonConfigDTO> rows) => rows.Single(r => r.id == "PkEnergyCost").value;
-        Assert.Equal((PkConfig.PkEnergyCost + 1).ToString(), Cost(downloaded)); // the game started on the shipped copy
-        Assert.Equal(PkConfig.PkEnergyCost.ToString(), Cost(JsonManager.LoadFromPackage<List<CommonConfigDTO>>(pkPath)));
+        Assert.Equal(int.Parse(Cost(JsonManager.LoadFromPackage<List<CommonConfigDTO>>(pkPath))) + 1, int.Parse(Cost(downloaded)));
     }
 
     [Fact]
@@ -354,5 +353,19 @@ public class NetworkTests : IClassFixture<NetworkTests.BootedGame>
         {
             client.Close();
         }
+    }
+
+    [Fact]
+    public void AHotUpdatedConfigIsUsedAtTheNextStart()
+    {
+        List<CommonConfigDTO> downloaded = null;
+        RunUntil(() => JsonManager.LoadFromLocalStorage<ConfigResource<List<ResourceItem>>>(ConfigResourceName.ResourcesVersion.GetLocalPath()) != null
+            && (downloaded = JsonManager.LoadFromLocalStorage<List<CommonConfigDTO>>(ConfigResourceName.Pk.GetLocalPath())) != null);
+
+        UnityEngine.Engine.Reset(UnityEngine.Application.persistentDataPath); // the next start, over the same saved data
+        GameManager.inited = false;
+        new UnityEngine.GameObject("GameManager").AddComponent<GameManager>();
+        RunUntil(() => GameManager.inited);
+        Assert.Equal(downloaded.Single(r => r.id == "PkEnergyCost").value, PkConfig.PkEnergyCost.ToString());
     }
 }

@@ -45,6 +45,7 @@ namespace EvroVan.Manager {
                 DontDestroyOnLoad(this.gameObject);
                 Screen.sleepTimeout = SleepTimeout.NeverSleep;
                 logTimeUtil.Log("DontDestroyOnLoad");
+                ResourceManager.ReadResourceVersion(); // the configs below are read from the newer copy
 
                 Debug.Log("Start Init GameManager!!!!!!!!!!!!!!!!!!!!!!!!!!!!!!!!!!!");
                 HttpManager.Init();

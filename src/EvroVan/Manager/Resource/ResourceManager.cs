@@ -1,8 +1,8 @@
 /*
  * Decides, per configuration name, whether the downloaded copy or the bundled copy is newer, using
- * two version manifests read once at start-up, then starts the remote update. Until Init runs,
- * GetLoadResourcePositionEnum always answers Package, and the static flag turns later Init calls
- * into no-ops.
+ * two version manifests read at start-up (GameManager._init, before it loads any config), then
+ * starts the remote update. Until the manifests are read, GetLoadResourcePositionEnum always answers
+ * Package, and the static flag turns later Init calls into no-ops.
  */
 using EvroVan.Enumeration.Resource;
 using EvroVan.Model.Resource;
@@ -15,8 +15,8 @@ namespace EvroVan.Manager.Resource
         private static bool init = false;
 
         /// <summary>
-        /// Manifest snapshots are taken only in Init, so a manifest the updater writes later in the
-        /// same process is not re-read here.
+        /// Manifest snapshots are taken only in ReadResourceVersion, so a manifest the updater writes
+        /// later in the same process is not re-read here.
         /// </summary>
         private static ConfigResource<System.Collections.Generic.List<ResourceItem>> localStorageResourceVersion;
 
@@ -41,7 +41,7 @@ namespace EvroVan.Manager.Resource
             UpdateResource();
         }
 
-        private static void ReadResourceVersion()
+        public static void ReadResourceVersion()
         {
             localStorageResourceVersion =
                 JsonManager.LoadFromLocalStorage<ConfigResource<System.Collections.Generic.List<ResourceItem>>>(
