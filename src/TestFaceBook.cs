@@ -1,5 +1,5 @@
 /*
- * Test screen for social-network login. Awake runs the auth, HTTP, game config and constant init
+ * Test screen for social-network login. Awake runs the auth, HTTP, game config, server config and constant init
  * calls, passing whether this is a debug build, and caches the user info service that Start uses
  * to init user info. The login button asks for the public_profile and email read permissions. When
  * the SDK then reports a logged-in user, the current token's user id and token string go to the
@@ -27,6 +27,7 @@ public class TestFacebook: MonoBehaviour
 
     EvroVan.Manager.Http.HttpManager.Init();
     EvroVan.Manager.GameConfig.Init();
+    EvroVan.Manager.ServerConfig.Init();
     EvroVan.Common.Constant.Init(Debug.isDebugBuild);
 
     this.userInfoService = Facade.UserInfoService;
