@@ -355,4 +355,33 @@ public class NetworkTests : IClassFixture<NetworkTests.BootedGame>
             client.Close();
         }
     }
+
+    [Fact]
+    public void PkPlayersJoiningASecondApartShareARoom()
+    {
+        var me = SignInAsGuest();
+        using var rival = new RoomBot();
+        var pk = Facade.PkModeService;
+        try
+        {
+            pk.ConnectPkServer(_ => { });
+            RunUntil(() => pk.GetIsHasLogin());
+            pk.SEnterRoom();
+            pk.SReady(); // as PkRoomPage does as soon as it opens
+            UnityEngine.Engine.Run(null, 1f);
+            rival.Send("s_enter_room", new Proto.s_enter_room { CatId = 202 });
+            rival.Send("s_user_ready", new Proto.s_user_ready());
+            RunUntil(() => pk.GetRoomAllUserData().Count == 4); // c_all_ready fills the room with the client's own players
+            Assert.Contains(pk.GetRoomAllUserData(), d => d.userId == rival.UserId);
+            Assert.Equal((uint)me.id, Proto.c_user_in.Parser.ParseFrom(rival.Expect("c_user_in")).UserId);
+
+            pk.SGameOver(false);
+            RunUntil(() => !pk.GetMyPkUserData().isAlive);
+        }
+        finally
+        {
+            pk.SExitRoom();
+            pk.DisConnectPkServer();
+        }
+    }
 }

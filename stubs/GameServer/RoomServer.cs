@@ -15,6 +15,8 @@ namespace GameServer
     public class RoomServer
     {
         const int RoomSize = 4;
+        /// <summary>Seconds a room that is not full waits for players after it opened (the client gives up at 15).</summary>
+        const int WaitSeconds = 5;
 
         class Session
         {
@@ -30,7 +32,7 @@ namespace GameServer
         class Room
         {
             public uint Id;
-            public bool Started, Playing;
+            public bool Started, Playing, Waited;
             public readonly List<Session> Members = new List<Session>();
         }
 
@@ -130,7 +132,10 @@ namespace GameServer
                     session.Score = 0;
                     room = rooms.FirstOrDefault(r => !r.Started && r.Members.Count < RoomSize);
                     if (room == null)
+                    {
                         rooms.Add(room = new Room { Id = ++nextRoomId });
+                        Task.Delay(WaitSeconds * 1000).ContinueWith(_ => { lock (state.Sync) { room.Waited = true; CheckAllReady(room); } });
+                    }
                     Send(session, "c_enter_room", new c_enter_room { RoomId = room.Id });
                     foreach (var other in room.Members)
                     {
@@ -182,7 +187,8 @@ namespace GameServer
 
         void CheckAllReady(Room room)
         {
-            if (room.Started || room.Members.Count == 0 || !room.Members.All(m => m.Ready))
+            if (room.Started || room.Members.Count == 0 || !room.Members.All(m => m.Ready)
+                || (room.Members.Count < RoomSize && !room.Waited))
                 return;
             var songs = state.SongIds();
             if (songs.Count == 0)
