@@ -384,4 +384,38 @@ public class NetworkTests : IClassFixture<NetworkTests.BootedGame>
             pk.DisConnectPkServer();
         }
     }
+
+    [Fact]
+    public void PkPlayerWhoLeavesAfterAFinisherRanksSecond()
+    {
+        SignInAsGuest();
+        using var rival = new RoomBot();
+        rival.Send("s_enter_room", new Proto.s_enter_room { CatId = 202 });
+        rival.Send("s_user_ready", new Proto.s_user_ready());
+        var overs = new List<PkUserOverData>();
+        UnityEngine.Events.UnityAction<PkUserOverData> onUserOver = overs.Add;
+        PkEvent.userOver.AddListener(onUserOver);
+        var pk = Facade.PkModeService;
+        try
+        {
+            pk.ConnectPkServer(_ => { });
+            RunUntil(() => pk.GetIsHasLogin());
+            pk.SEnterRoom();
+            pk.SReady();
+            rival.Expect("c_all_ready");
+            pk.SGameOver(true);
+            rival.Expect("c_user_over");
+            rival.Send("s_exit_room", new Proto.s_exit_room());
+            RunUntil(() => overs.Any(o => o.userId == rival.UserId));
+
+            Assert.Equal(new[] { 1, 2 }, overs.Select(o => o.ranking));
+            Assert.Equal(OnServer(s => s.DefaultCups()) + PkConfig.WinCupRewards[1], OnServer(s => s.GetCups(s.CurrentSeasonId(), rival.UserId).Cup));
+        }
+        finally
+        {
+            PkEvent.userOver.RemoveListener(onUserOver);
+            pk.SExitRoom();
+            pk.DisConnectPkServer();
+        }
+    }
 }

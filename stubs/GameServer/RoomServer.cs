@@ -201,15 +201,15 @@ namespace GameServer
         }
 
         /// <summary>
-        /// One player's end: one who ran out takes the lowest place still free; one who finished ranks by score
-        /// above those still playing with less. Cups for the place go to the player's current season.
+        /// One player's end: one who ran out or left takes the lowest place still free, below all who finished; one who
+        /// finished ranks by score above those still playing with less. Cups for the place go to the player's current season.
         /// </summary>
         void UserOver(Room room, Session session)
         {
             session.Over = true;
             var ranking = session.Finished
                 ? 1 + room.Members.Count(m => m != session && (!m.Over || m.Finished) && m.Score > session.Score)
-                : room.Members.Count(m => m == session || !m.Over);
+                : room.Members.Count(m => m == session || !m.Over || m.Finished);
             state.AddCups(session.User.Id, state.CurrentSeasonId(), state.CupsForRanking(ranking));
             Broadcast(room, null, "c_user_over", new c_user_over
             {
