@@ -368,4 +368,67 @@ public class NetworkTests : IClassFixture<NetworkTests.BootedGame>
         RunUntil(() => GameManager.inited);
         Assert.Equal(downloaded.Single(r => r.id == "PkEnergyCost").value, PkConfig.PkEnergyCost.ToString());
     }
+
+    [Fact]
+    public void PkPlayersJoiningASecondApartShareARoom()
+    {
+        var me = SignInAsGuest();
+        using var rival = new RoomBot();
+        var pk = Facade.PkModeService;
+        try
+        {
+            pk.ConnectPkServer(_ => { });
+            RunUntil(() => pk.GetIsHasLogin());
+            pk.SEnterRoom();
+            pk.SReady(); // as PkRoomPage does as soon as it opens
+            UnityEngine.Engine.Run(null, 1f);
+            rival.Send("s_enter_room", new Proto.s_enter_room { CatId = 202 });
+            rival.Send("s_user_ready", new Proto.s_user_ready());
+            RunUntil(() => pk.GetRoomAllUserData().Count == 4); // c_all_ready fills the room with the client's own players
+            Assert.Contains(pk.GetRoomAllUserData(), d => d.userId == rival.UserId);
+            Assert.Equal((uint)me.id, Proto.c_user_in.Parser.ParseFrom(rival.Expect("c_user_in")).UserId);
+
+            pk.SGameOver(false);
+            RunUntil(() => !pk.GetMyPkUserData().isAlive);
+        }
+        finally
+        {
+            pk.SExitRoom();
+            pk.DisConnectPkServer();
+        }
+    }
+
+    [Fact]
+    public void PkPlayerWhoLeavesAfterAFinisherRanksSecond()
+    {
+        SignInAsGuest();
+        using var rival = new RoomBot();
+        rival.Send("s_enter_room", new Proto.s_enter_room { CatId = 202 });
+        rival.Send("s_user_ready", new Proto.s_user_ready());
+        var overs = new List<PkUserOverData>();
+        UnityEngine.Events.UnityAction<PkUserOverData> onUserOver = overs.Add;
+        PkEvent.userOver.AddListener(onUserOver);
+        var pk = Facade.PkModeService;
+        try
+        {
+            pk.ConnectPkServer(_ => { });
+            RunUntil(() => pk.GetIsHasLogin());
+            pk.SEnterRoom();
+            pk.SReady();
+            rival.Expect("c_all_ready");
+            pk.SGameOver(true);
+            rival.Expect("c_user_over");
+            rival.Send("s_exit_room", new Proto.s_exit_room());
+            RunUntil(() => overs.Any(o => o.userId == rival.UserId));
+
+            Assert.Equal(new[] { 1, 2 }, overs.Select(o => o.ranking));
+            Assert.Equal(OnServer(s => s.DefaultCups()) + PkConfig.WinCupRewards[1], OnServer(s => s.GetCups(s.CurrentSeasonId(), rival.UserId).Cup));
+        }
+        finally
+        {
+            PkEvent.userOver.RemoveListener(onUserOver);
+            pk.SExitRoom();
+            pk.DisConnectPkServer();
+        }
+    }
 }

@@ -15,6 +15,8 @@ namespace GameServer
     public class RoomServer
     {
         const int RoomSize = 4;
+        /// <summary>Seconds a room that is not full waits for players after it opened (the client gives up at 15).</summary>
+        const int WaitSeconds = 5;
 
         class Session
         {
@@ -30,7 +32,7 @@ namespace GameServer
         class Room
         {
             public uint Id;
-            public bool Started, Playing;
+            public bool Started, Playing, Waited;
             public readonly List<Session> Members = new List<Session>();
         }
 
@@ -130,7 +132,10 @@ namespace GameServer
                     session.Score = 0;
                     room = rooms.FirstOrDefault(r => !r.Started && r.Members.Count < RoomSize);
                     if (room == null)
+                    {
                         rooms.Add(room = new Room { Id = ++nextRoomId });
+                        Task.Delay(WaitSeconds * 1000).ContinueWith(_ => { lock (state.Sync) { room.Waited = true; CheckAllReady(room); } });
+                    }
                     Send(session, "c_enter_room", new c_enter_room { RoomId = room.Id });
                     foreach (var other in room.Members)
                     {
@@ -182,7 +187,8 @@ namespace GameServer
 
         void CheckAllReady(Room room)
         {
-            if (room.Started || room.Members.Count == 0 || !room.Members.All(m => m.Ready))
+            if (room.Started || room.Members.Count == 0 || !room.Members.All(m => m.Ready)
+                || (room.Members.Count < RoomSize && !room.Waited))
                 return;
             var songs = state.SongIds();
             if (songs.Count == 0)
@@ -195,15 +201,15 @@ namespace GameServer
         }
 
         /// <summary>
-        /// One player's end: one who ran out takes the lowest place still free; one who finished ranks by score
-        /// above those still playing with less. Cups for the place go to the player's current season.
+        /// One player's end: one who ran out or left takes the lowest place still free, below all who finished; one who
+        /// finished ranks by score above those still playing with less. Cups for the place go to the player's current season.
         /// </summary>
         void UserOver(Room room, Session session)
         {
             session.Over = true;
             var ranking = session.Finished
                 ? 1 + room.Members.Count(m => m != session && (!m.Over || m.Finished) && m.Score > session.Score)
-                : room.Members.Count(m => m == session || !m.Over);
+                : room.Members.Count(m => m == session || !m.Over || m.Finished);
             state.AddCups(session.User.Id, state.CurrentSeasonId(), state.CupsForRanking(ranking));
             Broadcast(room, null, "c_user_over", new c_user_over
             {
