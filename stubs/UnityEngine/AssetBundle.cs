@@ -4,7 +4,10 @@
 // Every node carries a RectTransform. Types: full name, "Full.Type, Assembly", or plain class name.
 // VALUE: number/string/bool (enum by number or name; Vector2/3 and Color as [numbers]); [VALUE, ...] for arrays/lists;
 //   {"$ref":"a/b"} the GameObject at that path under the view root ("" = root), or its component of the field's type;
-//   {"$view":"Other"} another view of this bundle; {"$asset":"name"} an asset of the field's type from this bundle; {...} a [Serializable] object.
+//   {"$view":"Other"} another view of this bundle; {"$asset":"name"} an asset of the field's type from this bundle; {...} a [Serializable] object;
+//   for a UnityEvent field (e.g. a Button's "onClick"), {"$calls":[{"target":"a/b", "method":"M", "arg":VALUE}, ...]} its persistent calls, as
+//   the inspector sets them: method M (public or not) of the first component at that path ("" = root) that has it, with no parameter,
+//   or with one given the constant "arg"; run on each Invoke before the listeners added in code, and kept by Instantiate, pointing into the clone.
 // Unset serialized UnityEngine.Object fields of game components get blank placeholders, as an authored prefab has.
 using System;
 using System.Collections;
@@ -166,6 +169,7 @@ namespace UnityEngine {
                     }
                     if (v.TryGetProperty("$view", out var vw)) return Pick((GameObject)LoadAsset(vw.GetString(), typeof(GameObject)), type);
                     if (v.TryGetProperty("$asset", out var asn)) return LoadAsset(asn.GetString(), type);
+                    if (v.TryGetProperty("$calls", out var calls)) return Calls(calls, type, root);
                     var obj = Activator.CreateInstance(type, true);
                     foreach (var p in v.EnumerateObject()) Set(obj, p.Name, p.Value, root);
                     return obj;
@@ -177,6 +181,19 @@ namespace UnityEngine {
                     if (type.IsEnum) return Enum.ToObject(type, v.GetInt64());
                     return Convert.ChangeType(v.GetDouble(), type);
             }
+        }
+        UnityEventBase Calls(JsonElement calls, Type type, GameObject root) {
+            var ev = (UnityEventBase)Activator.CreateInstance(type, true);
+            foreach (var c in calls.EnumerateArray()) {
+                string path = c.GetProperty("target").GetString(), name = c.GetProperty("method").GetString();
+                bool hasArg = c.TryGetProperty("arg", out var arg);
+                var t = path == "" ? root.transform : root.transform.Find(path);
+                var call = (t?.GetComponents<Component>() ?? new Component[0]).Select(comp => (comp, m: comp.GetType().GetMethods(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic)
+                    .FirstOrDefault(m => m.Name == name && m.GetParameters().Length == (hasArg ? 1 : 0)))).FirstOrDefault(p => p.m != null);
+                if (call.m == null) { Debug.LogError($"View {root.name}: no method {name} at {path}"); continue; }
+                ev.persistentCalls.Add((call.comp, call.m, hasArg ? Value(arg, call.m.GetParameters()[0].ParameterType, root) : null));
+            }
+            return ev;
         }
         static object Pick(GameObject go, Type type) => go == null || type.IsInstanceOfType(go) ? go : go.GetComponent(type);
 

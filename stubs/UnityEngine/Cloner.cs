@@ -99,7 +99,11 @@ namespace UnityEngine {
             if (v is Object o) return map.TryGetValue(o, out var m) ? m : o;
             var t = v.GetType();
             if (t.IsValueType || v is string) return v;
-            if (v is UnityEventBase) return Activator.CreateInstance(t, true);
+            if (v is UnityEventBase ev) { // listeners added in code stay behind; persistent calls point into the clone
+                var ne = (UnityEventBase)Activator.CreateInstance(t, true);
+                foreach (var (target, method, arg) in ev.persistentCalls) ne.persistentCalls.Add(((Object)Copy(target, map, depth), method, Copy(arg, map, depth)));
+                return ne;
+            }
             if (depth > 10) return Skip;
             if (v is Array arr) {
                 var na = Array.CreateInstance(t.GetElementType(), arr.Length);
