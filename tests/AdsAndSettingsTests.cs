@@ -157,12 +157,14 @@ public class AdsAndSettingsTests : IDisposable
     {
         var page = (Setting)WindowManager.Show("SettingPage");
         Engine.Step();
+        for (int i = 0; i < 10; i++)
+            Press(page, "VersionInfo"); // the tenth press shows the debug buttons
         var label = page.adResolve.GetComponentsInChildren<Text>()[1];
         Assert.Equal("Normal", label.text);
         var seen = new List<string>();
         for (int i = 0; i < 4; i++)
         {
-            page.Ad_ResolveBtnClick();
+            Press(page, "AdResolve");
             seen.Add(label.text);
         }
         Assert.Equal(new[] { "Success", "Fail", "Skip", "Normal" }, seen);
@@ -170,7 +172,7 @@ public class AdsAndSettingsTests : IDisposable
         foreach (var (clicks, expected) in new[] { (2, AdShowResult.Failed), (1, AdShowResult.Skip), (2, AdShowResult.Success) })
         {
             for (int i = 0; i < clicks; i++)
-                page.Ad_ResolveBtnClick();
+                Press(page, "AdResolve");
             var results = Collect(AdSDKManager.Instance.ShowRewarded);
             RunUntil(() => results.Count > 0, 6f);
             Assert.Equal(new[] { expected }, results); // the test ad answers after its countdown
@@ -212,24 +214,25 @@ public class AdsAndSettingsTests : IDisposable
         Assert.Equal(Facade.UserService.Get().star.ToString(), page.starCount.GetComponent<Text>().text);
         Assert.Equal(Facade.ItemOwnService.ListItemsByType(ItemType.Song).Count.ToString(), page.songCount.GetComponent<Text>().text);
         Assert.Equal(Facade.ItemOwnService.ListItemsByType(ItemType.Cat).Count.ToString(), page.catCount.GetComponent<Text>().text);
+        for (int i = 0; i < 10; i++)
+            Press(page, "VersionInfo");
 
         var sound = Facade.UserService.Get().soundOn;
-        page.SoundBtnClick();
+        Press(page, "SoundBtn");
         Assert.Equal(!sound, Facade.UserService.Get().soundOn);
         Assert.Equal(!sound, page.onIcon.activeSelf);
         Assert.Equal(sound, page.offIcon.activeSelf);
         Assert.True(Logged("item_id=setting_sound_" + (sound ? "off" : "on")));
-        page.SoundBtnClick();
+        Press(page, "SoundBtn");
         Assert.Equal(sound, Facade.UserService.Get().soundOn);
 
         var fx = GameConfig.ShowPlayFX;
-        page.ShowPlayFXBtnClick();
+        Press(page, "ShowPlayFX");
         Assert.Equal((!fx).ToString(), page.showPlayFX.GetComponentsInChildren<Text>()[1].text);
-        page.ShowPlayFXBtnClick();
+        Press(page, "ShowPlayFX");
         var (coin, life, food) = (Facade.UserService.Get().coin, Facade.UserService.Get().life, Facade.UserService.Get().catFood);
-        page.AddCoin();
-        page.AddLife();
-        page.AddCatFood();
+        foreach (var button in new[] { "AddCoin", "AddLife", "AddCatFood" })
+            Press(page, button);
         Assert.Equal((coin + 1000, life + 100, food + 1000), (Facade.UserService.Get().coin, Facade.UserService.Get().life, Facade.UserService.Get().catFood));
         Facade.UserService.IncreaseCoin(-1000); // the other tests go on with the player's own counts
         Facade.UserService.IncreaseLife(-100);
@@ -242,15 +245,15 @@ public class AdsAndSettingsTests : IDisposable
     {
         var page = (Setting)WindowManager.Show("SettingPage");
         Engine.Step();
-        var languages = Opened<LanguageWindow>(page.LanguageBtnClick);
+        var languages = Opened<LanguageWindow>(() => Press(page, "Language"));
         Assert.Equal(Facade.LanguageService.GetBaseShowName("Language"), languages.Title.text);
-        languages.CloseWindow();
+        Press(languages, "CloseBtn");
         Engine.Run(null, 0.5f, false);
         Assert.False(languages);
 
-        page.PolicyBtnClick();
+        Press(page, "PolicyBtn");
         Assert.True(Logged("OpenURL: " + Elvinex.Util.DetectLocationUtil.CdnUrl + GameConfig.PrivacyUrl));
-        page.FeedBackBtnClick(); // the device has no Facebook app: its page opens in the browser
+        Press(page, "FeedBackBtn"); // the device has no Facebook app: its page opens in the browser
         Assert.True(Logged("getInstalledPackages"));
         Assert.True(Logged("OpenURL: https://www.facebook.com/"));
         Assert.False(Logged("OpenURL: fb://"));
@@ -280,7 +283,7 @@ public class AdsAndSettingsTests : IDisposable
             page.OnFacebookLoginClicked(); // a signed-in user is signed out first, and the device goes on as a guest
             RunUntil(() => Facade.UserInfoService.Get()?.type == UserType.temp);
         }
-        page.OnFacebookLoginClicked();
+        Press(page, "LoginBtn");
         RunUntil(() => Facade.UserInfoService.Get()?.type == UserType.normal);
         Engine.Run(null, 1f); // the new account's backup, or the known account's restore
         var me = Facade.UserInfoService.Get();
@@ -289,16 +292,16 @@ public class AdsAndSettingsTests : IDisposable
         Facade.UserService.IncreaseCoin(37);
         var coins = Facade.UserService.Get().coin;
 
-        var signOut = Opened<SignOutWindow>(page.LogoutBtnClick); // backs the data up, then asks
+        var signOut = Opened<SignOutWindow>(() => Press(page, "LogoutBtn")); // backs the data up, then asks
         RunUntil(() => { lock (Server.State.Sync) return account.Backup != null && (int)JsonNode.Parse(account.Backup)["user"]["coin"] == coins; });
-        signOut.SignOut();
+        Press(signOut, "SureBtn");
         Assert.Null(Facade.UserInfoService.Get());
         Assert.False(Facebook.Unity.FB.IsLoggedIn);
         Assert.True(page.loginBtn.activeSelf);
         Assert.NotEqual(coins, Facade.UserService.Get().coin);
         RunUntil(() => Facade.UserInfoService.Get()?.type == UserType.temp); // the device goes on as a new guest
 
-        page.OnFacebookLoginClicked(); // the bound account is found again, so its backup comes back
+        Press(page, "LoginBtn"); // the bound account is found again, so its backup comes back
         RunUntil(() => Facade.UserInfoService.Get()?.type == UserType.normal && Facade.UserService.Get().coin == coins);
         Assert.Equal(me.id, Facade.UserInfoService.Get().id);
         Assert.False(page.loginBtn.activeSelf);
@@ -337,7 +340,7 @@ public class AdsAndSettingsTests : IDisposable
         Engine.Step();
         Assert.Equal(("120", "30"), (window.coinText.text, window.foodText.text));
         var (coin, food) = (Facade.UserService.Get().coin, Facade.UserService.Get().catFood);
-        window.CloseWindow();
+        Press(window, "SureBtn");
         Engine.Run(null, 0.5f, false);
         Assert.False(window);
         Assert.Equal((coin + 120, food + 30), (Facade.UserService.Get().coin, Facade.UserService.Get().catFood));

@@ -103,6 +103,9 @@ public static class GameServerFixture
         Engine.Run(null, 1f);
     }
 
+    /// <summary>A user's press on the button at that path under the window, as the view wires it.</summary>
+    public static void Press(Component window, string path) => window.transform.Find(path).GetComponent<UnityEngine.UI.Button>().onClick.Invoke();
+
     public static void RunUntil(Func<bool> done, float seconds = 10f, bool realTime = true)
     {
         Engine.Run(done, seconds, realTime);

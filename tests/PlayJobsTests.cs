@@ -127,7 +127,7 @@ public class PlayJobsTests
         var prepare = Wait<PreparePlayUI>();
         Assert.Equal(Facade.SongService.GetSongVoBySongId(songId).showName, prepare.songName.text);
         var life = Facade.UserService.Get().life;
-        prepare.onPlayButtonClick();
+        prepare.playButton.onClick.Invoke();
         Assert.Equal(life - GameConfig.PlaySongEnergyCost, Facade.UserService.Get().life);
         Until(() => Tiles().Length > 0);
         return Object.FindObjectOfType<GameUI>();
@@ -224,10 +224,10 @@ public class PlayJobsTests
         }
         var (section, key) = (missed.sectionIndex, missed.keyStartIndex);
 
-        revive.onReviveButtonClick();
+        revive.reviveButton.onClick.Invoke();
         var resume = Wait<ResumePlayUI>(10, realTime: true);
         Assert.Empty(Tiles());
-        resume.onPlayButtonClick();
+        resume.playButton.onClick.Invoke();
         Until(() => Tiles().Length > 0, 6);
         Assert.True(Tiles().All(t => t.sectionIndex == section) && Tiles().Min(t => t.keyStartIndex) == key);
         Assert.Null(Object.FindObjectOfType<ReviveUI>());
@@ -235,8 +235,8 @@ public class PlayJobsTests
         // GameConfig.ReviveCount revives a song; the miss after the last one ends the game
         for (var revives = 1; revives < GameConfig.ReviveCount; revives++)
         {
-            Wait<ReviveUI>(10).onReviveButtonClick();
-            Wait<ResumePlayUI>(10, realTime: true).onPlayButtonClick();
+            Wait<ReviveUI>(10).reviveButton.onClick.Invoke();
+            Wait<ResumePlayUI>(10, realTime: true).playButton.onClick.Invoke();
             Until(() => Tiles().Length > 0, 6);
         }
         Facade.UserService.Get().luckyAdShowCount = 0;
@@ -253,7 +253,7 @@ public class PlayJobsTests
         Engine.ApplicationPause(true);
         var resume = Wait<ResumePlayUI>(2);
         Assert.Empty(Tiles());
-        resume.onPlayButtonClick();
+        resume.playButton.onClick.Invoke();
         Until(() => Tiles().Length == 1, 2);
         var preview = Tiles()[0];
         var y = preview.transform.position.y;
@@ -274,7 +274,7 @@ public class PlayJobsTests
         try
         {
             var gameUi = StartSong(10001);
-            PlayThenMiss(() => catchGift ? gifts > 0 : gameUi.stars[0].gameObject.activeSelf).onSkipButtonClick();
+            PlayThenMiss(() => catchGift ? gifts > 0 : gameUi.stars[0].gameObject.activeSelf).noButton.onClick.Invoke();
             Facade.UserService.Get().luckyAdShowCount = luckyAdShowCount; // the game overs before this one
             return gameUi;
         }
@@ -308,7 +308,7 @@ public class PlayJobsTests
         Assert.Equal(int.Parse(gameUi.scoreText.text), Facade.UserSongRecordService.GetBySongId(10001).score);
         Assert.False(over.videoButton.gameObject.activeSelf); // lucky time has paid this game's ad
 
-        over.onBackButtonClick();
+        over.backBtn.onClick.Invoke();
         Wait<Home>(10);
         Until(() => !over, 5);
     }
@@ -329,7 +329,7 @@ public class PlayJobsTests
         Assert.Equal(coins + GameConfig.GameOverCenterAdReward, Facade.UserService.Get().coin);
         Assert.Equal("+ " + (int.Parse(paid.Substring(2)) + GameConfig.GameOverCenterAdReward), over.coinText.text);
 
-        over.onReplayButtonClick();
+        over.replayBtn.onClick.Invoke();
         Assert.Equal(Facade.SongService.GetSongVoBySongId(10001).showName, Wait<PreparePlayUI>(10).songName.text);
     }
 
@@ -374,7 +374,7 @@ public class PlayJobsTests
         Facade.UserService.IncreaseLife(-Facade.UserService.Get().life);
         WindowManager.PlaySingleGame(10001);
         var prepare = Wait<PreparePlayUI>();
-        prepare.onPlayButtonClick();
+        prepare.playButton.onClick.Invoke();
         Engine.Run(null, 5, false);
         Assert.True(prepare && Tiles().Length == 0 && Facade.UserService.Get().life == 0);
 
@@ -412,9 +412,9 @@ public class PlayJobsTests
         var closed = new System.Collections.Generic.HashSet<Object>();
         Until(() =>
         {
-            foreach (var sign in Object.FindObjectsOfType<Sign>().Where(closed.Add)) sign.CloseWindow();
-            foreach (var cat in Object.FindObjectsOfType<CatRandomWindow>().Where(closed.Add)) cat.CloseWindow();
-            foreach (var unlock in Object.FindObjectsOfType<LevelUnlockPage>().Where(closed.Add)) unlock.Close();
+            foreach (var sign in Object.FindObjectsOfType<Sign>().Where(closed.Add)) GameServerFixture.Press(sign, "CloseBtn");
+            foreach (var cat in Object.FindObjectsOfType<CatRandomWindow>().Where(closed.Add)) GameServerFixture.Press(cat, "CloseBtn");
+            foreach (var unlock in Object.FindObjectsOfType<LevelUnlockPage>().Where(closed.Add)) GameServerFixture.Press(unlock, "CloseBtn");
             return !home.mask.activeSelf;
         }, 20);
         Assert.Equal(16, arrived);

@@ -141,19 +141,18 @@ public class ServiceJobsTests
         {
             var coin = Facade.CoinService.Get();
             int chances = coin.ownedWatchAdCount;
-            var getCoins = WatchAdIn<GetCoins>("GetCoins", w => w.AdVideoBtnClick(null), () => Coins, Pay(GameConfig.WatchCoinAdReward, coin.watchAdCount));
+            var getCoins = WatchAdIn<GetCoins>("GetCoins", w => GameServerFixture.Press(w, "VideoBtn"), () => Coins, Pay(GameConfig.WatchCoinAdReward, coin.watchAdCount));
             Assert.Equal((chances - 1).ToString(), home.GetComponentInChildren<HomeRewardButton>().canWatchCount.text);
 
-            var getPower = WatchAdIn<GetPower>("GetPower", w => w.AdVideoBtnClick(null), () => Player.life, GameConfig.WatchEnergyAdRecover);
+            var getPower = WatchAdIn<GetPower>("GetPower", w => GameServerFixture.Press(w, "VideoBtn"), () => Player.life, GameConfig.WatchEnergyAdRecover);
             Assert.Equal(Player.life + "/" + GameConfig.MaxEnergy, getPower.heartText.text);
 
             var food = Facade.CatFoodService.Get();
             chances = food.ownedWatchAdCount;
-            var getCatFood = WatchAdIn<GetCatFood>("GetCatFood", w => w.ClickWatchAd(), () => Player.catFood, Pay(GameConfig.WatchCatFoodAdReward, food.watchAdCount));
+            var getCatFood = WatchAdIn<GetCatFood>("GetCatFood", w => GameServerFixture.Press(w, "VideoBtn"), () => Player.catFood, Pay(GameConfig.WatchCatFoodAdReward, food.watchAdCount));
             Assert.Equal((chances - 1).ToString(), getCatFood.timesText.text);
-            getCoins.CloseWindow();
-            getPower.CloseWindow();
-            getCatFood.CloseWindow();
+            foreach (var w in new WindowBase[] { getCoins, getPower, getCatFood })
+                GameServerFixture.Press(w, "CloseBtn");
             Engine.Run(() => !getCoins && !getPower && !getCatFood, 5, false);
         }
         finally { Leave(home); }
@@ -297,12 +296,12 @@ public class ServiceJobsTests
         int food = Player.catFood;
         var window = ShowCatDetail(mine);
         Assert.Equal(mine.showName, window.catName.text);
-        window.LevelUpBtnClick();
+        GameServerFixture.Press(window, "LevelUpBtn");
         Assert.Equal(level + 1, Facade.UserCatService.GetByCatId(mine.id).level);
         Assert.Equal(food - model.levelUpNeedCatFood[level - 1], Player.catFood);
         Assert.Equal(("Lv" + (level + 1), model.levelUpNeedCatFood[level].ToString(), "+" + model.levelUpScoreAddition[level] + "%"),
             (window.catCurrentLevel.text, window.levelUpNeed.text, window.catAddition.text));
-        window.CloseWindow();
+        GameServerFixture.Press(window, "CloseBtn");
 
         // a cat won from gift-box pieces: enough pieces make the whole cat
         var won = Cats.ListCats().Where(c => c.pieceCount > 0 && !Owns(c.id, ItemType.Cat)).OrderByDescending(c => c.triggerStar).First();
@@ -313,11 +312,11 @@ public class ServiceJobsTests
         try
         {
             window = ShowCatDetail(Cats.GetCatVoById(won.id));
-            window.UseBtnClick();
+            GameServerFixture.Press(window, "UseBtn");
             Assert.Equal((won.id, won.id), (Player.catId, CatManager.CurrentCat.cat.id));
             Assert.Equal(won.id, Cats.ListAllCatVo().Single(c => c.isUsing).id);
             Assert.True(window.usingBtn.activeSelf && !window.useBtn.activeSelf);
-            window.CloseWindow();
+            GameServerFixture.Press(window, "CloseBtn");
             Engine.Run(() => !window, 5, false);
         }
         finally
@@ -392,7 +391,7 @@ public class ServiceJobsTests
             var window = (CatRandomWindow)WindowManager.Show("CatRandomWindow", 0.8f);
             Engine.Step();
             Assert.Equal(Cats.GetCatVoById(cat.id).showName, window.catName.text);
-            window.FeedBtnClick();
+            GameServerFixture.Press(window, "FeedBtn");
             Assert.Equal(food - GameConfig.CatFoodInitialAmount, Player.catFood);
             Assert.True(Facade.UserCatService.GetByCatId(cat.id).favor > favor);
             Assert.True(visits.Get().triggerCat == null && hidden);

@@ -122,9 +122,9 @@ namespace EvroVan.UI.Setting
             starCount.GetComponent<Text>().text = string.Empty + userService.Get().star;
             songCount.GetComponent<Text>().text = string.Empty + itemOwnService.ListItemsByType(ItemType.Song).Count;
             catCount.GetComponent<Text>().text = string.Empty + itemOwnService.ListItemsByType(ItemType.Cat).Count;
-            showPlayFX.GetComponentsInChildren<Text>()[1].text = string.Empty + GameConfig.ShowPlayFX;
-            showPlayCat.GetComponentsInChildren<Text>()[1].text = string.Empty + GameConfig.ShowPlayCat;
-            adResolve.GetComponentsInChildren<Text>()[1].text = AdDevModeManager.GetStatusString();
+            showPlayFX.GetComponentsInChildren<Text>(true)[1].text = string.Empty + GameConfig.ShowPlayFX;
+            showPlayCat.GetComponentsInChildren<Text>(true)[1].text = string.Empty + GameConfig.ShowPlayCat;
+            adResolve.GetComponentsInChildren<Text>(true)[1].text = AdDevModeManager.GetStatusString();
             GameEvent.OnLanguageChanged.AddListener(OnLanguageChange);
             UpdateSoundUI();
             UpdateLanguageUI();
@@ -197,6 +197,7 @@ namespace EvroVan.UI.Setting
 
         public void TestBtnsTenClick()
         {
+            if (++count == 10) ShowTestBtns();
         }
         private void ShowTestBtns()
         {
