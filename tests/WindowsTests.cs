@@ -17,9 +17,14 @@ using EvroVan.UI.Rule;
 using EvroVan.UI.Setting;
 using EvroVan.UI.Controller;
 using EvroVan.UI.SongList.Item;
+using Elvinex.Util;
+using EvroVan.Enumeration;
+using EvroVan.Model;
 using UnityEngine;
+using UnityEngine.EventSystems;
 using UnityEngine.UI;
 using Xunit;
+using static EvroVan.Common.Constant;
 
 public class WindowsTests
 {
@@ -98,6 +103,95 @@ public class WindowsTests
             WindowManager.ClearAllWindows(false); // the tests after this one meet no window of this one
             WindowManager.HideLoading();
             Engine.Step();
+        }
+    }
+
+    [Fact]
+    public void GuestSettingsOfferLoginAndTheTenthPressShowsTheTestButtons()
+    {
+        GameServerFixture.BootGame();
+        var me = Facade.UserInfoService.Get();
+        if (me?.type == UserType.normal)
+            Facade.UserInfoService.clearUserInfo(); // as a guest sees the page
+        var page = (Setting)WindowManager.Show("SettingPage");
+        try
+        {
+            Engine.Step();
+            Assert.True(page.loginBtn.activeSelf && !page.logoutBtn.activeSelf && !page.nicknameText.gameObject.activeSelf);
+            var testButtons = new[] { page.showPlayCat, page.showPlayFX, page.adResolve, page.clearUserData, page.addCatFood, page.addCoin, page.addLife, page.addStar };
+            for (int i = 0; i < 9; i++)
+                GameServerFixture.Press(page, "VersionInfo");
+            Assert.DoesNotContain(testButtons, b => b.activeSelf);
+            GameServerFixture.Press(page, "VersionInfo");
+            Assert.All(testButtons, b => Assert.True(b.activeSelf));
+        }
+        finally
+        {
+            if (me?.type == UserType.normal)
+                Facade.UserInfoService.SaveUserInfo(me);
+            page.Remove();
+        }
+    }
+
+    [Fact]
+    public void ALanguagePickedInTheLanguageWindowRenamesSongsAndCats()
+    {
+        GameServerFixture.BootGame();
+        var (language, song, cat) = (Facade.UserService.Get().language, Facade.SongService.GetSongVoBySongId(10001), Facade.CatService.ListAllCatVo()[0]);
+        var (songName, catName) = (song.showName, cat.showName);
+        var window = WindowManager.Show("LanguageWindow");
+        Engine.Step();
+        LanguageItem Item(string code) => window.GetComponentsInChildren<LanguageItem>().Single(i => i.code.GetComponent<Text>().text == code);
+        try
+        {
+            Assert.Equal(Language.AllLanguageList.Count, window.GetComponentsInChildren<LanguageItem>().Length);
+            Item(language == "zh-CN" ? "en" : "zh-CN").GetComponent<Button>().onClick.Invoke();
+            Assert.True(song.showName != songName && cat.showName != catName, $"{song.showName}, {cat.showName}");
+        }
+        finally
+        {
+            Item(language).GetComponent<Button>().onClick.Invoke();
+            window.Remove();
+        }
+        Assert.Equal((songName, catName), (song.showName, cat.showName));
+    }
+
+    [Fact]
+    public void GameOverAndReviveShowTheStarsOfTheGame()
+    {
+        GameServerFixture.BootGame();
+        var over = (GameOverUI)WindowManager.Show("GameOverUI");
+        over.updateData(Facade.SongService.GetSongVoBySongId(10001), 100, 2, 10);
+        var revive = (ReviveUI)WindowManager.Show("ReviveUI");
+        revive.setData(10001, int.MaxValue, 2, new int[5]);
+        Engine.Run(null, 5f, false);
+        Assert.Equal(2, over.lightStars.Count(s => s.gameObject.activeSelf));
+        Assert.Equal(new[] { false, false, true, false, false }, revive.starTips.Select(t => t.gameObject.activeSelf));
+        Assert.Equal(3, revive.nextStarTipsImageGroup.Count(s => s.gameObject.activeSelf));
+        WindowManager.ClearAllWindows(false);
+        Engine.Step();
+    }
+
+    [Fact]
+    public void ALaterSignInDayCannotBeClaimedToday()
+    {
+        GameServerFixture.BootGame();
+        var saved = Facade.CheckInService.Get();
+        Facade.CheckInService.SaveCheckIn(new CheckIn { lastCheckInTimestamp = TimeUtil.GetDayMinTimestampByOffsetDay(-1) + 1000, totalCheckInCount = 7 });
+        var sign = (Sign)WindowManager.Show("Sign");
+        try
+        {
+            Engine.Step();
+            var (today, later) = (sign.signItems[0].GetComponent<Button>(), sign.signItems[1].GetComponent<Button>());
+            Assert.True(today.interactable && !later.interactable);
+            later.OnPointerClick(new PointerEventData(null));
+            Assert.False(Facade.CheckInService.IsCheckIn());
+            Assert.Equal(7, Facade.CheckInService.Get().totalCheckInCount);
+        }
+        finally
+        {
+            Facade.CheckInService.SaveCheckIn(saved);
+            sign.Remove();
         }
     }
 
