@@ -570,4 +570,18 @@ public class ServiceJobsTests
         finally { Users.SaveUser(Copy(saved.createTimestamp, firstToday ? Yesterday : Now)); }
         Assert.Equal(firstToday, Users.IsTodayFirstLogin());
     }
+
+    [Fact]
+    public void APlayWithMorePointsAndFewerStarsKeepsTheBestRecordAndTheTotalStars()
+    {
+        var songId = Songs.ListAllSongVo()[0].id;
+        UserSongRecord Record() => Facade.UserSongRecordService.GetBySongId(songId);
+        int score = (Record()?.score ?? 0) + 1, star = Math.Max(Record()?.star ?? 0, 1);
+        Facade.PlaySongLogService.Play(songId, score, star);
+        int stars = Player.star;
+        Facade.PlaySongLogService.Play(songId, score + 1, star - 1);
+        Assert.Equal((score + 1, star), (Record().score, Record().star));
+        Facade.PlaySongLogService.Play(songId, score + 2, star);
+        Assert.Equal(stars, Player.star);
+    }
 }

@@ -98,8 +98,8 @@ namespace EvroVan.Service.Impl
                 songService.UpdateSongVoStar(userSongRecord.songId, userSongRecord.star);
             }
 
-            old.score = userSongRecord.score;
-            old.star = userSongRecord.star;
+            old.score = System.Math.Max(old.score, userSongRecord.score);
+            old.star = System.Math.Max(old.star, userSongRecord.star);
             SyncStorage();
         }
 
