@@ -296,6 +296,55 @@ public class NetworkTests : IClassFixture<NetworkTests.BootedGame>
         }
     }
 
+    [Fact]
+    public void PkGameOverPageShowsARoomOfFewerThanFour()
+    {
+        SignInAsGuest();
+        var errors = new List<string>();
+        UnityEngine.Application.LogCallback onLog = (msg, stack, type) => { if (type == UnityEngine.LogType.Exception) errors.Add(msg); };
+        bool entered = false, allReady = false, started = false, over = false;
+        UnityEngine.Events.UnityAction onEnter = () => entered = true, onStart = () => started = true, onOver = () => over = true;
+        UnityEngine.Events.UnityAction<PkAllReadyData> onAllReady = _ => allReady = true;
+        PkEvent.enterRoom.AddListener(onEnter);
+        PkEvent.allReady.AddListener(onAllReady);
+        PkEvent.gameStart.AddListener(onStart);
+        PkEvent.gameOver.AddListener(onOver);
+        UnityEngine.Application.logMessageReceived += onLog;
+        var pk = Facade.PkModeService;
+        EvroVan.UI.Game.PkGameOverPage page = null;
+        try
+        {
+            pk.ConnectPkServer(_ => { });
+            RunUntil(() => pk.GetIsHasLogin());
+            pk.SEnterRoom(); // alone in the room: the client fills it with three players of its own
+            RunUntil(() => entered);
+            pk.SReady();
+            RunUntil(() => allReady);
+            pk.SLoadingComplete();
+            RunUntil(() => started);
+            pk.SGameOver(true);
+            RunUntil(() => over);
+
+            page = (EvroVan.UI.Game.PkGameOverPage)WindowManager.Show("PkGameOverPage", 0.5f); // as PkGameUI does
+            UnityEngine.Engine.Step();
+            Assert.Empty(errors);
+            Assert.Equal("+" + pk.GetSettlementData().cup, page.getCupNumText.text);
+            Assert.Equal(pk.GetPkGameOverRinkingData().Select(u => u.nickname),
+                page.rankingItem.Select(item => item.transform.Find("NameText").GetComponent<UnityEngine.UI.Text>().text));
+        }
+        finally
+        {
+            UnityEngine.Application.logMessageReceived -= onLog;
+            PkEvent.enterRoom.RemoveListener(onEnter);
+            PkEvent.allReady.RemoveListener(onAllReady);
+            PkEvent.gameStart.RemoveListener(onStart);
+            PkEvent.gameOver.RemoveListener(onOver);
+            if (page) page.Remove();
+            pk.SExitRoom();
+            pk.DisConnectPkServer();
+        }
+    }
+
     /// <summary>Another player in the PK room, speaking the room protocol straight to the server.</summary>
     sealed class RoomBot : IDisposable
     {

@@ -258,6 +258,7 @@ namespace EvroVan.Service.Impl {
                     score = 0,
                     nickname = "unKnow"
                 };
+                PkHeadImgManager.LoadRemoteHeadImg(pkUserData.avatarUrl, pkUserData.userId, pkUserData.catId);
                 dRoomUserData[pkUserData.userId] = pkUserData;
             }
         }
