@@ -17,6 +17,8 @@ using EvroVan.UI.Rule;
 using EvroVan.UI.Setting;
 using EvroVan.UI.Controller;
 using EvroVan.UI.SongList.Item;
+using EvroVan.UI.Skin;
+using EvroVan.Enumeration;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
@@ -106,4 +108,59 @@ public class WindowsTests
         type.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic)
             .Where(f => (f.IsPublic || f.IsDefined(typeof(SerializeField))) && !f.IsDefined(typeof(NonSerializedAttribute)) && !f.IsDefined(typeof(HideInInspector)))
             .Where(f => typeof(UnityEngine.Object).IsAssignableFrom(f.FieldType.IsArray ? f.FieldType.GetElementType() : f.FieldType));
+
+    // The skin shop lives in a scene: the test does the scene's part (the scroll view and its two prefabs).
+    [Fact]
+    public void SkinShopListsTheGamesThemesAndBuysOneFromItsItem()
+    {
+        GameServerFixture.BootGame();
+        var facade = EvroVan.Common.Constant.Facade;
+        GameObject Child(GameObject parent, string name, bool active = true)
+        {
+            var go = new GameObject(name);
+            go.transform.SetParent(parent.transform);
+            go.SetActive(active);
+            return go;
+        }
+        var canvas = new GameObject("Canvas", typeof(Canvas));
+        var prefabs = Child(canvas, "Prefabs", false);
+        var item = Child(prefabs, "ThemeItem").AddComponent<ThemeItem>();
+        (item.previewImage, item.buyBtn, item.useBtn, item.usingBtn, item.getBtn) =
+            (Child(item.gameObject, "Preview"), Child(item.gameObject, "Buy"), Child(item.gameObject, "Use"), Child(item.gameObject, "Using"), Child(item.gameObject, "Get"));
+        item.previewImage.AddComponent<Image>();
+        Child(item.buyBtn, "Text").AddComponent<Text>();
+        var congratulation = Child(prefabs, "Congratulation").AddComponent<CongratulationToGetNewSkin>();
+        (congratulation.bgLight, congratulation.okBtn, congratulation.themeImg) = (Child(congratulation.gameObject, "Light").AddComponent<Image>(),
+            Child(congratulation.gameObject, "Ok").AddComponent<Button>(), Child(congratulation.gameObject, "Theme").AddComponent<Image>());
+        item.getNewThemePrefab = congratulation.gameObject;
+        var shop = Child(canvas, "ThemeScrollView").AddComponent<ThemeScrollViewCtrl>();
+        (shop.content, shop.ThemeItemPrefab) = (Child(shop.gameObject, "Content"), item.gameObject);
+        int using0 = facade.UserService.Get().themeId;
+        try
+        {
+            Engine.Step();
+            var rows = shop.content.GetComponentsInChildren<ThemeItem>();
+            Assert.Equal(ThemeManager.instance.themes.Select(t => t.id), rows.Select(r => r.getThemeItemId(r)));
+            var theme = facade.ThemeService.ListThemes().First(t => t.price > 0 && !facade.ItemOwnService.IsItemOwned(t.id, ItemType.Theme));
+            var row = rows.Single(r => r.getThemeItemId(r) == theme.id);
+            Assert.Equal(ThemeBtnState.Buy, row.getThemeItemType(row));
+            Assert.Equal(theme.price.ToString(), row.buyBtn.GetComponentInChildren<Text>().text);
+
+            facade.UserService.IncreaseCoin(theme.price + 1); // the item buys with more coins than the price
+            int coins = facade.UserService.Get().coin;
+            row.buyBtnOnClick();
+            Assert.True(facade.ItemOwnService.IsItemOwned(theme.id, ItemType.Theme));
+            Assert.Equal(coins - theme.price, facade.UserService.Get().coin);
+            Assert.True(row.getThemeItemType(row) == ThemeBtnState.Use && row.useBtn.activeSelf && !row.buyBtn.activeSelf);
+            Assert.Single(canvas.GetComponentsInChildren<CongratulationToGetNewSkin>());
+            row.useBtnOnClick();
+            Assert.Equal(theme.id, facade.UserService.Get().themeId);
+        }
+        finally
+        {
+            facade.UserService.SetThemeId(using0);
+            UnityEngine.Object.Destroy(canvas);
+            Engine.Step();
+        }
+    }
 }

@@ -34,6 +34,7 @@ namespace EvroVan.UI.Skin
         {
             previewImage.GetComponent<Image>().sprite = data.PreviewImage;
             id = data.id;
+            cost = Facade.ThemeService.GetThemeById(id).price;
             if (id == userService.Get().themeId)
             {
                 btnState = ThemeBtnState.Using;

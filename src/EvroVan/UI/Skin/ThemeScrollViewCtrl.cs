@@ -18,6 +18,7 @@ namespace EvroVan.UI.Skin
         private void Awake()
         {
             _itemOwnService = Facade.ItemOwnService;
+            themes = ThemeManager.instance.themes;
         }
 
         private void Start()

@@ -29,7 +29,7 @@ namespace EvroVan.UI.Skin
         private void Awake()
         {
             itemOwnService = Facade.ItemOwnService;
-            themes = new List<ThemeResource>();
+            themes = ThemeManager.instance.themes;
             listView.OnSelectChange.AddListener(OnListSelectChange);
         }
 
