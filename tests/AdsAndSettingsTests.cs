@@ -342,6 +342,34 @@ public class AdsAndSettingsTests : IDisposable
         Assert.False(window);
         Assert.Equal((coin + 120, food + 30), (Facade.UserService.Get().coin, Facade.UserService.Get().catFood));
     }
+
+    [Fact]
+    public void RewardedAdsPlayOneAfterAnotherWhateverThePlatformOrder()
+    {
+        var keys = Private<List<AdPlatformKey>>("rewardedPlatformKeys");
+        var shipped = keys.ToList();
+        try
+        {
+            // the platforms as an ad_key_android.json ordered vungle, facebook, ... (then facebook, vungle, ...) gives them
+            foreach (var order in new[] { new[] { AdPlatform.VUNGLE, AdPlatform.FACEBOOK }, new[] { AdPlatform.FACEBOOK, AdPlatform.VUNGLE } })
+            {
+                var first = order.Select(p => shipped.Single(k => k.platform == p)).ToList();
+                keys.Clear();
+                keys.AddRange(first.Concat(shipped.Except(first)));
+                for (int i = 0; i < 2 * keys.Count; i++)
+                {
+                    var results = Collect(AdSDKManager.Instance.ShowRewarded);
+                    RunUntil(() => results.Contains(AdShowResult.Success) || results.Contains(AdShowResult.Failed), 25f);
+                    Assert.True(results.Last() == AdShowResult.Success, $"rewarded ad {i + 1} of the order {string.Join(",", keys.Select(k => k.platform))}: {string.Join(",", results)}");
+                }
+            }
+        }
+        finally
+        {
+            keys.Clear();
+            keys.AddRange(shipped);
+        }
+    }
 }
 
 // The Facebook test screen starts the services again (Constant.Init), as a screen of its own would: it runs after

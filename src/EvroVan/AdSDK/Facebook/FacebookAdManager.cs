@@ -75,13 +75,6 @@ namespace EvroVan.AdSDK.Facebook
                 Debug.LogFormat("FacebookAdManager  正在预加载广告， adKey: {0}", adKey);
                 ad.RequestAd(adLoadCallback);
             }
-            else if (ad.loadState == SingleAdLoadState.LoadSuccess)
-            {
-                Debug.LogFormat("FacebookAdManager  拿到预加载成功的广告返回， adKey: {0}， 当前状态：{1}", adKey,
-                    ad.loadState);
-                ad.loadState = SingleAdLoadState.Owned;
-                adLoadCallback?.Invoke(SingleAdLoadState.LoadSuccess);
-            }
             else
             {
                 Debug.LogFormat("FacebookAdManager  不加载广告返回， adKey: {0}， 当前状态：{1}", adKey,

@@ -239,19 +239,19 @@ namespace EvroVan.AdSDK.Vungle
                 }
                 if (placementId.Equals(interstitialKey))
                 {
+                    interstitialLoadState = SingleAdLoadState.LoadFail;
                     if (_rewarded)
                         interstitialShowCallback?.Invoke(AdShowResult.Success);
                     else
                         interstitialShowCallback?.Invoke(AdShowResult.Skip);
-                    interstitialLoadState = SingleAdLoadState.LoadFail;
                 }
                 if (placementId.Equals(rewardKey))
                 {
+                    rewardLoadState = SingleAdLoadState.LoadFail;
                     if (_rewarded)
                         rewardShowCallback?.Invoke(AdShowResult.Success);
                     else
                         rewardShowCallback?.Invoke(AdShowResult.Skip);
-                    rewardLoadState = SingleAdLoadState.LoadFail;
                 }
             };
 
