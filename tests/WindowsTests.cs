@@ -196,18 +196,11 @@ public class WindowsTests
         }
     }
 
-    // Serialized fields holding engine objects (or arrays of them), as Unity's serializer sees them.
-    static IEnumerable<FieldInfo> SerializedObjectFields(Type type) =>
-        type.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic)
-            .Where(f => (f.IsPublic || f.IsDefined(typeof(SerializeField))) && !f.IsDefined(typeof(NonSerializedAttribute)) && !f.IsDefined(typeof(HideInInspector)))
-            .Where(f => typeof(UnityEngine.Object).IsAssignableFrom(f.FieldType.IsArray ? f.FieldType.GetElementType() : f.FieldType));
-
     // The skin shop lives in a scene: the test does the scene's part (the scroll view and its two prefabs).
     [Fact]
     public void SkinShopListsTheGamesThemesAndBuysOneFromItsItem()
     {
         GameServerFixture.BootGame();
-        var facade = EvroVan.Common.Constant.Facade;
         GameObject Child(GameObject parent, string name, bool active = true)
         {
             var go = new GameObject(name);
@@ -228,32 +221,38 @@ public class WindowsTests
         item.getNewThemePrefab = congratulation.gameObject;
         var shop = Child(canvas, "ThemeScrollView").AddComponent<ThemeScrollViewCtrl>();
         (shop.content, shop.ThemeItemPrefab) = (Child(shop.gameObject, "Content"), item.gameObject);
-        int using0 = facade.UserService.Get().themeId;
+        int using0 = Facade.UserService.Get().themeId;
         try
         {
             Engine.Step();
             var rows = shop.content.GetComponentsInChildren<ThemeItem>();
             Assert.Equal(ThemeManager.instance.themes.Select(t => t.id), rows.Select(r => r.getThemeItemId(r)));
-            var theme = facade.ThemeService.ListThemes().First(t => t.price > 0 && !facade.ItemOwnService.IsItemOwned(t.id, ItemType.Theme));
+            var theme = Facade.ThemeService.ListThemes().First(t => t.price > 0 && !Facade.ItemOwnService.IsItemOwned(t.id, ItemType.Theme));
             var row = rows.Single(r => r.getThemeItemId(r) == theme.id);
             Assert.Equal(ThemeBtnState.Buy, row.getThemeItemType(row));
             Assert.Equal(theme.price.ToString(), row.buyBtn.GetComponentInChildren<Text>().text);
 
-            facade.UserService.IncreaseCoin(theme.price + 1); // the item buys with more coins than the price
-            int coins = facade.UserService.Get().coin;
+            Facade.UserService.IncreaseCoin(theme.price + 1); // the item buys with more coins than the price
+            int coins = Facade.UserService.Get().coin;
             row.buyBtnOnClick();
-            Assert.True(facade.ItemOwnService.IsItemOwned(theme.id, ItemType.Theme));
-            Assert.Equal(coins - theme.price, facade.UserService.Get().coin);
+            Assert.True(Facade.ItemOwnService.IsItemOwned(theme.id, ItemType.Theme));
+            Assert.Equal(coins - theme.price, Facade.UserService.Get().coin);
             Assert.True(row.getThemeItemType(row) == ThemeBtnState.Use && row.useBtn.activeSelf && !row.buyBtn.activeSelf);
             Assert.Single(canvas.GetComponentsInChildren<CongratulationToGetNewSkin>());
             row.useBtnOnClick();
-            Assert.Equal(theme.id, facade.UserService.Get().themeId);
+            Assert.Equal(theme.id, Facade.UserService.Get().themeId);
         }
         finally
         {
-            facade.UserService.SetThemeId(using0);
+            Facade.UserService.SetThemeId(using0);
             UnityEngine.Object.Destroy(canvas);
             Engine.Step();
         }
     }
+
+    // Serialized fields holding engine objects (or arrays of them), as Unity's serializer sees them.
+    static IEnumerable<FieldInfo> SerializedObjectFields(Type type) =>
+        type.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic)
+            .Where(f => (f.IsPublic || f.IsDefined(typeof(SerializeField))) && !f.IsDefined(typeof(NonSerializedAttribute)) && !f.IsDefined(typeof(HideInInspector)))
+            .Where(f => typeof(UnityEngine.Object).IsAssignableFrom(f.FieldType.IsArray ? f.FieldType.GetElementType() : f.FieldType));
 }
