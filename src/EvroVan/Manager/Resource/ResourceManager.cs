@@ -35,9 +35,8 @@ namespace EvroVan.Manager.Resource
             }
 
             init = true;
-            // Manifests are read before the update starts, so this run's choices reflect downloads
-            // saved by earlier runs.
-            ReadResourceVersion();
+            // Manifests were read before the update starts (GameManager._init, before the configs
+            // load), so this run's choices reflect downloads saved by earlier runs.
             UpdateResource();
         }
 
