@@ -106,8 +106,13 @@ public static class GameServerFixture
         Engine.Run(null, 1f);
     }
 
-    /// <summary>A user's press on the button at that path under the window, as the view wires it.</summary>
-    public static void Press(Component window, string path) => window.transform.Find(path).GetComponent<UnityEngine.UI.Button>().onClick.Invoke();
+    /// <summary>A user's press on the button at that path under the window, as the view wires it: it must be on screen and interactable.</summary>
+    public static void Press(Component window, string path)
+    {
+        var button = window.transform.Find(path).GetComponent<UnityEngine.UI.Button>();
+        Assert.True(button.IsActive() && button.IsInteractable(), path + " cannot be pressed");
+        button.OnPointerClick(new UnityEngine.EventSystems.PointerEventData(null));
+    }
 
     public static void RunUntil(Func<bool> done, float seconds = 10f, bool realTime = true)
     {

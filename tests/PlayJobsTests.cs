@@ -296,7 +296,7 @@ public class PlayJobsTests
         Assert.Equal(catFood + box.giftBoxCount * GameConfig.GiftRewardGetCatFoodNum, user.catFood);
         box.boxBtn.onClick.Invoke();
         Until(() => box.RewardParent.GetComponentInChildren<GameOverAdRewardItem>(), 5);
-        box.closeBtn.onClick.Invoke();
+        GameServerFixture.Press(box, "CloseBtn");
 
         var lucky = Wait<LuckyTimeUI>(5);
         lucky.SeeAdToOpenBtn.onClick.Invoke();

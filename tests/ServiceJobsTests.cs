@@ -144,7 +144,8 @@ public class ServiceJobsTests
             var getCoins = WatchAdIn<GetCoins>("GetCoins", w => GameServerFixture.Press(w, "VideoBtn"), () => Coins, Pay(GameConfig.WatchCoinAdReward, coin.watchAdCount));
             Assert.Equal((chances - 1).ToString(), home.GetComponentInChildren<HomeRewardButton>().canWatchCount.text);
 
-            var getPower = WatchAdIn<GetPower>("GetPower", w => GameServerFixture.Press(w, "VideoBtn"), () => Player.life, GameConfig.WatchEnergyAdRecover);
+            Users.IncreaseLife(GameConfig.MaxEnergy - GameConfig.WatchEnergyAdRecover - Player.life); // the ad is offered below full energy
+            var getPower = WatchAdIn<GetPower>("GetPower", w => GameServerFixture.Press(w, "NotFull/VideoBtn"), () => Player.life, GameConfig.WatchEnergyAdRecover);
             Assert.Equal(Player.life + "/" + GameConfig.MaxEnergy, getPower.heartText.text);
 
             var food = Facade.CatFoodService.Get();
@@ -488,7 +489,7 @@ public class ServiceJobsTests
         Assert.Equal(rules.Select((r, i) => (Title(i), r.coin.ToString())), Rows().Select(r => (r.titleBig.text, r.coinNum.text)));
         Assert.Equal(PkConfig.WinCupRewards.Take(4).Select(n => n > 0 ? "+" + n : n.ToString()),
             new[] { page.winReward1St.text, page.winReward2Nd.text, page.winReward3Th.text, page.winReward4Th.text });
-        page.Remove();
+        GameServerFixture.Press(page, "CloseBtn");
         Engine.Run(() => !page, 5, false);
     }
 

@@ -173,6 +173,48 @@ public class WindowsTests
         Engine.Step();
     }
 
+    // What a window's code switches on only later is off when it opens: markers of days not reached, the ad at full
+    // energy, loading buttons, the gift box's ad and close buttons before it opens; ReviveUI shows the points left.
+    [Fact]
+    public void WindowsShowOnlyWhatTheirCodeHasSwitchedOn()
+    {
+        GameServerFixture.BootGame();
+        var (checkIn, life, records) = (Facade.CheckInService.Get(), Facade.UserService.Get().life, Facade.UserSongRecordService.MapAllUserSongRecord());
+        try
+        {
+            Facade.CheckInService.SaveCheckIn(new CheckIn { lastCheckInTimestamp = TimeUtil.GetDayMinTimestampByOffsetDay(-1) + 1000, totalCheckInCount = 3 });
+            var sign = (Sign)WindowManager.Show("Sign");
+            Facade.UserService.IncreaseLife(GameConfig.MaxEnergy + 1 - life);
+            var power = (GetPower)WindowManager.Show("GetPower");
+            Facade.UserSongRecordService.SaveAll(new Dictionary<int, UserSongRecord>(records) { [10001] = new UserSongRecord { songId = 10001, score = 1000 } });
+            var revive = (ReviveUI)WindowManager.Show("ReviveUI");
+            revive.setData(10001, 871, 2, new int[5]);
+            var over = (GameOverUI)WindowManager.Show("GameOverUI");
+            over.updateData(Facade.SongService.GetSongVoBySongId(10001), 100, 2, 10, haveShowLuckTimeUI: true);
+            var box = (GameOverAdRewardUI)WindowManager.Show("AdRewardPage");
+            box.SetData(1);
+            Engine.Step();
+
+            string Mark(GameObject on, char c) => on.activeInHierarchy ? c.ToString() : "-";
+            Assert.Equal("S-- S-- S-- -IL --- --- ---", string.Join(" ", sign.signItems.Select(d => Mark(d.signed, 'S') + Mark(d.signin, 'I') + Mark(d.sunlight, 'L'))));
+            Assert.True(power.full.activeInHierarchy && !power.transform.GetComponentsInChildren<Button>().Any(b => b.name == "VideoBtn"));
+            Assert.False(revive.reviveLoadingButton.gameObject.activeInHierarchy);
+            Assert.Equal("129", revive.panlText.text);
+            var shown = revive.GetComponentsInChildren<Text>().Select(t => t.text).ToList();
+            Assert.DoesNotContain(shown, t => t.Contains("[$1]") || Enumerable.Range(1, 5).Any(i => t == Facade.LanguageService.GetBaseShowName("NewRecordTip" + i)));
+            Assert.False(over.videoButton.gameObject.activeInHierarchy || over.videoLoadingBtn.gameObject.activeInHierarchy);
+            Assert.False(box.closeBtn.gameObject.activeInHierarchy || box.getAdRewardBtn.gameObject.activeInHierarchy || box.doubleBoxTextGObj.activeInHierarchy);
+        }
+        finally
+        {
+            Facade.CheckInService.SaveCheckIn(checkIn);
+            Facade.UserService.IncreaseLife(life - Facade.UserService.Get().life);
+            Facade.UserSongRecordService.SaveAll(records);
+            WindowManager.ClearAllWindows(false);
+            Engine.Step();
+        }
+    }
+
     [Fact]
     public void ALaterSignInDayCannotBeClaimedToday()
     {
