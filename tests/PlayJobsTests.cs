@@ -299,7 +299,7 @@ public class PlayJobsTests
         GameServerFixture.Press(box, "CloseBtn");
 
         var lucky = Wait<LuckyTimeUI>(5);
-        lucky.SeeAdToOpenBtn.onClick.Invoke();
+        GameServerFixture.Press(lucky, "SeeAdToOpenBtn");
         var over = Wait<GameOverUI>(15, realTime: true);
         var starCoins = GameConfig.GameOverStarReward[over.totalStarNum - 1];
         Assert.Equal("+ " + (starCoins + GameConfig.GameOverLuckyAdReward), over.coinText.text);
