@@ -199,7 +199,7 @@ public class WindowsTests
             Assert.Equal("S-- S-- S-- -IL --- --- ---", string.Join(" ", sign.signItems.Select(d => Mark(d.signed, 'S') + Mark(d.signin, 'I') + Mark(d.sunlight, 'L'))));
             Assert.True(power.full.activeInHierarchy && !power.transform.GetComponentsInChildren<Button>().Any(b => b.name == "VideoBtn"));
             Assert.False(revive.reviveLoadingButton.gameObject.activeInHierarchy);
-            Assert.Equal("129", revive.panlText.text);
+            Assert.True(revive.panlText.gameObject.activeInHierarchy && revive.panlText.text == "129", revive.panlText.text);
             var shown = revive.GetComponentsInChildren<Text>().Select(t => t.text).ToList();
             Assert.DoesNotContain(shown, t => t.Contains("[$1]") || Enumerable.Range(1, 5).Any(i => t == Facade.LanguageService.GetBaseShowName("NewRecordTip" + i)));
             Assert.False(over.videoButton.gameObject.activeInHierarchy || over.videoLoadingBtn.gameObject.activeInHierarchy);
