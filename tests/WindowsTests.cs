@@ -193,6 +193,7 @@ public class WindowsTests
             over.updateData(Facade.SongService.GetSongVoBySongId(10001), 100, 2, 10, haveShowLuckTimeUI: true);
             var box = (GameOverAdRewardUI)WindowManager.Show("AdRewardPage");
             box.SetData(1);
+            var room = (PkRoomPage)WindowManager.Show("PkPrepareRoomPage");
             Engine.Step();
 
             string Mark(GameObject on, char c) => on.activeInHierarchy ? c.ToString() : "-";
@@ -204,6 +205,7 @@ public class WindowsTests
             Assert.DoesNotContain(shown, t => t.Contains("[$1]") || Enumerable.Range(1, 5).Any(i => t == Facade.LanguageService.GetBaseShowName("NewRecordTip" + i)));
             Assert.False(over.videoButton.gameObject.activeInHierarchy || over.videoLoadingBtn.gameObject.activeInHierarchy);
             Assert.False(box.closeBtn.gameObject.activeInHierarchy || box.getAdRewardBtn.gameObject.activeInHierarchy || box.doubleBoxTextGObj.activeInHierarchy);
+            Assert.False(room.timeCounter.gameObject.activeInHierarchy);
         }
         finally
         {
@@ -263,7 +265,7 @@ public class WindowsTests
         item.getNewThemePrefab = congratulation.gameObject;
         var shop = Child(canvas, "ThemeScrollView").AddComponent<ThemeScrollViewCtrl>();
         (shop.content, shop.ThemeItemPrefab) = (Child(shop.gameObject, "Content"), item.gameObject);
-        int using0 = Facade.UserService.Get().themeId;
+        var (using0, coins0) = (Facade.UserService.Get().themeId, Facade.UserService.Get().coin);
         try
         {
             Engine.Step();
@@ -274,11 +276,17 @@ public class WindowsTests
             Assert.Equal(ThemeBtnState.Buy, row.getThemeItemType(row));
             Assert.Equal(theme.price.ToString(), row.buyBtn.GetComponentInChildren<Text>().text);
 
-            Facade.UserService.IncreaseCoin(theme.price + 1); // the item buys with more coins than the price
-            int coins = Facade.UserService.Get().coin;
+            int askedForCoins = 0;
+            UnityEngine.Events.UnityAction onCoinNotEnough = () => askedForCoins++;
+            Home.onCoinNotEnough.AddListener(onCoinNotEnough);
+            Facade.UserService.IncreaseCoin(theme.price - 1 - Facade.UserService.Get().coin);
+            row.buyBtnOnClick();
+            Home.onCoinNotEnough.RemoveListener(onCoinNotEnough);
+            Assert.True(askedForCoins == 1 && !Facade.ItemOwnService.IsItemOwned(theme.id, ItemType.Theme));
+            Facade.UserService.IncreaseCoin(1); // exactly the price
             row.buyBtnOnClick();
             Assert.True(Facade.ItemOwnService.IsItemOwned(theme.id, ItemType.Theme));
-            Assert.Equal(coins - theme.price, Facade.UserService.Get().coin);
+            Assert.Equal(0, Facade.UserService.Get().coin);
             Assert.True(row.getThemeItemType(row) == ThemeBtnState.Use && row.useBtn.activeSelf && !row.buyBtn.activeSelf);
             Assert.Single(canvas.GetComponentsInChildren<CongratulationToGetNewSkin>());
             row.useBtnOnClick();
@@ -287,6 +295,7 @@ public class WindowsTests
         finally
         {
             Facade.UserService.SetThemeId(using0);
+            Facade.UserService.IncreaseCoin(coins0 - Facade.UserService.Get().coin);
             UnityEngine.Object.Destroy(canvas);
             Engine.Step();
         }

@@ -110,7 +110,7 @@ namespace EvroVan.UI.Skin
 
         public void buyBtnOnClick()
         {
-            if (userService.Get().coin > cost)
+            if (userService.Get().coin >= cost)
             {
                 Debug.Log("用户的coin：" + userService.Get().coin);
                 Debug.Log("主题费用：" + cost);
