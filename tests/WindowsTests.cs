@@ -174,7 +174,7 @@ public class WindowsTests
     }
 
     // What a window's code switches on only later is off when it opens: markers of days not reached, the ad at full
-    // energy, loading buttons, the gift box's ad and close buttons before it opens; ReviveUI shows the points left.
+    // energy, loading buttons, the gift box's ad and close buttons before it opens, the PK room's counter; ReviveUI shows the points left.
     [Fact]
     public void WindowsShowOnlyWhatTheirCodeHasSwitchedOn()
     {
