@@ -5,7 +5,7 @@
  * RingBuffer, where ProcessData cuts out whole messages and raises SocketEvent.OnReceive. Every
  * callback re-reads the live socket state through the Connected setter, the single place that
  * raises OnConnect and OnDisconnect and clears init. Connect does nothing until the background
- * resolution has set ipAddress.
+ * resolution has set remoteEndPoint.
  */
 using System;
 using System.Net;
@@ -121,8 +121,18 @@ namespace Elvinex.Socket
                 catch (Exception e)
                 {
                     Debug.LogWarningFormat("parse address fail, e:{0}, use dns", e.Message);
-                    var dnsHost = System.Net.Dns.GetHostEntry(host);
-                    ipAddress = dnsHost.AddressList[0];
+                    try
+                    {
+                        var dnsHost = System.Net.Dns.GetHostEntry(host);
+                        ipAddress = dnsHost.AddressList[0];
+                    }
+                    catch (Exception dnsException)
+                    {
+                        // Left unresolved, as Connect expects; a later Init may resolve again.
+                        Debug.LogErrorFormat("dns resolve {0} fail, e:{1}", host, dnsException.Message);
+                        init = false;
+                        return;
+                    }
                 }
                 Debug.LogFormat("ip:{0}", ipAddress);
                 remoteEndPoint = new IPEndPoint(ipAddress, port);
@@ -135,16 +145,18 @@ namespace Elvinex.Socket
                 Debug.LogFormat("socket already connected");
                 return;
             }
-            // ipAddress is written by the Init thread, so a Connect issued too early just logs and
-            // returns and has to be called again.
-            if (ipAddress == null)
+            // remoteEndPoint is written last by the Init thread, so a Connect issued too early just
+            // logs and returns and has to be called again.
+            if (remoteEndPoint == null)
             {
                 Debug.LogWarningFormat("dns parse not finish or fail");
                 return;
             }
             Disconnect();
+            // Bytes left from the last connection are no start of this one's messages.
+            RingBuffer.Skip(RingBuffer.DataLength);
             Debug.LogFormat("start connect to server {0}:{1}", host, port);
-            socket = new System.Net.Sockets.Socket(ipAddress.AddressFamily, SocketType.Stream, ProtocolType.Tcp);
+            socket = new System.Net.Sockets.Socket(remoteEndPoint.AddressFamily, SocketType.Stream, ProtocolType.Tcp);
             socket.BeginConnect(remoteEndPoint, ConnectCallback, socket);
         }
 
@@ -237,9 +249,9 @@ namespace Elvinex.Socket
         }
 
         /// <summary>
-        /// Zero bytes from EndReceive means the peer closed its side, so the state is re-checked.
-        /// Receive is called either way and ends the loop itself once the socket reports
-        /// disconnected.
+        /// Zero bytes from EndReceive means the peer closed its side, which the socket itself does
+        /// not report, so the client disconnects. Receive is called either way and ends the loop
+        /// itself once the socket reports disconnected.
         /// </summary>
         private static void ReceiveCallback(IAsyncResult ar)
         {
@@ -248,7 +260,7 @@ namespace Elvinex.Socket
                 var bytesReceived = socket.EndReceive(ar);
                 if (bytesReceived <= 0)
                 {
-                    CheckSocketState();
+                    Disconnect();
                 }
                 if (bytesReceived > 0)
                 {
