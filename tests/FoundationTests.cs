@@ -4,6 +4,7 @@ using EvroVan.Manager;
 using System;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Linq;
 using System.Net;
 using System.Net.Sockets;
@@ -44,6 +45,25 @@ public class FoundationTests {
         Assert.Equal(7, GameConfig.MaxEnergy);
         Assert.Equal(new[] {10, 20}, GameConfig.WatchCoinAdReward);
 
+        // The configs write decimals with a point, whatever the device's language.
+        var culture = CultureInfo.CurrentCulture;
+        var probability = GameConfig.AppearPieceProbability;
+        try {
+            CultureInfo.CurrentCulture = CultureInfo.GetCultureInfo("de-DE");
+            JsonUtil.SetValue(typeof(GameConfig), "AppearPieceProbability", "0.25");
+            Assert.Equal(0.25f, GameConfig.AppearPieceProbability);
+        } finally {
+            CultureInfo.CurrentCulture = culture;
+            JsonUtil.SetValue(typeof(GameConfig), "AppearPieceProbability", probability.ToString(CultureInfo.InvariantCulture));
+        }
+    }
+
+    [Fact]
+    public void RandomAndTimeUtilitiesGiveTheResultsTheirCallersAskFor() {
+        // A probability of 100 (of 0-100) always happens.
+        Assert.True(Enumerable.Range(0, 3000).All(_ => RandomUtil.RandomByProbability(100)));
+        // A timestamp in seconds, mid-June 2021 in every time zone, gives its month.
+        Assert.Equal("Jun", TimeUtil.GetTimeMMM(1623715200f));
     }
 
     [Fact]

@@ -5,8 +5,8 @@ namespace Elvinex.Util
 {
     public class LogTimeUtil
     {
-        public static readonly LogTimeUtil Global = new LogTimeUtil("Global", 300);
         private static readonly bool Work = Debug.isDebugBuild;
+        public static readonly LogTimeUtil Global = new LogTimeUtil("Global", 300);
 
         private readonly string tag;
         private readonly long warningUsedMillisecond;

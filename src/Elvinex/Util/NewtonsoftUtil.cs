@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.Reflection;
 using UnityEngine;
 
@@ -45,7 +46,7 @@ namespace Elvinex.Util
                     ret = Instance.DeserializeFromString<int[]>(value);
                     break;
                 case "System.Single":
-                    ret = float.Parse(value);
+                    ret = float.Parse(value, CultureInfo.InvariantCulture);
                     break;
                 case "System.Single[]":
                     ret = Instance.DeserializeFromString<float[]>(value);

@@ -53,7 +53,7 @@ namespace Elvinex.Util
         /// <returns>发生概率</returns>
         public static bool RandomByProbability(int seed)
         {
-            var result = GenerateInt(0, 100);
+            var result = GenerateInt(0, 99);
 
             if (result < seed)
             {

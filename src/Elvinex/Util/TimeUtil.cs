@@ -51,7 +51,8 @@ namespace Elvinex.Util
         public static long GetDayMinTimestampByDayOfWeek(DayOfWeek dayOfWeek)
         {
             var dayOfWeekValue = dayOfWeek == DayOfWeek.Sunday ? 7 : (int) dayOfWeek;
-            var requestDateTime = DateTime.Now.AddDays(dayOfWeekValue - Convert.ToInt32(DateTime.Now.DayOfWeek.ToString("d")));
+            var todayValue = DateTime.Now.DayOfWeek == DayOfWeek.Sunday ? 7 : (int) DateTime.Now.DayOfWeek;
+            var requestDateTime = DateTime.Now.AddDays(dayOfWeekValue - todayValue);
             return GetDayMinTimestampFromDateTime(requestDateTime);
         }
 
@@ -70,7 +71,7 @@ namespace Elvinex.Util
         {
             if (timeStamp != 0)
             {
-                return timeStamp.ToString("MMM", CultureInfo.CreateSpecificCulture("en-GB"));
+                return ConvertStringToDateTime((long) timeStamp).ToString("MMM", CultureInfo.CreateSpecificCulture("en-GB"));
             }
             else
             {
