@@ -37,8 +37,8 @@ namespace Elvinex.UI.List
 			// Indices past the end are ignored.
 			if (index > filterList.Count - 1) return;
 			velocity = Vector2.zero;
-			// Adding the top spacer back puts the row's top edge at the viewport top: with a
-			// spacer of 10, row 0 at y -10 gives h 0.
+			// Adding the top spacer back keeps the spacer's gap above the row: with a spacer of
+			// 10, row 0 at y -10 gives h 0, the list's top.
 			var h = filterList[index].position.y + _topSpace;
 			// The animated scroll recomputes the visible rows every frame, so rows appear as they
 			// scroll into view.
@@ -156,11 +156,12 @@ namespace Elvinex.UI.List
 				for (var i = 0; i < visiableList.Count; i++)
 				{
 					var itemRect = visiableList[i].renderer.rectTransform;
-					// Rows start one list width to the right and slide to x 0, each starting 0.05
-					// s after the previous one.
+					// A move still running is finished first, so that it ends before the row is
+					// placed. Rows start one list width to the right and slide to x 0, each
+					// starting 0.05 s after the previous one.
+					itemRect.DOKill(true);
 					itemRect.anchoredPosition =
 						new Vector2(GetComponent<RectTransform>().rect.width, itemRect.anchoredPosition.y);
-					itemRect.DOKill(true);
 					transSequence.Insert(i * 0.05f, itemRect.DOAnchorPosX(0, 0.2f));
 				}
 
