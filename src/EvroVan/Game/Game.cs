@@ -162,9 +162,11 @@ namespace EvroVan.Game
         public void CatTransIn(TweenCallback callback = null)
         {
             var tween = Cat.transform.DOMoveY(_screenRect.yMin + 1.12f, 0.5f, false);
-            if (catHasPlayFirstAnimation) return;
-            PlayCatAnimation(0, true);
-            PlayCatAnimation(3, true);
+            if (!catHasPlayFirstAnimation)
+            {
+                PlayCatAnimation(0, true);
+                PlayCatAnimation(3, true);
+            }
             tween.OnComplete(() => {
                if(callback != null)
                 {
@@ -517,7 +519,10 @@ namespace EvroVan.Game
         {
             Debug.Log("~~~~~~~~~~~~~~~~song round complete~~~~~~~~~~~~~~~~~");
             if (isAppreciate)
+            {
                 GameEvent.OnGameWin.Invoke();
+                return;
+            }
             PlayCount++;
             if (PlayCount >= 2)
             {
@@ -727,7 +732,7 @@ namespace EvroVan.Game
                 var noteData = instrument.notes[index];
                 if (noteData != "0")
                 {
-                    PlayNote((InstrumentType) instrument.type, instrument.notes[index], i, createSection.speed);
+                    PlayNote((InstrumentType) instrument.type, instrument.notes[index], i, sections[sectionIndex].speed);
                     ret = true;
                 }
             }

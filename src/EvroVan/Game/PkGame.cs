@@ -167,13 +167,12 @@ namespace EvroVan.Game
 		public void CatTransIn(TweenCallback callback = null)
 		{
 			var t=this.Cat.transform.DOMoveY(this._screenRect.yMin + 1.12f,0.5f);
-			if (catHasPlayFirstAnimation)
+			if (!catHasPlayFirstAnimation)
 			{
-				return;
+				//播放动画
+				PlayCatAnimation(0, true);
+				PlayCatAnimation(3, true);
 			}
-			//播放动画
-			PlayCatAnimation(0, true);
-			PlayCatAnimation(3, true);
 			t.OnComplete(() =>
 			{
 				if (callback != null)
@@ -675,7 +674,7 @@ namespace EvroVan.Game
 				var note = instrument.notes[index];
 				if (note != "0")
 				{
-					PlayNote(instrument.type, instrument.notes[index], i, this.createSection.speed);
+					PlayNote(instrument.type, instrument.notes[index], i, this.sections[sectionIndex].speed);
 					hit = true;
 				}
 			}
