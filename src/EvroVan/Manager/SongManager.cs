@@ -50,6 +50,11 @@ namespace EvroVan.Manager
         /// </summary>
         private static Dictionary<int, bool> playState = new Dictionary<int, bool>();
 
+        /// <summary>
+        /// The running background loop per song id, stopped by StopBackgroundSong.
+        /// </summary>
+        private readonly Dictionary<int, Coroutine> playCoroutines = new Dictionary<int, Coroutine>();
+
         private void Awake()
         {
             Instance = this;
@@ -166,12 +171,17 @@ namespace EvroVan.Manager
             
             SongPlayData playData = Facade.SongService.GetSongPlayDataBySongId(songVo.id);
 
-            StartCoroutine(IntervalPlay(songId, playData));
+            playCoroutines[songId] = StartCoroutine(IntervalPlay(songId, playData));
         }
 
         public void StopBackgroundSong(int songId)
         {
             playState[songId] = false;
+            if (playCoroutines.TryGetValue(songId, out var coroutine))
+            {
+                StopCoroutine(coroutine);
+                playCoroutines.Remove(songId);
+            }
         }
 
         IEnumerator IntervalPlay(int songId, SongPlayData playData)
@@ -207,6 +217,12 @@ namespace EvroVan.Manager
                         yield return new WaitForSeconds(speed);
                     }
                 }
+            }
+
+            // After its last step the song starts again from the first, until it is stopped.
+            if (playState[songId])
+            {
+                playCoroutines[songId] = StartCoroutine(IntervalPlay(songId, playData));
             }
         }
 
@@ -251,6 +267,7 @@ namespace EvroVan.Manager
             List<Instrument> instruments = section.instruments;
             if(instruments.Count == 0)
             {
+                MoveToNextNote(sectionLength, 0);
                 return;
             }
 
