@@ -1,10 +1,11 @@
 /*
  * Brings downloaded resources up to date with a server manifest. Execute loads the current
  * manifest through JsonManager (the newer of downloaded and bundled) and requests the remote
- * manifest over HTTP. Only in the success callback does it compare the two, request each outdated
- * item and write the remote manifest locally. The steps share state through static fields:
- * FindExpireResource needs both manifests set, and DownloadExpireResource needs the list
- * FindExpireResource fills. If the manifest request fails, nothing after it runs.
+ * manifest over HTTP. Only in the success callback does it compare the two and request each
+ * outdated item; the remote manifest is written locally once every such item is stored. The steps
+ * share state through static fields: FindExpireResource needs both manifests set, and
+ * DownloadExpireResource needs the list FindExpireResource fills. If the manifest request fails,
+ * nothing after it runs.
  */
 using System.Collections.Generic;
 using Elvinex.Util;
@@ -38,6 +39,11 @@ namespace EvroVan.Manager.Resource
         private static Dictionary<string, ResourceItem> localResourceDict;
 
         private static List<ResourceItem> expireResourceItemList;
+
+        /// <summary>
+        /// Outdated items requested but not yet stored; the remote manifest is saved only at 0.
+        /// </summary>
+        private static int downloadingCount;
 
         private static string BuildUrl(string path)
         {
@@ -141,6 +147,7 @@ namespace EvroVan.Manager.Resource
                 return;
             }
 
+            downloadingCount = expireResourceItemList.Count;
             foreach (var resourceItem in expireResourceItemList)
             {
                 // Each item is fetched from ResourceUrlPrefix plus its remotePath, and all
@@ -150,10 +157,14 @@ namespace EvroVan.Manager.Resource
                     {
                         Debug.LogFormat("SaveOrUpdateExpireResource...");
                         // The item's type string selects how the content is stored. A type for
-                        // which ResourceType.Parse returns null is skipped by ?., and a failed
-                        // download is only logged.
+                        // which ResourceType.Parse returns null is skipped by ?.; the manifest
+                        // itself is saved last, below. A failed download is only logged, and
+                        // leaves the remote manifest unsaved, so the next start requests again.
                         var resourceType = ResourceType.Parse(resourceItem.type);
-                        resourceType?.Save(resourceItem.name, resourceItemContent);
+                        if (resourceItem.name != ConfigResourceName.ResourcesVersion.Name())
+                            resourceType?.Save(resourceItem.name, resourceItemContent);
+                        if (--downloadingCount == 0)
+                            SaveNetworkResourceVersion();
                     }, (httpCode, errMsg) =>
                     {
                         Debug.LogErrorFormat("download {0} fail, errMsg={1}", resourceItem.remotePath, errMsg);
@@ -163,6 +174,8 @@ namespace EvroVan.Manager.Resource
         
         private static void SaveNetworkResourceVersion()
         {
+            if (downloadingCount > 0)
+                return;
             Debug.LogFormat("SaveOrUpdateUpdateResourceVersion");
             // 一定要放在最后，表示更新流程执行成功
             ResourceType.Config.Save(ConfigResourceName.ResourcesVersion.Name(), JsonUtil.SerializeToString(networkResource));
