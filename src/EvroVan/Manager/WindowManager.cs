@@ -313,10 +313,13 @@ namespace EvroVan.Manager
             
             window.OnWindowRemove.RemoveListener(onWindowRemove);
 
-            if (windowMap.ContainsKey(window) && windowMap[window] != null)
+            if (windowMap.ContainsKey(window))
             {
-                windowMap[window].GetComponent<Button>().onClick.RemoveAllListeners();
-                Destroy(windowMap[window]);
+                if (windowMap[window] != null)
+                {
+                    windowMap[window].GetComponent<Button>().onClick.RemoveAllListeners();
+                    Destroy(windowMap[window]);
+                }
                 windowMap.Remove(window);
             }
         }
@@ -327,7 +330,7 @@ namespace EvroVan.Manager
             
             if (invokeRemove)
             {
-                var enumerator = windowMap.Keys.GetEnumerator();
+                var enumerator = new List<WindowBase>(windowMap.Keys).GetEnumerator();
                 while (enumerator.MoveNext())
                 {
                     enumerator.Current.Remove();
