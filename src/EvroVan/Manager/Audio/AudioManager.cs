@@ -44,7 +44,9 @@ namespace EvroVan.Manager.Audio
 
 		void OnDestroy(){
 			Debug.Log ("AudioManager OnDestroy");
-			AndroidAudioTrackPlayer.releaseAudioPlayer ();
+			if (Instance == this && Application.platform == RuntimePlatform.Android) {
+				AndroidAudioTrackPlayer.releaseAudioPlayer ();
+			}
 		}
 
 		public void onAudioLoaded(string result){

@@ -45,6 +45,7 @@ namespace EvroVan.Manager.Audio
 					if(item.volume <= 0.02f){
 						AudioManager.Instance.BGMStop (item);
 						bgSoundsPlaying.Remove (item);
+						--i;
 					}else{
 						AudioManager.Instance.BGMSetVolume (item, item.volume-0.05f);
 					}

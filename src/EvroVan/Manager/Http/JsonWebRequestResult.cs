@@ -7,13 +7,15 @@ namespace EvroVan.Manager.Http {
     public class JsonWebRequestResult<T> : WebRequestResult {
         public JsonWebRequestResult(System.Action<T> successAction, System.Action<int, string> failAction)
             : base((string content) => {
+                T result;
                 try {
-                    T result = JsonUtil.DeserializeFromString<T>(content);
-                    successAction?.Invoke(result);
+                    result = JsonUtil.DeserializeFromString<T>(content);
                 } catch (Exception e) {
                     Debug.LogWarningFormat("DeserializeObject fail, {0}", e.Message);
                     failAction?.Invoke(-1, e.Message);
+                    return;
                 }
+                successAction?.Invoke(result);
             }, failAction) { }
     }
 

@@ -23,7 +23,7 @@ namespace EvroVan.Enumeration.Resource.Type
 
         public override void Save(string name, string content)
         {
-            AssetBundleManager.SaveBundleToLocalStorage(GetResourcePath(name), content);
+            AssetBundleManager.SaveBundleToLocalStorage(GetBundlePath(name), content);
         }
 
         public static readonly CatResourceType Instance = new CatResourceType("cats");
