@@ -222,6 +222,29 @@ public class NetworkTests : IClassFixture<NetworkTests.BootedGame>
         Assert.Equal(cdnManifest.RootElement.GetProperty("version").GetInt64(), manifest.version);
         string Cost(List<CommonConfigDTO> rows) => rows.Single(r => r.id == "PkEnergyCost").value;
         Assert.Equal(int.Parse(Cost(JsonManager.LoadFromPackage<List<CommonConfigDTO>>(pkPath))) + 1, int.Parse(Cost(downloaded)));
+
+        // at a later start, an item the CDN cannot serve leaves the manifest as it was, so that the next start asks again
+        var cdnPath = Path.Combine(CdnRoot, "configs", "resources_version.json");
+        var published = File.ReadAllText(cdnPath);
+        var newer = System.Text.Json.Nodes.JsonNode.Parse(published);
+        newer["version"] = manifest.version + 1;
+        newer["data"].AsArray().Add(new System.Text.Json.Nodes.JsonObject { ["name"] = "missing", ["type"] = "configs", ["version"] = manifest.version + 1, ["remotePath"] = "configs/missing.json" });
+        File.WriteAllText(cdnPath, newer.ToJsonString());
+        var failed = false;
+        UnityEngine.Application.LogCallback onLog = (message, _, _) => failed |= message.StartsWith("download configs/missing.json fail");
+        UnityEngine.Application.logMessageReceived += onLog;
+        try
+        {
+            typeof(UpdateResourceManager).GetField("run", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).SetValue(null, false);
+            UpdateResourceManager.Execute();
+            RunUntil(() => failed);
+        }
+        finally
+        {
+            UnityEngine.Application.logMessageReceived -= onLog;
+            File.WriteAllText(cdnPath, published);
+        }
+        Assert.Equal(manifest.version, JsonManager.LoadFromLocalStorage<ConfigResource<List<ResourceItem>>>(ConfigResourceName.ResourcesVersion.GetLocalPath()).version);
     }
 
     [Fact]

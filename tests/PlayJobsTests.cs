@@ -59,6 +59,11 @@ public class PlayJobsTests
       {"name":"Templates","active":false,"children":[{"name":"HomePage","components":["EvroVan.UI.Home.HomePage"]}]}]}
     """);
 
+    static readonly string PkGameView = Expand("""
+    {"components":[{"type":"EvroVan.Game.PkGame","fields":{"CatHands":[#R(Hands/,4)#]}}],
+     "children":[{"name":"Hands","children":[#N(DragonBones.UnityArmatureComponent@ DragonBones,4,true)#]}]}
+    """);
+
     static AssetBundle sceneRoots;
 
     /// <summary>Boots the game and builds the scene roots while a test runs; at the end leaves no screen behind.</summary>
@@ -73,6 +78,7 @@ public class PlayJobsTests
                 Directory.CreateDirectory(folder);
                 File.WriteAllText(Path.Combine(folder, "SingleGame.json"), SingleGameView);
                 File.WriteAllText(Path.Combine(folder, "Home.json"), HomeView);
+                File.WriteAllText(Path.Combine(folder, "PkGame.json"), PkGameView);
                 sceneRoots = AssetBundle.LoadFromFile(folder);
                 AppDomain.CurrentDomain.ProcessExit += (_, _) => Directory.Delete(folder, true);
             }
@@ -176,6 +182,41 @@ public class PlayJobsTests
     }
 
     [Fact]
+    public void TheTutorialsBackgroundSongLoopsTillStoppedAndARestartPlaysItOnce()
+    {
+        GameServerFixture.BootGame();
+        var songs = SongManager.Instance;
+        var notes = 0;
+        Application.LogCallback onLog = (message, _, _) => { if (message.StartsWith("Load bundlePath=audios/")) notes++; };
+        Application.logMessageReceived += onLog;
+        try
+        {
+            songs.PlayBackgroundSong(10002); // as the tutorial's first page does, till its play button
+            Engine.Run(null, 2, false);
+            var firstTwoSeconds = notes;
+            Engine.Run(null, 14, false); // Ode to Joy's chart lasts 14.4 s
+            notes = 0;
+            Engine.Run(null, 2, false);
+            Assert.True(notes > 0, "the song did not start again");
+
+            notes = 0;
+            songs.StopBackgroundSong(10002);
+            songs.PlayBackgroundSong(10002);
+            Engine.Run(null, 2, false);
+            Assert.Equal(firstTwoSeconds, notes);
+            songs.StopBackgroundSong(10002);
+            notes = 0;
+            Engine.Run(null, 1, false);
+            Assert.Equal(0, notes);
+        }
+        finally
+        {
+            Application.logMessageReceived -= onLog;
+            songs.StopBackgroundSong(10002);
+        }
+    }
+
+    [Fact]
     public void PlayingASongCostsLifeAndScoresTheChartsTilesTillAMiss()
     {
         using var scenes = new Scenes();
@@ -203,6 +244,24 @@ public class PlayJobsTests
         {
             KeyNodeEvent.onKeyTouch.RemoveListener(onTouch);
         }
+    }
+
+    [Fact]
+    public void TheCatComesInAndCallsBackEveryTimeItIsAsked()
+    {
+        using var scenes = new Scenes();
+        WindowManager.PlaySingleGame(10001);
+        Wait<PreparePlayUI>().playButton.onClick.Invoke();
+        Until(() => Object.FindObjectOfType<TimeCounter>(), 2); // the countdown has brought the cat in once
+        var game = Object.FindObjectOfType<GameUI>().game;
+        var pkGame = Object.Instantiate(sceneRoots.LoadAsset<GameObject>("PkGame")).GetComponent<PkGame>();
+        Engine.Step();
+        var calls = 0;
+        game.CatTransIn(() => calls++);
+        pkGame.CatTransIn(() => calls++);
+        pkGame.CatTransIn(() => calls++);
+        Engine.Run(null, 1, false);
+        Assert.Equal(3, calls);
     }
 
     [Fact]
@@ -364,7 +423,25 @@ public class PlayJobsTests
         bar.nextBtn.onClick.Invoke();
         Until(() => !gameUi, 5);
         Wait<ShowSongNamePage>(5);
-        Assert.True(Object.FindObjectOfType<GameUI>().appreciateMode.activeSelf);
+        gameUi = Object.FindObjectOfType<GameUI>();
+        Assert.True(gameUi.appreciateMode.activeSelf);
+
+        // the song's end is a win that goes on to another song, with no second round of this one
+        var (wins, rounds) = (0, 0);
+        UnityEngine.Events.UnityAction onWin = () => wins++, onRound = () => rounds++;
+        GameEvent.OnGameWin.AddListener(onWin);
+        GameEvent.OnSongPlayComplete.AddListener(onRound);
+        try
+        {
+            Until(() => wins > 0, 60);
+        }
+        finally
+        {
+            GameEvent.OnGameWin.RemoveListener(onWin);
+            GameEvent.OnSongPlayComplete.RemoveListener(onRound);
+        }
+        Assert.Equal((1, 0), (wins, rounds));
+        Until(() => !gameUi, 5);
     }
 
     [Fact]
