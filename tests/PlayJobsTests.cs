@@ -186,6 +186,7 @@ public class PlayJobsTests
     {
         GameServerFixture.BootGame();
         var songs = SongManager.Instance;
+        songs.StopBackgroundSong(10002); // a tutorial page that an earlier test closed unplayed leaves it looping
         var notes = 0;
         Application.LogCallback onLog = (message, _, _) => { if (message.StartsWith("Load bundlePath=audios/")) notes++; };
         Application.logMessageReceived += onLog;
