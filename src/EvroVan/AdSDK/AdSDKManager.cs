@@ -395,9 +395,9 @@ namespace EvroVan.AdSDK
                 // 检查等待超时
                 if (CheckTimeOut())
                 {
-                    showCallback?.Invoke(AdShowResult.Failed);
                     UnityMainThreadDispatcher.Instance().Enqueue(() =>
                     {
+                        showCallback?.Invoke(AdShowResult.Failed);
                         Debug.Log("*******  AdSDKManager 超时内没拿到激励广告，再去拿一次");
                         PreLoadReward();
                     });
@@ -405,13 +405,23 @@ namespace EvroVan.AdSDK
                 }
             }
             
-            rewardedShowCallback = showCallback;
-            AdShowItem adShowItem = rewardedShowItemList[currentShowRewardIndex];
-
             AdUtil.StopLoadingAd();
 
+            // The ad is taken, and the index moved on, on the main thread, where the list grows: two requests in
+            // quick succession get two ads, each reporting to its own caller; one whose ad another took waits anew.
             UnityMainThreadDispatcher.Instance().Enqueue(() =>
             {
+                if (currentShowRewardIndex >= rewardedShowItemList.Count)
+                {
+                    ShowRewarded(showCallback);
+                    return;
+                }
+                AdShowItem adShowItem = rewardedShowItemList[currentShowRewardIndex];
+                Action<AdShowResult> handleShowResult = result =>
+                {
+                    rewardedShowCallback = showCallback;
+                    HandleRewardedShowResult(result);
+                };
                 string adKey = adShowItem.platformKey.key;
                 string platform = adShowItem.platformKey.platform;
                 
@@ -419,31 +429,31 @@ namespace EvroVan.AdSDK
                 {
                     case AdPlatform.ADMOB:
                     {
-                        AdmobManager.Instance.ShowRewarded(adKey, HandleRewardedShowResult);
+                        AdmobManager.Instance.ShowRewarded(adKey, handleShowResult);
                         break;
                     }
 
                     case AdPlatform.UNITY:
                     {
-                        UnityAdManager.Instance.ShowRewarded(adKey, HandleRewardedShowResult);
+                        UnityAdManager.Instance.ShowRewarded(adKey, handleShowResult);
                         break;
                     }
 
                     case AdPlatform.VUNGLE:
                     {
-                        VungleAdManager.Instance.ShowRewarded(adKey, HandleRewardedShowResult);
+                        VungleAdManager.Instance.ShowRewarded(adKey, handleShowResult);
                         break;
                     }
 
                     case AdPlatform.FACEBOOK:
                     {
-                        FacebookAdManager.Instance.ShowRewarded(adKey, HandleRewardedShowResult);
+                        FacebookAdManager.Instance.ShowRewarded(adKey, handleShowResult);
                         break;
                     }
 
                     case AdPlatform.APPLOVIN:
                     {
-                        ApplovinAdManager.Instance.ShowRewarded(adKey, HandleRewardedShowResult);
+                        ApplovinAdManager.Instance.ShowRewarded(adKey, handleShowResult);
                         break;
                     }
 
@@ -510,7 +520,10 @@ namespace EvroVan.AdSDK
             try
             {
                 AdmobManager.Instance.HideBanner();
+                UnityAdManager.Instance.HideBanner();
+                VungleAdManager.Instance.HideBanner();
                 FacebookAdManager.Instance.HideBanner();
+                ApplovinAdManager.Instance.HideBanner();
             }
             catch (Exception e)
             {
