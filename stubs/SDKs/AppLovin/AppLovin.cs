@@ -1,4 +1,4 @@
-// Stand-in for the AppLovin Unity plugin: its native bridge answers by sending "onAppLovinEventReceived" to the listener GameObject (found by name) on a later frame.
+// Stand-in for the AppLovin Unity plugin: its native bridge answers by sending "onAppLovinEventReceived" to the listener GameObject (found by name) on a later frame. A rewarded video plays to its end and its reward is approved, unless the player closes it early.
 using System.Collections.Generic;
 using SdkStandIns;
 using UnityEngine;
@@ -23,7 +23,15 @@ public static class AppLovin
 
     public static void ShowInterstitial(string zoneId) => Play("INTER:" + zoneId, "HIDDENINTER");
 
-    public static void ShowRewardedInterstitialForZoneId(string zoneId) => Play("REWARDED:" + zoneId, "HIDDENREWARDED");
+    // Stand-in only: the player closes the next rewarded video before its end, so no reward is approved.
+    public static bool closeNextRewardedEarly;
+
+    public static void ShowRewardedInterstitialForZoneId(string zoneId)
+    {
+        var closedEarly = closeNextRewardedEarly;
+        closeNextRewardedEarly = false;
+        Play("REWARDED:" + zoneId, closedEarly ? "USERCLOSEDEARLY" : "REWARDAPPROVEDINFO|1|coins", "HIDDENREWARDED");
+    }
 
     public static void ShowAd(string zoneId)
     {
@@ -46,10 +54,13 @@ public static class AppLovin
         });
     }
 
-    private static void Play(string ad, string hiddenEvent)
+    private static void Play(string ad, params string[] events)
     {
         if (!loaded.Remove(ad)) return;
-        SdkLoop.Next(() => Send(hiddenEvent));
+        SdkLoop.Next(() =>
+        {
+            foreach (var ev in events) Send(ev);
+        });
     }
 
     private static void Send(string ev)

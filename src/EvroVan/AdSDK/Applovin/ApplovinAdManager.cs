@@ -56,6 +56,7 @@ namespace EvroVan.AdSDK.Applovin
                 AppLovin.SetUnityAdListener(adGameObject.name);
                 adGameObject.handleApplovinLoaded += HandleApplovinLoaded;
                 adGameObject.handleApplovinFinish += HandleApplovinFinish;
+                adGameObject.handleApplovinSkip += HandleApplovinSkip;
                 adGameObject.handleApplovinLoadFailed += HandleApplovinLoadFailed;
             }
             else
@@ -114,6 +115,13 @@ namespace EvroVan.AdSDK.Applovin
             }
         }
 
+        void HandleApplovinSkip(string showType)
+        {
+            Debug.LogFormat("Applovin 激励广告未看完就关闭 showType: {0}", showType);
+            rewardedLoadState = SingleAdLoadState.LoadFail;
+            rewardedShowCallback?.Invoke(AdShowResult.Skip);
+        }
+
         #endregion
 
         #region 插屏和激励广告预加载
@@ -145,6 +153,7 @@ namespace EvroVan.AdSDK.Applovin
             }
             catch (Exception e)
             {
+                interstitialLoadState = SingleAdLoadState.LoadFail;
                 adLoadCallback?.Invoke(SingleAdLoadState.LoadFail);
                 Debug.LogError(e);
             }
@@ -172,6 +181,7 @@ namespace EvroVan.AdSDK.Applovin
             }
             catch (Exception e)
             {
+                rewardedLoadState = SingleAdLoadState.LoadFail;
                 adLoadCallback?.Invoke(SingleAdLoadState.LoadFail);
                 Debug.LogError(e);
             }

@@ -39,9 +39,16 @@ namespace EvroVan.AdSDK.Common
             {
                 handleApplovinLoadFailed?.Invoke(AdShowType.INTERSTITIAL);
             }
+            else if (ev.Contains("REWARDAPPROVEDINFO"))
+            {
+                shouldApplovinRewraded = true;
+            }
             else if (ev.Contains("HIDDENREWARDED"))
             {
-                handleApplovinFinish?.Invoke(AdShowType.REWARDED);
+                // Closed: finished only if the reward was approved, else skipped
+                if (shouldApplovinRewraded) handleApplovinFinish?.Invoke(AdShowType.REWARDED);
+                else handleApplovinSkip?.Invoke(AdShowType.REWARDED);
+                shouldApplovinRewraded = false;
             }
             else if (ev.Contains("HIDDENINTER"))
             {
