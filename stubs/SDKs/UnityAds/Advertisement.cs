@@ -1,4 +1,4 @@
-// Stand-in for Unity Ads (UnityEngine.Advertisements): ready once initialized; a shown ad finishes on a later frame.
+// Stand-in for Unity Ads (UnityEngine.Advertisements): ready once initialized, while the network has ads to give; a shown ad finishes on a later frame.
 using System;
 using SdkStandIns;
 
@@ -26,7 +26,10 @@ namespace UnityEngine.Advertisements
             isInitialized = true;
         }
 
-        public static bool IsReady(string placementId) => isInitialized;
+        // Stand-in only: false while the network has no ad to give (no placement is ready then).
+        public static bool hasFill = true;
+
+        public static bool IsReady(string placementId) => isInitialized && hasFill;
 
         public static void Show(string placementId, ShowOptions options)
         {

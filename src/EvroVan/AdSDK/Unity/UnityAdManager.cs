@@ -22,7 +22,7 @@ namespace EvroVan.AdSDK.Unity
 
         public void Init()
         {
-            string gameId = ANDROID_GAME_ID;
+            string gameId = Application.platform == RuntimePlatform.IPhonePlayer ? IOS_GAME_ID : ANDROID_GAME_ID;
             Advertisement.Initialize(gameId, AdSDKManager.TestMode);
         }
 
@@ -111,13 +111,14 @@ namespace EvroVan.AdSDK.Unity
                 else
                 {
                     Debug.Log("Unity 广告没有准备好， adKey:" + adKey);
-                    ShowAdResult(AdShowResult.Failed);
+                    // Answered as the SDK's own failed result: reported, and the type's preloaded state freed
+                    CreateShowOptionsByShowType(showType).resultCallback(ShowResult.Failed);
                 }
             }
             catch (Exception e)
             {
                 Debug.LogError(e);
-                ShowAdResult(AdShowResult.Failed);
+                CreateShowOptionsByShowType(showType).resultCallback(ShowResult.Failed);
             }
         }
 
