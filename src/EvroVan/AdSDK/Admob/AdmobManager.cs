@@ -37,7 +37,7 @@ namespace EvroVan.AdSDK.Admob
 
         public void Init()
         {
-            string appId = AdmobManager.ANDROID_APP_ID;
+            string appId = Application.platform == RuntimePlatform.IPhonePlayer ? AdmobManager.IOS_APP_ID : AdmobManager.ANDROID_APP_ID;
             Debug.Log(appId);
             GoogleMobileAds.Api.MobileAds.Initialize(appId);
             Debug.Log("MobileAds.Initialize");

@@ -49,7 +49,7 @@ namespace EvroVan.AdSDK.Vungle
         {
             // We initialize the Vungle plugin with the app id.
             var appId = string.Empty;
-            appId = ANDROID_APP_ID;
+            appId = Application.platform == RuntimePlatform.IPhonePlayer ? IOS_APP_ID : ANDROID_APP_ID;
             global::Vungle.init(appId);
         }
 
@@ -233,7 +233,7 @@ namespace EvroVan.AdSDK.Vungle
 
                 if (placementId.Equals(bannerKey))
                 {
-                    bannerShowCallback?.Invoke(AdShowResult.Show);
+                    bannerShowCallback?.Invoke(AdShowResult.Success);
 
                     bannerLoadState = SingleAdLoadState.LoadFail;
                 }
