@@ -53,6 +53,7 @@ namespace EvroVan.AdSDK.Admob
             try
             {
                 Debug.Log("ShowBannerAd  =======");
+                this.isBannerShow = true;
                 this.bannerView.Show();
                 adShowCallback(AdShowResult.Show);
             }

@@ -135,6 +135,7 @@ namespace EvroVan.AdSDK.Facebook
                 if (adView != null)
                 {
                     this.loadState = SingleAdLoadState.LoadFail;
+                    adView.Dispose();
                     adView = null;
                     Debug.Log("Facebook banner广告, 调用了Dispose方法");
                 }

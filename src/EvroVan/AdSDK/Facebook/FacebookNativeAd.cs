@@ -57,12 +57,15 @@ namespace EvroVan.AdSDK.Facebook
 
         void OnDestroy()
         {
-            nativeAd.NativeAdDidLoad = () => { };
-            nativeAd.NativeAdDidFailWithError = (string error) => { };
-            nativeAd.NativeAdDidDownloadMedia = () => { };
-            nativeAd.NativeAdDidClick = () => { };
+            if (nativeAd != null)
+            {
+                nativeAd.NativeAdDidLoad = () => { };
+                nativeAd.NativeAdDidFailWithError = (string error) => { };
+                nativeAd.NativeAdDidDownloadMedia = () => { };
+                nativeAd.NativeAdDidClick = () => { };
+            }
 
-            if (nativeAd && isAdShown) nativeAd.Dispose();
+            if (nativeAd) nativeAd.Dispose();
 
             for (int i = 0; i < transform.childCount; i++)
             {
