@@ -75,6 +75,36 @@ public class AdsAndSettingsTests : IDisposable
         return results;
     }
 
+    static bool Has(List<AdShowResult> results, Func<AdShowResult, bool> result)
+    {
+        lock (results) return results.Any(result);
+    }
+
+    // One rewarded ad, shown until it ends one way or another.
+    static AdShowResult ShowRewardedOnce()
+    {
+        var results = Collect(AdSDKManager.Instance.ShowRewarded);
+        RunUntil(() => Has(results, r => r != AdShowResult.Show), 25f);
+        return results.Last();
+    }
+
+    // The rewarded ads preloaded before are shown until the next one comes from that platform, the only one left.
+    static void ShowRewardedUntilNextIs(string platform)
+    {
+        var pool = Private<List<AdShowItem>>("rewardedShowItemList");
+        while (true)
+        {
+            AdSDKManager.Instance.PreLoadReward();
+            RunUntil(() => pool.Count > Private<int>("currentShowRewardIndex"));
+            if (pool[Private<int>("currentShowRewardIndex")].platformKey.platform == platform)
+                return;
+            ShowRewardedOnce();
+        }
+    }
+
+    static T Field<T>(object owner, string name) =>
+        (T)owner.GetType().GetField(name, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(owner);
+
     [Fact]
     public void RewardedAdPreloadedInConfigOrderPaysTheLuckyChest()
     {
@@ -366,6 +396,118 @@ public class AdsAndSettingsTests : IDisposable
                     Assert.True(results.Last() == AdShowResult.Success, $"rewarded ad {i + 1} of the order {string.Join(",", keys.Select(k => k.platform))}: {string.Join(",", results)}");
                 }
             }
+        }
+        finally
+        {
+            keys.Clear();
+            keys.AddRange(shipped);
+        }
+    }
+
+    [Fact]
+    public void TwoRewardedRequestsInQuickSuccessionShowTwoAdsEachAnsweringItsCaller()
+    {
+        var pool = Private<List<AdShowItem>>("rewardedShowItemList");
+        AdSDKManager.Instance.PreLoadReward();
+        RunUntil(() => pool.Count - Private<int>("currentShowRewardIndex") >= 2);
+        int next = Private<int>("currentShowRewardIndex");
+        var first = Collect(AdSDKManager.Instance.ShowRewarded); // a double tap on a reward button
+        var second = Collect(AdSDKManager.Instance.ShowRewarded);
+        RunUntil(() => Has(first, r => r == AdShowResult.Success) && Has(second, r => r == AdShowResult.Success), 25f);
+        Assert.Equal(next + 2, Private<int>("currentShowRewardIndex"));
+        Assert.DoesNotContain(AdShowResult.Failed, first.Concat(second));
+    }
+
+    [Fact]
+    public void RewardedAdNotLoadedInTimeFailsOnTheMainThread()
+    {
+        var keys = Private<List<AdPlatformKey>>("rewardedPlatformKeys");
+        var shipped = keys.ToList();
+        try
+        {
+            keys.Clear(); // no platform left to load from
+            Engine.Run(null, 0.2f); // loads under way end
+            var pool = Private<List<AdShowItem>>("rewardedShowItemList");
+            while (pool.Count > Private<int>("currentShowRewardIndex"))
+                ShowRewardedOnce();
+            var waited = typeof(AdSDKManager).GetField("currentAdTimeout", BindingFlags.NonPublic | BindingFlags.Instance);
+            var threads = new List<int>();
+            var results = Collect(cb => AdSDKManager.Instance.ShowRewarded(r => { lock (threads) threads.Add(Environment.CurrentManagedThreadId); cb(r); }));
+            // the twenty seconds' wait for an ad, cut short
+            RunUntil(() => { waited.SetValue(AdSDKManager.Instance, 19_900); return results.Count > 0; });
+            Assert.Equal(new[] { AdShowResult.Failed }, results);
+            Assert.Equal(new[] { Environment.CurrentManagedThreadId }, threads); // the caller's window is touched on the main thread
+        }
+        finally
+        {
+            keys.Clear();
+            keys.AddRange(shipped);
+        }
+    }
+
+    [Fact]
+    public void RewardedAdClosedEarlyIsSkippedAndOneThatCannotShowFailsThenItsPlatformLoadsAgain()
+    {
+        var keys = Private<List<AdPlatformKey>>("rewardedPlatformKeys");
+        var shipped = keys.ToList();
+        try
+        {
+            keys.RemoveAll(k => k.platform != AdPlatform.APPLOVIN);
+            ShowRewardedUntilNextIs(AdPlatform.APPLOVIN);
+            AppLovin.closeNextRewardedEarly = true;
+            Assert.Equal(AdShowResult.Skip, ShowRewardedOnce()); // no reward for a video closed before its end
+            ShowRewardedUntilNextIs(AdPlatform.APPLOVIN);
+            Assert.Equal(AdShowResult.Success, ShowRewardedOnce());
+
+            keys.Clear();
+            keys.AddRange(shipped.Where(k => k.platform == AdPlatform.UNITY));
+            ShowRewardedUntilNextIs(AdPlatform.UNITY);
+            UnityEngine.Advertisements.Advertisement.hasFill = false; // the preloaded ad is gone when it is to show
+            Assert.Equal(AdShowResult.Failed, ShowRewardedOnce());
+            UnityEngine.Advertisements.Advertisement.hasFill = true;
+            ShowRewardedUntilNextIs(AdPlatform.UNITY); // the platform is asked again, and loads
+            Assert.Equal(AdShowResult.Success, ShowRewardedOnce());
+        }
+        finally
+        {
+            AppLovin.closeNextRewardedEarly = false;
+            UnityEngine.Advertisements.Advertisement.hasFill = true;
+            keys.Clear();
+            keys.AddRange(shipped);
+        }
+    }
+
+    [Fact]
+    public void BannerShownBeforeItLoadsStaysAndHidingReachesEveryPlatform()
+    {
+        var config = JsonManager.Load<AdConfig>(ConfigResourceName.AdKeyAndroid);
+        var admob = new EvroVan.AdSDK.Admob.AdmobBanner();
+        var loaded = new List<SingleAdLoadState>();
+        admob.RequestAd(config.banner[0].key, loaded.Add);
+        admob.Show(r => { });
+        RunUntil(() => loaded.Count > 0);
+        Assert.True(Field<GoogleMobileAds.Api.BannerView>(admob, "bannerView").Visible);
+
+        var facebook = new FacebookBanner(AdSDKManager.GetFacebookBannerKey());
+        facebook.RequestAd(loaded.Add);
+        RunUntil(() => facebook.loadState == SingleAdLoadState.LoadSuccess);
+        var shown = Collect(facebook.Show);
+        var view = Field<AudienceNetwork.AdView>(facebook, "adView");
+        Assert.True(shown.SequenceEqual(new[] { AdShowResult.Show }) && view.Shown);
+        facebook.HideBanner();
+        Assert.False(view); // the native view is released, not only let go
+
+        var keys = Private<List<AdPlatformKey>>("bannerPlatformKeys");
+        var shipped = keys.ToList();
+        try
+        {
+            keys.RemoveAll(k => k.platform != AdPlatform.APPLOVIN);
+            AdSDKManager.Instance.HideBanner();
+            AdSDKManager.Instance.ShowBanner(r => { });
+            Assert.True(Logged("AppLovin banner shown " + keys[0].key));
+            lock (logs) logs.Clear();
+            AdSDKManager.Instance.HideBanner();
+            Assert.True(Logged("AppLovin banner hidden"));
         }
         finally
         {
