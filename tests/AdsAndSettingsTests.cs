@@ -7,6 +7,7 @@ using System.Linq;
 using System.Reflection;
 using System.Text.Json.Nodes;
 using EvroVan.AdSDK;
+using EvroVan.AdSDK.Applovin;
 using EvroVan.AdSDK.Common;
 using EvroVan.AdSDK.Facebook;
 using EvroVan.Enumeration;
@@ -452,6 +453,14 @@ public class AdsAndSettingsTests : IDisposable
         var shipped = keys.ToList();
         try
         {
+            if (UnityEngine.Object.FindObjectOfType<AdGameObject>().handleApplovinLoaded == null)
+            {
+                // A start the tests ran again in this process made a new listener object, which the process's one
+                // ad start never bound: AppLovin's answers went unheard, and its rewarded load stayed under way.
+                ApplovinAdManager.Instance.Init();
+                typeof(ApplovinAdManager).GetField("rewardedLoadState", BindingFlags.NonPublic | BindingFlags.Static)
+                    .SetValue(null, SingleAdLoadState.LoadFail);
+            }
             keys.RemoveAll(k => k.platform != AdPlatform.APPLOVIN);
             ShowRewardedUntilNextIs(AdPlatform.APPLOVIN);
             AppLovin.closeNextRewardedEarly = true;
