@@ -33,6 +33,7 @@ namespace EvroVan.Service.Impl
         
             achievementListCache = LoadAchievementList();
             achievementSummaryDictCache = ServiceDataUtil.Get<Dictionary<string, int>>("AchievementSummary") ?? CreateAndSaveAchievementSummaryDict(achievementListCache);
+            achievementListCache.ForEach(a => achievementSummaryDictCache.TryAdd(a.key, 0)); // keys the config gained since the summary was saved
             userAchievementListCache = ServiceDataUtil.Get<List<UserAchievement>>("UserAchievement") ?? new List<UserAchievement>();
             unreachedAchievementListCache = LoadUnreachedAchievementList(achievementListCache, userAchievementListCache);
         }
@@ -124,7 +125,7 @@ namespace EvroVan.Service.Impl
             var dict = new Dictionary<string, int>(achievementList.Count);
             foreach (var achievement in achievementList)
             {
-                dict.Add(achievement.key, 0);
+                dict[achievement.key] = 0;
             }
             
             ServiceDataUtil.Save("AchievementSummary", dict);
