@@ -175,6 +175,12 @@ namespace EvroVan.Service.Impl
                 return CreateAndSaveDefaultUserTaskList(taskList);
             }
 
+            // tasks the config gained since the data was saved
+            foreach (var pair in CreateAndSaveDefaultUserTaskList(taskList.FindAll(t => !userTaskDict.ContainsKey(t.id))))
+            {
+                userTaskDict.Add(pair.Key, pair.Value);
+            }
+
             //週期性任務刷新
             foreach (UserTask userTask in userTaskDict.Values)
             {
@@ -227,6 +233,12 @@ namespace EvroVan.Service.Impl
             if (randomTaskDict == null)
             {
                 return CreateAndSaveRandomTaskDict(randomTaskList);
+            }
+
+            // random tasks the config gained since the data was saved
+            foreach (var pair in CreateAndSaveRandomTaskDict(randomTaskList.FindAll(t => !randomTaskDict.ContainsKey(t.id))))
+            {
+                randomTaskDict.Add(pair.Key, pair.Value);
             }
 
             //週期性任務刷新
