@@ -2,7 +2,10 @@
 // whole test run: each test reads what it finds, acts, and compares.
 using System;
 using System.Collections.Generic;
+using System.IO;
 using System.Linq;
+using System.Reflection;
+using Elvinex.BeanContainer;
 using Elvinex.UI;
 using Elvinex.Util;
 using EvroVan.Common.Event;
@@ -12,6 +15,8 @@ using EvroVan.Manager;
 using EvroVan.Manager.Resource;
 using EvroVan.Model;
 using EvroVan.Service;
+using EvroVan.Service.Common;
+using EvroVan.Service.Impl;
 using EvroVan.UI.Cat;
 using EvroVan.UI.Cat.Item;
 using EvroVan.UI.Home;
@@ -19,6 +24,7 @@ using EvroVan.UI.Home.Windows;
 using EvroVan.UI.Rule;
 using EvroVan.VO;
 using UnityEngine;
+using UnityEngine.Events;
 using UnityEngine.UI;
 using Xunit;
 using static EvroVan.Common.Constant;
@@ -457,6 +463,58 @@ public class ServiceJobsTests
         Assert.False(Facade.TaskService.FinishTaskAndReceiveReward(done.id));
         Assert.Equal(coins + done.reward.count, Coins);
         Assert.Equal(TaskState.AlreadyObtained, Tasks()[done.id].state);
+    }
+
+    // A second instance of a running service, wired as the container wired the first and started as at the next start,
+    // over the configs and saved data as they are now; its listener on the event goes off again (and is given back).
+    static (T service, UnityAction<TArg> listener) Started<T, TArg>(UnityEvent<TArg> heard, string listener) where T : class, new()
+    {
+        var service = new T();
+        foreach (var field in typeof(T).GetFields(BindingFlags.NonPublic | BindingFlags.Instance).Where(f => f.IsDefined(typeof(AutowiredAttribute))))
+            field.SetValue(service, field.GetValue(BeanContainer.Resolve<T>()));
+        var call = (UnityAction<TArg>)Delegate.CreateDelegate(typeof(UnityAction<TArg>), service, listener);
+        try { typeof(T).GetMethod("Init").Invoke(service, null); }
+        finally { heard.RemoveListener(call); }
+        return (service, call);
+    }
+
+    [Fact]
+    public void AchievementsAndTasksStartOverDataSavedUnderAnOlderConfig()
+    {
+        string Config(ConfigResourceName name) => Path.Combine(Application.dataPath, "Resources", name.GetLocalPath());
+        var configs = new[] { ConfigResourceName.Achievement, ConfigResourceName.Task }.ToDictionary(n => n, n => File.ReadAllText(Config(n)));
+        void Gains(ConfigResourceName name, params string[] rows) =>
+            File.WriteAllText(Config(name), configs[name].TrimEnd().TrimEnd(']') + "," + string.Join(",", rows) + "]");
+        string Saved(string key) => Path.Combine("service", key + ".json");
+        var saved = new[] { "AchievementSummary", "UserTask", "RandomTask" }.ToDictionary(k => k, k => FileManager.ReadFile(Saved(k)));
+        try
+        {
+            // The first start, with two achievements on one key.
+            Gains(ConfigResourceName.Achievement, """{"id":90,"key":"UserStar","value":100000,"rewards":[]}""");
+            ServiceDataUtil.Del("AchievementSummary");
+            var (achievements, _) = Started<AchievementServiceImpl, AchievementValueData>(AchievementEvent.onAchievementValueChange, "AddAchievementValue");
+            Assert.Equal(3, achievements.ListAllAchievement().Count(a => a.currentProgress == 0));
+            // A summary saved before the config had the key CoinSongCount.
+            ServiceDataUtil.Save("AchievementSummary", new Dictionary<string, int> { ["UserStar"] = 5 });
+            (achievements, _) = Started<AchievementServiceImpl, AchievementValueData>(AchievementEvent.onAchievementValueChange, "AddAchievementValue");
+            Assert.Equal((5, 0), (achievements.ListAllAchievement().First(a => a.key == "UserStar").currentProgress,
+                achievements.ListAllAchievement().Single(a => a.key == "CoinSongCount").currentProgress));
+
+            // Saved tasks, then the config gains a task and a random task; a song of the random one is played.
+            Gains(ConfigResourceName.Task, """{"id":90,"type":1,"conditionType":1,"conditions":[],"behaviorType":2,"totalProgress":1,"rewardId":1}""",
+                """{"id":91,"type":1,"conditionType":2,"conditions":[{"key":"SongId","compareType":2,"attach":"{\"difficulty\":1}"}],"behaviorType":2,"totalProgress":1,"rewardId":2}""");
+            var (tasks, played) = Started<TaskServiceImpl, BehaviorData>(UserBehaviorEvent.onBehaviorAction, "CheckAndRefreshTask");
+            Assert.Equal((0, 0), (tasks.ListAllTaskVo().Single(t => t.id == 90).currentProgress, tasks.ListAllTaskVo().Single(t => t.id == 91).currentProgress));
+            played(new BehaviorData().PlaySong(ServiceDataUtil.Get<Dictionary<int, RandomTask>>("RandomTask")[91].conditions[0].value, 1));
+            Assert.Equal((1, 1), (tasks.ListAllTaskVo().Single(t => t.id == 90).currentProgress, tasks.ListAllTaskVo().Single(t => t.id == 91).currentProgress));
+        }
+        finally
+        {
+            foreach (var config in configs)
+                File.WriteAllText(Config(config.Key), config.Value);
+            foreach (var data in saved)
+                FileManager.WriteFile(Saved(data.Key), data.Value);
+        }
     }
 
     [Fact]
