@@ -18,6 +18,7 @@ namespace EvroVan.Service.Impl
         private PkUserData myPkUserData;
         private PkRoom room;
         private bool hasLogin = false;
+        private UnityEngine.Events.UnityAction<bool> connectCallback;
 
         [Init]
         public void Init()
@@ -37,14 +38,15 @@ namespace EvroVan.Service.Impl
                     {
                         OnSocketConnect();
                     }
-                    
+                    callback?.Invoke(true);
                     return;
                 }
+                connectCallback = callback;
                 SocketClient.Connect();
-            });
+            }, () => callback?.Invoke(false));
         }
 
-        private void GetMyUserData( UnityEngine.Events.UnityAction success = null)
+        private void GetMyUserData( UnityEngine.Events.UnityAction success = null, UnityEngine.Events.UnityAction fail = null)
         {
             var userInfo = Constant.Facade.UserInfoService.Get();
             if (userInfo != null)
@@ -78,6 +80,7 @@ namespace EvroVan.Service.Impl
             (code, msg) =>
             {
                 Debug.LogFormat("pkdev -> load userInfo fail, code: {0}, msg: {1}", code, msg);
+                fail?.Invoke();
             });
         }
 
@@ -92,6 +95,8 @@ namespace EvroVan.Service.Impl
         private void OnSocketConnect()
         {
             SLogin();
+            connectCallback?.Invoke(true);
+            connectCallback = null;
         }
 
         private void OnSocketDisconnect()
@@ -343,14 +348,11 @@ namespace EvroVan.Service.Impl
 
         public void CUserOver(c_user_over userOverData)
         {
-            if (room != null)
+            var checkUserData = room?.GetUserDataById((int) userOverData.UserId);
+            if (checkUserData == null || !checkUserData.isAlive)
             {
-                var checkUserData = room.GetUserDataById((int) userOverData.UserId);
-                if (checkUserData == null || !checkUserData.isAlive)
-                {
-                    Debug.LogWarningFormat("pkdev -> user over invoke err, pkUserData: {0}",checkUserData);
-                    return;
-                }
+                Debug.LogWarningFormat("pkdev -> user over invoke err, pkUserData: {0}",checkUserData);
+                return;
             }
             var tempOverUserData = new PkUserOverData
             {
