@@ -86,7 +86,7 @@ namespace EvroVan.Service.Impl {
                 return;
             }
 
-            if (roomStatus != PkRoomStatus.GameRunning)
+            if (roomStatus != PkRoomStatus.GameRunning && roomStatus != PkRoomStatus.GameOver)
             {
                 Debug.Log("pkdev -> get score but game not start");
                 GameStart();
