@@ -16,6 +16,7 @@ using EvroVan.Manager.Http.Result;
 using EvroVan.Manager.Resource;
 using EvroVan.Model;
 using EvroVan.Model.Resource;
+using EvroVan.Protocol;
 using EvroVan.VO;
 using Google.Protobuf;
 using Xunit;
@@ -227,6 +228,13 @@ public class NetworkTests : IClassFixture<NetworkTests.BootedGame>
     [Fact]
     public void PkDuelAgainstAnotherPlayer()
     {
+        var pk = Facade.PkModeService;
+        bool? connected = null;
+        Facade.UserInfoService.clearUserInfo();
+        Facade.AuthService.SaveToken("never-issued");
+        pk.ConnectPkServer(result => connected = result);
+        RunUntil(() => connected == false); // the user's info cannot be loaded, so the connect fails
+
         var me = SignInAsGuest();
         using var rival = new RoomBot();
         rival.Send("s_enter_room", new Proto.s_enter_room { CatId = 202 });
@@ -245,11 +253,10 @@ public class NetworkTests : IClassFixture<NetworkTests.BootedGame>
         PkEvent.gameStart.AddListener(onStart);
         PkEvent.userOver.AddListener(onUserOver);
         PkEvent.gameOver.AddListener(onOver);
-        var pk = Facade.PkModeService;
         try
         {
-            pk.ConnectPkServer(_ => { });
-            RunUntil(() => pk.GetIsHasLogin());
+            pk.ConnectPkServer(result => connected = result);
+            RunUntil(() => connected == true && pk.GetIsHasLogin());
             pk.SEnterRoom();
             RunUntil(() => joined.Contains(rival.UserId));
             Assert.Equal((uint)me.id, Proto.c_user_in.Parser.ParseFrom(rival.Expect("c_user_in")).UserId);
@@ -282,11 +289,22 @@ public class NetworkTests : IClassFixture<NetworkTests.BootedGame>
             Assert.Equal(PkConfig.WinCupRewards[0], pk.GetSettlementData().cup);
             var season = OnServer(s => s.CurrentSeasonId());
             Assert.Equal(OnServer(s => s.DefaultCups()) + PkConfig.WinCupRewards[0], OnServer(s => s.GetCups(season, me.id).Cup));
+
+            // Late messages: a score after the game is over does not start it again; a user-over after the room is left pays nothing.
+            PkEvent.waitingGameStartOverTime.AddListener(onStart);
+            started = false;
+            ProtocolEvent.cScoreSync.Invoke(new c_score_sync { UserId = (uint)rival.UserId, Score = 90 });
+            Assert.False(started);
+            pk.SExitRoom();
+            int coins = Facade.UserService.Get().coin;
+            ProtocolEvent.cUserOver.Invoke(new c_user_over { UserId = (uint)me.id, Ranking = 1, Finish = true });
+            Assert.Equal(coins, Facade.UserService.Get().coin);
         }
         finally
         {
             PkEvent.userIn.RemoveListener(onUserIn);
             PkEvent.allReady.RemoveListener(onAllReady);
+            PkEvent.waitingGameStartOverTime.RemoveListener(onStart);
             PkEvent.gameStart.RemoveListener(onStart);
             PkEvent.userOver.RemoveListener(onUserOver);
             PkEvent.gameOver.RemoveListener(onOver);
