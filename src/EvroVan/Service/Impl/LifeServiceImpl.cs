@@ -46,10 +46,10 @@ namespace EvroVan.Service.Impl
             // 判定生命值增加
             var increaseValue = (int) duration / GameConfig.EnergyRecoverTime;
 
-            // 自动恢复, 重置时间戳，开始新一轮恢复
+            // 自动恢复: the timestamp moves on by the whole intervals recovered, so a part interval left over counts toward the next
             if (increaseValue > 0)
             {
-                lifeCache.lastRecoverTimestamp = TimeUtil.GetTimeStampNow();
+                lifeCache.lastRecoverTimestamp += increaseValue * GameConfig.EnergyRecoverTime;
             }
 
             SyncStorage();
