@@ -37,15 +37,17 @@ namespace EvroVan.Service.Impl
 
         public bool AddAchievementReward(List<int> rewardIds, int achievementId)
         {
+            bool allAdded = true;
             foreach (var rewardId in rewardIds)
             {
                 if (!AddReward(rewardId, 0, ItemTakeType.Achievement, achievementId))
                 {
                     Debug.LogWarningFormat("Obtain rewardId = {0} failed", rewardId);
+                    allAdded = false;
                 }
             }
 
-            return true;
+            return allAdded;
         }
 
         [Init(Order = 50)]
