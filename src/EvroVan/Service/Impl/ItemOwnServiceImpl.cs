@@ -185,7 +185,9 @@ namespace EvroVan.Service.Impl
 
         private void AddNewItem(ItemOwn itemOwn)
         {
-            itemOwnListCache.Add(itemOwn);
+            var item = new ItemOwn(); // the cache keeps its own copy, so a piece transfer leaves the caller's added count as it was
+            ModelUtil.CopyProperties(itemOwn, ref item);
+            itemOwnListCache.Add(item);
             Debug.LogFormat("Get new Item = {0}", JsonUtil.SerializeToString(itemOwn));
 
             if (itemOwn.type == ItemType.Song)
