@@ -323,13 +323,19 @@ public class NetworkTests : IClassFixture<NetworkTests.BootedGame>
             RunUntil(() => started);
             pk.SGameOver(true);
             RunUntil(() => over);
+            var (me, rival) = (pk.GetMyPkUserData(), pk.GetPkGameOverRinkingData().Last());
+            (rival.isAlive, rival.score) = (true, 1); // one filler still plays, ahead of the player
 
             page = (EvroVan.UI.Game.PkGameOverPage)WindowManager.Show("PkGameOverPage", 0.5f); // as PkGameUI does
             UnityEngine.Engine.Step();
             Assert.Empty(errors);
             Assert.Equal("+" + pk.GetSettlementData().cup, page.getCupNumText.text);
-            Assert.Equal(pk.GetPkGameOverRinkingData().Select(u => u.nickname),
-                page.rankingItem.Select(item => item.transform.Find("NameText").GetComponent<UnityEngine.UI.Text>().text));
+            string Row(int i, string text) => page.rankingItem[i].transform.Find(text).GetComponent<UnityEngine.UI.Text>().text;
+            Assert.Equal(pk.GetPkGameOverRinkingData().Select(u => u.nickname), Enumerable.Range(0, 4).Select(i => Row(i, "NameText")));
+            // the player's synced score passes the rival's, then syncs again: it lands in the player's new row
+            PkEvent.scoreSync.Invoke(new PkScoreSyncData { userId = me.userId, score = 5 });
+            PkEvent.scoreSync.Invoke(new PkScoreSyncData { userId = me.userId, score = 6 });
+            Assert.Equal((me.nickname, "6", "1"), (Row(0, "NameText"), Row(0, "ScoreText"), Row(1, "ScoreText")));
         }
         finally
         {

@@ -241,6 +241,8 @@ namespace EvroVan.UI.Game
 				rankingItemGo.transform.Find("NameText").GetComponent<Text>().text = playerData.nickname;
 				rankingItemGo.transform.Find("ScoreText").GetComponent<Text>().text = playerData.score.ToString();
 				rankingHeadImg[i].sprite = PkHeadImgManager.GetHeadSpriteByUserId(playerData.userId);
+				dUserRankingItem[playerData.userId] = rankingItemGo;
+				youTagGameObj[i].gameObject.SetActive(playerData.userId == myUserId);
 			}
 		}
 
