@@ -421,6 +421,19 @@ public class PlayJobsTests
         Assert.Equal(GameConfig.MaxEnergy - 1, user.life);
         Until(() => home.coin.text == user.coin.ToString() && home.life.text == user.life.ToString(), 3);
 
+        // coins and cat food that change while Home is open, or come back from a backup, count on from what Home shows
+        var (coins, catFood) = (user.coin, user.catFood);
+        void Change(int more) { Facade.UserService.IncreaseCoin(more); Facade.UserService.IncreaseCatFood(more); Engine.Step(); }
+        Change(100);
+        Engine.Run(null, 3f, false);
+        Change(1);
+        Assert.Equal(((coins + 100).ToString(), (catFood + 100).ToString()), (home.coin.text, home.catFood.text));
+        Engine.Run(null, 3f, false);
+        (user.coin, user.catFood) = (coins, catFood);
+        Facade.UserService.SaveUser(user); // as a restore does
+        Change(1);
+        Assert.Equal((coins.ToString(), catFood.ToString()), (home.coin.text, home.catFood.text));
+
         homePage.playBtn.onClick.Invoke();
         Assert.Equal(Facade.SongService.GetHomeSongVo().showName, Wait<PreparePlayUI>(5).songName.text);
     }

@@ -274,12 +274,14 @@ namespace EvroVan.UI.Home
         {
             DOTween.To(x => { coin.text = FormatCoin((int)x); }, lastCoinCount,
                 data.CurrentValue, 2.5f).SetEase(Ease.OutExpo);
+            lastCoinCount = data.CurrentValue;
         }
         
         private void OnCatFoodChange(ChangeData data)
         {
             DOTween.To(x => { catFood.text = FormatCoin((int)x); }, lastCatFoodCount,
                 data.CurrentValue, 2.5f).SetEase(Ease.OutExpo);
+            lastCatFoodCount = data.CurrentValue;
         }
         
         /// <summary>
@@ -292,8 +294,10 @@ namespace EvroVan.UI.Home
             life.text = Facade.UserService.Get().life.ToString();
             
             coin.text = FormatCoin(user.coin);
+            lastCoinCount = user.coin;
 
             catFood.text = Facade.UserService.Get().catFood.ToString();
+            lastCatFoodCount = Facade.UserService.Get().catFood;
 
             InitBottomBtn(user.star);
 
