@@ -245,13 +245,6 @@ public class WindowsTests
     public void SkinShopListsTheGamesThemesAndBuysOneFromItsItem()
     {
         GameServerFixture.BootGame();
-        GameObject Child(GameObject parent, string name, bool active = true)
-        {
-            var go = new GameObject(name);
-            go.transform.SetParent(parent.transform);
-            go.SetActive(active);
-            return go;
-        }
         var canvas = new GameObject("Canvas", typeof(Canvas));
         var prefabs = Child(canvas, "Prefabs", false);
         var item = Child(prefabs, "ThemeItem").AddComponent<ThemeItem>();
@@ -299,6 +292,50 @@ public class WindowsTests
             UnityEngine.Object.Destroy(canvas);
             Engine.Step();
         }
+    }
+
+    // The PK home lives in the Home scene: the test does the scene's part (the page and its texts and buttons).
+    [Fact]
+    public void PkHomeShowsTheSeasonOnceItLoadsAndEndsEachMatchWait()
+    {
+        GameServerFixture.BootGame();
+        ((EvroVan.Service.Impl.SeasonServiceImpl)Facade.SeasonService).Init(); // no season from the server yet, as at a start
+        var go = new GameObject("PkHomePage");
+        go.SetActive(false);
+        var page = go.AddComponent<PkHomePage>();
+        foreach (var f in typeof(PkHomePage).GetFields().Where(f => typeof(Component).IsAssignableFrom(f.FieldType)))
+            f.SetValue(page, Child(go, f.Name).AddComponent(f.FieldType));
+        var life = Facade.UserService.Get().life;
+        try
+        {
+            go.SetActive(true);
+            Engine.Step();
+            GameServerFixture.RunUntil(() => page.seasonText.gameObject.activeSelf);
+            Assert.True(page.seasonText.text.Contains(Facade.SeasonService.CurrentSeason().id.ToString()) && !page.seasonText.text.Contains("[$"), page.seasonText.text);
+
+            page.ShowLoading(); // a first match attempt gets its room...
+            EvroVan.Common.Event.PkEvent.enterRoom.Invoke();
+            var loading = WindowManager.ShowLoading();
+            page.ShowLoading(); // ...a second one gets no answer
+            Engine.Run(null, 7.5f, false);
+            Assert.False(loading, "the loading stays after the match wait ended");
+        }
+        finally
+        {
+            Facade.UserService.IncreaseLife(life - Facade.UserService.Get().life);
+            UnityEngine.Object.Destroy(go);
+            WindowManager.HideLoading();
+            WindowManager.ClearAllWindows(false);
+            Engine.Step();
+        }
+    }
+
+    static GameObject Child(GameObject parent, string name, bool active = true)
+    {
+        var go = new GameObject(name);
+        go.transform.SetParent(parent.transform);
+        go.SetActive(active);
+        return go;
     }
 
     // Serialized fields holding engine objects (or arrays of them), as Unity's serializer sees them.

@@ -77,7 +77,8 @@ namespace EvroVan.UI.Pk
                 Elvinex.Util.TimeUtil.ComputeDayByTwoTimeStamp(Elvinex.Util.TimeUtil.GetTimeStampNow() / 1000,
                     endTimeSecond);
             
-            var showText = seasonText.text;
+            seasonText.gameObject.SetActive(true);
+            var showText = Facade.LanguageService.GetBaseShowName("SeasonRemainingTime");
             
             showText = showText.Replace("[$1]", seasonId > 0 ? seasonId.ToString() : "?");
             showText = showText.Replace("[$2]", remainingTime >= 0 ? remainingTime.ToString() : "?");
@@ -146,6 +147,7 @@ namespace EvroVan.UI.Pk
         public void ShowLoading()
         {
             WindowManager.ShowLoading();
+            matchSuccess = false;
             Invoke("MatchingOverTime", 7);
         }
 
