@@ -173,6 +173,20 @@ public class WindowsTests
         Engine.Step();
     }
 
+    [Fact]
+    public void PrepareWindowsCallBackOnceTheyHaveFadedIn()
+    {
+        GameServerFixture.BootGame();
+        var (prepare, pkPrepare) = ((PreparePlayUI)WindowManager.Show("PreparePlayUI"), (PkPreparePlayUi)WindowManager.Show("PkPreparePlayUI"));
+        bool preparedIn = false, pkPreparedIn = false;
+        prepare.transIn(() => preparedIn = true);
+        pkPrepare.transIn(() => pkPreparedIn = true);
+        Engine.Run(null, 1.5f, false);
+        Assert.True(preparedIn && pkPreparedIn, $"{preparedIn} {pkPreparedIn}");
+        WindowManager.ClearAllWindows(false);
+        Engine.Step();
+    }
+
     // What a window's code switches on only later is off when it opens: markers of days not reached, the ad at full
     // energy, loading buttons, the gift box's ad and close buttons before it opens, the PK room's counter; ReviveUI shows the points left.
     [Fact]

@@ -70,9 +70,7 @@ namespace EvroVan.UI.Game
 
         public void transIn(TweenCallback complete = null)
         {
-            UIUtils.FadeAll(panel.transform, 1f, 0.5f, () =>
-            {
-            });
+            UIUtils.FadeAll(panel.transform, 1f, 0.5f, complete);
         }
 
         public void transOut(TweenCallback complete)

@@ -69,6 +69,7 @@ namespace EvroVan.UI.Game {
 		public void onPlayButtonClick() {
 			bool success = Facade.UserService.IncreaseLife (-GameConfig.PlaySongEnergyCost);
 			if (success) {
+				playButton.interactable = false;
 				transOut(() => { OnPlayButtonClick.Invoke(); Remove(); });
 				AnalyticsManager.Instance.LogSelectContentEvent ("play_start", "button");
 			}
@@ -123,7 +124,7 @@ namespace EvroVan.UI.Game {
 
 		public void transIn(TweenCallback complete = null) {
 			UIUtils.FadeAll (panel.transform, 1f, 0.5f, ()=>{
-				UIUtils.FadeAll(playButton.transform, 1f, 0.5f);
+				UIUtils.FadeAll(playButton.transform, 1f, 0.5f, complete);
 
 			});
 		}
