@@ -344,6 +344,38 @@ public class WindowsTests
         }
     }
 
+    // The skin and cat lists live in scenes: the test makes a cat of the skin list and the cat list, then lets them go.
+    [Fact]
+    public void CatListsThatAreGoneNoLongerFollowTheGamesEvents()
+    {
+        GameServerFixture.BootGame();
+        var errors = new List<string>();
+        Application.LogCallback onLog = (msg, stack, type) => { if (type == LogType.Exception) errors.Add(msg); };
+        var (cats, inUse) = (CatManager.getCatList(), Facade.UserService.Get().catId);
+        var item = new GameObject("CatItem").AddComponent<CatItem>();
+        foreach (var f in typeof(CatItem).GetFields())
+            f.SetValue(item, Child(item.gameObject, f.Name));
+        item.CatName.AddComponent<Text>();
+        item.PreviewImage.AddComponent<Image>();
+        item.UpdateData(cats.First(c => c.cat.id != inUse), cats.Select(c => c.cat.id).ToList(), new Dictionary<int, ItemOwn>());
+        var list = new GameObject("CatList", typeof(RectTransform)).AddComponent<CatListScrollView>();
+        (list.content, list.catListItemPrefab) = (Child(list.gameObject, "Content").AddComponent<RectTransform>(), Child(list.gameObject, "Row", false));
+        Engine.Step();
+        var rows = list.dataList.ToList();
+        UnityEngine.Object.Destroy(item.gameObject);
+        UnityEngine.Object.Destroy(list.gameObject);
+        Engine.Step();
+        Application.logMessageReceived += onLog;
+        try
+        {
+            CatManager.setCat(inUse);
+            EvroVan.Common.Event.BackupEvent.onUserCatsChange.Invoke();
+            Assert.Empty(errors);
+            Assert.Equal(rows, list.dataList);
+        }
+        finally { Application.logMessageReceived -= onLog; }
+    }
+
     static GameObject Child(GameObject parent, string name, bool active = true)
     {
         var go = new GameObject(name);

@@ -81,6 +81,8 @@ namespace EvroVan.UI.Cat
         {
             base.OnDestroy();
             CatDetailWindow.onCatListDataChangeEvent.RemoveListener(RefreshVisibleList);
+            GameEvent.OnLanguageChanged.RemoveListener(RefreshVisibleList);
+            BackupEvent.onUserCatsChange.RemoveListener(OnUserCatsChange);
         }
 
         void OnDisable()

@@ -1,4 +1,5 @@
 using UnityEngine;
+using UnityEngine.Events;
 using UnityEngine.UI;
 using DG.Tweening;
 using System.Collections.Generic;
@@ -20,6 +21,7 @@ namespace EvroVan.UI.Skin
         private Sprite previewImage;
         private int pieceCount;
         private int userPieceCount;
+        private UnityAction<CatResource> onCatChange;
         public GameObject CatName;
         public GameObject PreviewImage;
         public GameObject Select_Border;
@@ -118,7 +120,7 @@ namespace EvroVan.UI.Skin
 
         private void Start()
         {
-            CatManager.OnCatChange.AddListener(catResource => {
+            CatManager.OnCatChange.AddListener(onCatChange = catResource => {
                 //当前item是不是使用中的状态
                 if (catState == CatState.Progress) //不需要更新
                 {
@@ -144,6 +146,12 @@ namespace EvroVan.UI.Skin
         private void Awake()
         {
             _userService = Facade.UserService;
+        }
+
+        private void OnDestroy()
+        {
+            if (onCatChange != null)
+                CatManager.OnCatChange.RemoveListener(onCatChange);
         }
     }
 }
