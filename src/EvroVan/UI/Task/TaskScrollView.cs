@@ -1,10 +1,10 @@
 /*
  * Builds the daily task list. Start copies every task from the task service into TaskResource
  * records and orders them. It then creates one TaskItem under content for each record and passes
- * it the record and the shared target object. After that it listens for task progress and state
- * events. Each event rebuilds the records and sends them to the existing items by position, so
- * item i always shows record i. The service is fetched in Awake, so Start and every refresh depend
- * on Awake having run first.
+ * it the record and the shared target object. After that, until it is destroyed, it listens for
+ * task progress and state events. Each event rebuilds the records and sends them to the existing
+ * items by position, so item i always shows record i. The service is fetched in Awake, so Start
+ * and every refresh depend on Awake having run first.
  */
 using System;
 using System.Collections.Generic;
@@ -101,6 +101,12 @@ namespace EvroVan.UI.Task
                 taskItemScripts[i].UpdateData(taskList[i], target);
             }
 
+        }
+
+        private void OnDestroy()
+        {
+            TaskEvent.onProgressChange.RemoveListener(UpdateTaskState);
+            TaskEvent.onStateChange.RemoveListener(UpdateTaskState);
         }
     }
 }
