@@ -364,6 +364,7 @@ namespace EvroVan.UI.Game
             ReportGameOverAndCheckIsOverTime(true);
             game.SetGameRunningStatus(false);
             PkEvent.networkDisconect.RemoveListener(OnNetworkDisconnect);
+            AndroidAudioTrackPlayer.releaseAudioPlayer();
 
         }
 

@@ -188,7 +188,8 @@ namespace EvroVan.UI.Game
 
         public void onSkipButtonClick()
         {
-            transOut(doCancelRevive);
+            timeCounter.StopCounter();
+            transOut(doCancelRevive, false);
         }
 
         private void doCancelRevive()

@@ -93,13 +93,13 @@ namespace EvroVan.UI.Home
             {
                 Facade.UserInfoService.GetHead((headTexture) =>
                 {
+                    if (headImg == null)
+                    {
+                        return;
+                    }
+
                     if (headTexture != null)
                     {
-                        if (headImg == null)
-                        {
-                            return;
-                        }
-
                         Sprite headSprite = Sprite.Create(headTexture,
                             new Rect(0, 0, headTexture.width, headTexture.height),
                             new Vector2(0, 0));
@@ -144,14 +144,14 @@ namespace EvroVan.UI.Home
             Debug.Log("onUserInfoChange:" + userInfo);
             Facade.UserInfoService.GetHead((tex) =>
             {
-                if (tex == null)
+                if (headImg == null)
                 {
-                    headImg.sprite = defaultHeadImg;
                     return;
                 }
 
-                if (headImg == null)
+                if (tex == null)
                 {
+                    headImg.sprite = defaultHeadImg;
                     return;
                 }
 

@@ -9,6 +9,7 @@ namespace EvroVan.UI.RankList
     {
         public GameObject rankItemPrefab;
         private static Service.IRankingService rankingService;
+        private int lastRequest; // only the season asked for last fills the list
         private void Awake()
         {
             base.Awake();
@@ -18,7 +19,9 @@ namespace EvroVan.UI.RankList
         public void RefreshList(Action onSuccess)
         {
             Clear();
+            var request = ++lastRequest;
             rankingService.CurrentSeasonRankList((rankList)=>{
+                if (request != lastRequest) return;
                 rankList.ForEach((rankingVo)=>{
                     AddItemData(rankingVo, 130f, rankItemPrefab);
                 });
@@ -28,7 +31,9 @@ namespace EvroVan.UI.RankList
 
         public void LoadLastSeasonRankList(Action onSuccess){
             Clear();
+            var request = ++lastRequest;
             rankingService.LastSeasonRankList((rankList)=>{
+                if (request != lastRequest) return;
                 rankList.ForEach((rankingVo)=>{
                     AddItemData(rankingVo, 130f, rankItemPrefab);
                 });

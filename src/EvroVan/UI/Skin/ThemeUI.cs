@@ -57,6 +57,7 @@ namespace EvroVan.UI.Skin
                 blurCamera.gameObject.SetActive(true);
                 blurCamera.Render();
                 blurCamera.gameObject.SetActive(false);
+                background.transform.position += new Vector3(0, 0, 1);
 
                 //当前选中主题已经拥有
                 if (itemOwnService.GetItemCountByItemIdAndType(themes[selectIndex].id, ItemType.Theme) != 0)

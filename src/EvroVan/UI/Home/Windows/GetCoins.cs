@@ -84,7 +84,7 @@ namespace EvroVan.UI.Home.Windows
                 if (result == AdShowResult.PLACE_NOT_VIEWED)
                 { 
                     Debug.Log("广告正在观看");
-                    AnalyticsManager.Instance.LogSelectContentEvent($"gg_pop_get_coin_show)", "ad");
+                    AnalyticsManager.Instance.LogSelectContentEvent($"gg_pop_get_coin_show", "ad");
                 }
 
                 if (result == AdShowResult.Success)

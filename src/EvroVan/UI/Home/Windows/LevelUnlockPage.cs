@@ -83,10 +83,10 @@ namespace EvroVan.UI.Home.Windows
             for (int i = 0; i < songIds.Count; i++)
             {
                 var songId = songIds[i];
-                if (!allLevelMap.ContainsKey(songId)) return;
+                if (!allLevelMap.ContainsKey(songId)) continue;
                 SongVO songVo = allLevelMap[songId];
 
-                if (i >= glows.Length) return;
+                if (i >= glows.Length) break;
                 GameObject item = Instantiate(songItemPrefab,
                     glows[i].transform.position,
                     Quaternion.identity, list);

@@ -82,7 +82,7 @@ namespace EvroVan.UI.SongList.Item
             {
                 HttpManager.GetTexture2D(albumVo.coverImageUrl, tex =>
                 {
-                    if (coverImage == null)
+                    if (coverImage == null || data != albumVo)
                     {
                         return;
                     }
