@@ -173,6 +173,20 @@ public class WindowsTests
         Engine.Step();
     }
 
+    [Fact]
+    public void PrepareWindowsCallBackOnceTheyHaveFadedIn()
+    {
+        GameServerFixture.BootGame();
+        var (prepare, pkPrepare) = ((PreparePlayUI)WindowManager.Show("PreparePlayUI"), (PkPreparePlayUi)WindowManager.Show("PkPreparePlayUI"));
+        bool preparedIn = false, pkPreparedIn = false;
+        prepare.transIn(() => preparedIn = true);
+        pkPrepare.transIn(() => pkPreparedIn = true);
+        Engine.Run(null, 1.5f, false);
+        Assert.True(preparedIn && pkPreparedIn, $"{preparedIn} {pkPreparedIn}");
+        WindowManager.ClearAllWindows(false);
+        Engine.Step();
+    }
+
     // What a window's code switches on only later is off when it opens: markers of days not reached, the ad at full
     // energy, loading buttons, the gift box's ad and close buttons before it opens, the PK room's counter; ReviveUI shows the points left.
     [Fact]
@@ -245,13 +259,6 @@ public class WindowsTests
     public void SkinShopListsTheGamesThemesAndBuysOneFromItsItem()
     {
         GameServerFixture.BootGame();
-        GameObject Child(GameObject parent, string name, bool active = true)
-        {
-            var go = new GameObject(name);
-            go.transform.SetParent(parent.transform);
-            go.SetActive(active);
-            return go;
-        }
         var canvas = new GameObject("Canvas", typeof(Canvas));
         var prefabs = Child(canvas, "Prefabs", false);
         var item = Child(prefabs, "ThemeItem").AddComponent<ThemeItem>();
@@ -299,6 +306,82 @@ public class WindowsTests
             UnityEngine.Object.Destroy(canvas);
             Engine.Step();
         }
+    }
+
+    // The PK home lives in the Home scene: the test does the scene's part (the page and its texts and buttons).
+    [Fact]
+    public void PkHomeShowsTheSeasonOnceItLoadsAndEndsEachMatchWait()
+    {
+        GameServerFixture.BootGame();
+        ((EvroVan.Service.Impl.SeasonServiceImpl)Facade.SeasonService).Init(); // no season from the server yet, as at a start
+        var go = new GameObject("PkHomePage");
+        go.SetActive(false);
+        var page = go.AddComponent<PkHomePage>();
+        foreach (var f in typeof(PkHomePage).GetFields().Where(f => typeof(Component).IsAssignableFrom(f.FieldType)))
+            f.SetValue(page, Child(go, f.Name).AddComponent(f.FieldType));
+        var life = Facade.UserService.Get().life;
+        try
+        {
+            go.SetActive(true);
+            Engine.Step();
+            GameServerFixture.RunUntil(() => page.seasonText.gameObject.activeSelf);
+            Assert.True(page.seasonText.text.Contains(Facade.SeasonService.CurrentSeason().id.ToString()) && !page.seasonText.text.Contains("[$"), page.seasonText.text);
+
+            page.ShowLoading(); // a first match attempt gets its room...
+            EvroVan.Common.Event.PkEvent.enterRoom.Invoke();
+            var loading = WindowManager.ShowLoading();
+            page.ShowLoading(); // ...a second one gets no answer
+            Engine.Run(null, 7.5f, false);
+            Assert.False(loading, "the loading stays after the match wait ended");
+        }
+        finally
+        {
+            Facade.UserService.IncreaseLife(life - Facade.UserService.Get().life);
+            UnityEngine.Object.Destroy(go);
+            WindowManager.HideLoading();
+            WindowManager.ClearAllWindows(false);
+            Engine.Step();
+        }
+    }
+
+    // The skin and cat lists live in scenes: the test makes a cat of the skin list and the cat list, then lets them go.
+    [Fact]
+    public void CatListsThatAreGoneNoLongerFollowTheGamesEvents()
+    {
+        GameServerFixture.BootGame();
+        var errors = new List<string>();
+        Application.LogCallback onLog = (msg, stack, type) => { if (type == LogType.Exception) errors.Add(msg); };
+        var (cats, inUse) = (CatManager.getCatList(), Facade.UserService.Get().catId);
+        var item = new GameObject("CatItem").AddComponent<CatItem>();
+        foreach (var f in typeof(CatItem).GetFields())
+            f.SetValue(item, Child(item.gameObject, f.Name));
+        item.CatName.AddComponent<Text>();
+        item.PreviewImage.AddComponent<Image>();
+        item.UpdateData(cats.First(c => c.cat.id != inUse), cats.Select(c => c.cat.id).ToList(), new Dictionary<int, ItemOwn>());
+        var list = new GameObject("CatList", typeof(RectTransform)).AddComponent<CatListScrollView>();
+        (list.content, list.catListItemPrefab) = (Child(list.gameObject, "Content").AddComponent<RectTransform>(), Child(list.gameObject, "Row", false));
+        Engine.Step();
+        var rows = list.dataList.ToList();
+        UnityEngine.Object.Destroy(item.gameObject);
+        UnityEngine.Object.Destroy(list.gameObject);
+        Engine.Step();
+        Application.logMessageReceived += onLog;
+        try
+        {
+            CatManager.setCat(inUse);
+            EvroVan.Common.Event.BackupEvent.onUserCatsChange.Invoke();
+            Assert.Empty(errors);
+            Assert.Equal(rows, list.dataList);
+        }
+        finally { Application.logMessageReceived -= onLog; }
+    }
+
+    static GameObject Child(GameObject parent, string name, bool active = true)
+    {
+        var go = new GameObject(name);
+        go.transform.SetParent(parent.transform);
+        go.SetActive(active);
+        return go;
     }
 
     // Serialized fields holding engine objects (or arrays of them), as Unity's serializer sees them.
