@@ -105,7 +105,7 @@ public class FoundationTests {
             using (var first = listener.AcceptTcpClient()) {
                 GameServerFixture.RunUntil(() => SocketClient.Connected);
                 first.GetStream().Write(new byte[] {0, 0, 0, 10, (byte) 'a', (byte) 'b'}); // a message cut short
-                GameServerFixture.RunUntil(() => first.Available == 0, 1f); // (anything the client sent is left unread)
+                UnityEngine.Engine.Run(null, 1f); // the client takes in the cut-short bytes (anything it sent is left unread)
             } // the server closes its side
             GameServerFixture.RunUntil(() => disconnects == 1 && !SocketClient.Connected);
 
