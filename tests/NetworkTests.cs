@@ -6,7 +6,9 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Net.Sockets;
+using System.Reflection;
 using System.Text;
+using Elvinex.Socket;
 using EvroVan.Common.Event;
 using EvroVan.DTO;
 using EvroVan.Enumeration.Resource;
@@ -259,6 +261,19 @@ public class NetworkTests : IClassFixture<NetworkTests.BootedGame>
         RunUntil(() => connected == false); // the user's info cannot be loaded, so the connect fails
 
         var me = SignInAsGuest();
+        // The PK server does not answer at its address, so the connect fails
+        var endPointField = typeof(SocketClient).GetField("remoteEndPoint", BindingFlags.NonPublic | BindingFlags.Static);
+        var endPoint = endPointField.GetValue(null);
+        var closed = new TcpListener(System.Net.IPAddress.Loopback, 0);
+        closed.Start();
+        endPointField.SetValue(null, closed.LocalEndpoint);
+        closed.Stop();
+        SocketClient.Disconnect();
+        connected = null;
+        pk.ConnectPkServer(result => connected = result);
+        try { RunUntil(() => connected == false); }
+        finally { endPointField.SetValue(null, endPoint); }
+
         using var rival = new RoomBot();
         rival.Send("s_enter_room", new Proto.s_enter_room { CatId = 202 });
         rival.Expect("c_enter_room");

@@ -360,13 +360,14 @@ namespace Elvinex.Socket
         }
 
         /// <summary>
-        /// Errors are only logged; the state re-check is what turns a dead socket into
-        /// OnDisconnect.
+        /// Errors are logged and raised as OnError, so a connect that fails is heard; the state
+        /// re-check is what turns a dead socket into OnDisconnect.
         /// </summary>
         static void ProcessException(Exception e)
         {
             Debug.LogErrorFormat("ProcessException:{0}", e);
             CheckSocketState();
+            SocketEvent.OnError.Invoke(e);
         }
     }
 }

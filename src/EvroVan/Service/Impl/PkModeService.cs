@@ -99,6 +99,14 @@ namespace EvroVan.Service.Impl
             connectCallback = null;
         }
 
+        private void OnSocketError(System.Exception e)
+        {
+            // A connect under way has failed
+            if (SocketClient.Connected) return;
+            connectCallback?.Invoke(false);
+            connectCallback = null;
+        }
+
         private void OnSocketDisconnect()
         {
             hasLogin = false;
@@ -193,6 +201,7 @@ namespace EvroVan.Service.Impl
             Debug.Log("Bind socket event");
             SocketEvent.OnConnect.AddListener(OnSocketConnect);
             SocketEvent.OnDisconnect.AddListener(OnSocketDisconnect);
+            SocketEvent.OnError.AddListener(OnSocketError);
         }
 
         private void BindProtocolEvent()
