@@ -28,7 +28,6 @@ namespace EvroVan.AdSDK.Facebook
 
         
         private string nativeAdKey;
-        private bool isAdShown = false;
 
         private float x = 0;
         private float y = 0;
@@ -130,7 +129,6 @@ namespace EvroVan.AdSDK.Facebook
             
             GetComponent<RectTransform>().sizeDelta = new Vector2(GetComponent<RectTransform>().sizeDelta.x, bannerHeight);
             transform.localPosition = new Vector3(x, y, z);
-            isAdShown = true;
 
             FacebookNativeAdBridge.HandleFacebookEvent(AdShowResult.Show);
 

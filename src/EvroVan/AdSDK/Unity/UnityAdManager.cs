@@ -100,25 +100,26 @@ namespace EvroVan.AdSDK.Unity
         public void ShowAd(string showType, string adKey, Action<AdShowResult> adShowCallback)
         {
             this.adShowCallback = adShowCallback;
+            var showOptions = CreateShowOptionsByShowType(showType);
             try
             {
                 if (Advertisement.isInitialized && Advertisement.IsReady(adKey))
                 {
                     Debug.LogFormat("Unity 正在展示{0}广告，adKey: {1}", showType, adKey);
-                    Advertisement.Show(adKey, CreateShowOptionsByShowType(showType));
+                    Advertisement.Show(adKey, showOptions);
                     ShowAdResult(AdShowResult.Show);
                 }
                 else
                 {
                     Debug.Log("Unity 广告没有准备好， adKey:" + adKey);
                     // Answered as the SDK's own failed result: reported, and the type's preloaded state freed
-                    CreateShowOptionsByShowType(showType).resultCallback(ShowResult.Failed);
+                    showOptions.resultCallback(ShowResult.Failed);
                 }
             }
             catch (Exception e)
             {
                 Debug.LogError(e);
-                CreateShowOptionsByShowType(showType).resultCallback(ShowResult.Failed);
+                showOptions.resultCallback(ShowResult.Failed);
             }
         }
 
