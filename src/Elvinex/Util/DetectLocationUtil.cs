@@ -24,7 +24,7 @@ namespace Elvinex.Util
 
         private static void Detect()
         {
-            HttpManager.Get(DETECT_URL, (IWebRequestCallback)new WebRequestResult(content =>
+            HttpManager.Get(DETECT_URL, new WebRequestResult(content =>
             {
                 try
                 {
