@@ -71,7 +71,7 @@ namespace Elvinex.Util
         {
             if (timeStamp != 0)
             {
-                return ConvertStringToDateTime((long) timeStamp).ToString("MMM", CultureInfo.CreateSpecificCulture("en-GB"));
+                return ConvertTimeStampToDateTime((long) timeStamp).ToString("MMM", CultureInfo.CreateSpecificCulture("en-GB"));
             }
             else
             {
@@ -84,7 +84,7 @@ namespace Elvinex.Util
         /// </summary>
         /// <param name="timeStamp"></param>
         /// <returns></returns>
-        public static DateTime ConvertStringToDateTime(long timeStamp)
+        public static DateTime ConvertTimeStampToDateTime(long timeStamp)
         {
             //时间戳为毫秒级要Block(1000)
             DateTime dateTimeStart = TimeZone.CurrentTimeZone.ToLocalTime(new System.DateTime(1970, 1, 1));
