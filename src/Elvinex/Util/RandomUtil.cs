@@ -49,13 +49,13 @@ namespace Elvinex.Util
         /// <summary>
         /// 根据概率判断该事件是否发生
         /// </summary>
-        /// <param name="seed">0-100的值</param>
+        /// <param name="percent">0-100的值</param>
         /// <returns>发生概率</returns>
-        public static bool RandomByProbability(int seed)
+        public static bool RandomByProbability(int percent)
         {
             var result = GenerateInt(0, 99);
 
-            if (result < seed)
+            if (result < percent)
             {
                 return true;
             }
