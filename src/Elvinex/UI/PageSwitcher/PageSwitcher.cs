@@ -63,8 +63,8 @@ namespace Elvinex.UI.PageSwitcher
 			selectedIndex = index;
 			// All pages are switched on so that pages between the old and new one show during the
 			// slide; _updatePageVisiable hides them afterwards.
-			foreach (var rect in pages.Values)
-				rect.SetActive(true);
+			foreach (var page in pages.Values)
+				page.SetActive(true);
 			if (!pages.ContainsKey(index))
 			{
 				var pageObj = Instantiate(pagesTemplete[index], content);
