@@ -1,4 +1,5 @@
 using System;
+using EvroVan.Model;
 using UnityEngine.Events;
 
 namespace EvroVan.Common.Event
@@ -35,14 +36,14 @@ namespace EvroVan.Common.Event
 
         public AchievementValueData UserStarUp(int userStar)
         {
-            key = "UserStar";
+            key = AchievementKey.USER_STAR;
             value = userStar;
             return this;
         }
 
         public AchievementValueData CoinSongCountUp(int coinSongCount)
         {
-            key = "CoinSongCount";
+            key = AchievementKey.COIN_SONG_COUNT;
             value = coinSongCount;
             return this;
         }
