@@ -31,7 +31,7 @@ namespace EvroVan.Common.Event {
 
         public BehaviorData CheckIn(int totalCheckInCount)
         {
-            dictionary.Add("TotalCheckInCount", totalCheckInCount);
+            dictionary.Add(ConditionKey.TOTAL_CHECK_IN_COUNT, totalCheckInCount);
             type = TaskBehaviorType.CheckIn;
             return this;
         }
@@ -42,8 +42,8 @@ namespace EvroVan.Common.Event {
         /// </summary>
         public BehaviorData PlaySong(int songId, int star)
         {
-            dictionary.Add("SongId", songId);
-            dictionary.Add("SongStar", star);
+            dictionary.Add(ConditionKey.SONG_ID, songId);
+            dictionary.Add(ConditionKey.SONG_STAR, star);
             type = TaskBehaviorType.PlaySong;
             return this;
         }
