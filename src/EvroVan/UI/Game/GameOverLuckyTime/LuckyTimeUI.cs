@@ -114,7 +114,7 @@ namespace EvroVan.UI.Game.GameOverLuckyTime
                     () =>
                     {
                         CloseChest.transform.DOScale(1.6f, 1f);
-                        Invoke("showCloseChest", 0.3f);
+                        Invoke("showOpenChest", 0.3f);
                         StarBombFx.Play();
 
                         playSprayAnimation();
@@ -127,7 +127,7 @@ namespace EvroVan.UI.Game.GameOverLuckyTime
                     });
     }
 
-        void showCloseChest()
+        void showOpenChest()
     {
         this.OpenChest.gameObject.SetActive(true);
     }
