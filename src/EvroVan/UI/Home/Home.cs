@@ -369,8 +369,8 @@ namespace EvroVan.UI.Home
 
         private void InitLifeRecoverCountDown()
         {
-            var lastRecoverTimestamp = Elvinex.Util.TimeUtil.GetTimeStampNow() - lifeService.GetLastRecoverTimestamp();
-            int lastCountDown = (int) (GameConfig.EnergyRecoverTime - lastRecoverTimestamp % GameConfig.EnergyRecoverTime);
+            var pastTime = Elvinex.Util.TimeUtil.GetTimeStampNow() - lifeService.GetLastRecoverTimestamp();
+            int lastCountDown = (int) (GameConfig.EnergyRecoverTime - pastTime % GameConfig.EnergyRecoverTime);
             lastCountDown /= 1000;
             countDownTime = lastCountDown;
             InvokeRepeating("CutDown", 0f, 1f);

@@ -140,12 +140,12 @@ namespace EvroVan.UI.Home.Windows
         public static string RecoverCountDown()
         {
             // 当前时间
-            var restTime = TimeUtil.GetTimeStampNow()  - catFoodRef.lastRecoverTimestamp;
-            int rt = (int)(GameConfig.WatchCatFoodAdRecoveryTime - restTime % GameConfig.WatchCatFoodAdRecoveryTime)/1000;
-            int ms = rt % 60;
-            int ss = rt / 60 % 60;
+            var pastTime = TimeUtil.GetTimeStampNow()  - catFoodRef.lastRecoverTimestamp;
+            int rt = (int)(GameConfig.WatchCatFoodAdRecoveryTime - pastTime % GameConfig.WatchCatFoodAdRecoveryTime)/1000;
+            int ss = rt % 60;
+            int mm = rt / 60 % 60;
             int hh = rt / 3600;
-            return string.Format("{0:00}:{1:00}:{2:00}", hh, ss, ms);
+            return string.Format("{0:00}:{1:00}:{2:00}", hh, mm, ss);
         }
 
         //初始化下次回复猫粮的倒计时
@@ -153,8 +153,8 @@ namespace EvroVan.UI.Home.Windows
         {
             Debug.Log("----------InitRecoverCountDown");
             // 当前时间
-            var restTime = TimeUtil.GetTimeStampNow()  - catFoodRef.lastRecoverTimestamp;
-            int rt = (int)(GameConfig.WatchCatFoodAdRecoveryTime - restTime % GameConfig.WatchCatFoodAdRecoveryTime);
+            var pastTime = TimeUtil.GetTimeStampNow()  - catFoodRef.lastRecoverTimestamp;
+            int rt = (int)(GameConfig.WatchCatFoodAdRecoveryTime - pastTime % GameConfig.WatchCatFoodAdRecoveryTime);
             rt /= 1000;
             countDownTime = rt;
             InvokeRepeating("CutDown", 1, 1);

@@ -63,8 +63,8 @@ namespace EvroVan.UI.Home.Windows
             full.SetActive(false);
             notFull.SetActive(true);
 
-            var restTime = TimeUtil.GetTimeStampNow()  - lifeService.GetLastRecoverTimestamp();
-            int rt = (int)(GameConfig.EnergyRecoverTime - restTime % GameConfig.EnergyRecoverTime);
+            var pastTime = TimeUtil.GetTimeStampNow()  - lifeService.GetLastRecoverTimestamp();
+            int rt = (int)(GameConfig.EnergyRecoverTime - pastTime % GameConfig.EnergyRecoverTime);
 
             rt /= 1000;
             TransTime(rt);
