@@ -227,8 +227,8 @@ namespace EvroVan.UI.SongList.Item
 
 		public void PlaySong()
 		{
-			var songRender = (SongVO) item.rowData;
-			onPlayBtnClickEvent.Invoke(songRender.id);
+			var songVo = (SongVO) item.rowData;
+			onPlayBtnClickEvent.Invoke(songVo.id);
 		}
 
 		private void Start()
@@ -238,14 +238,14 @@ namespace EvroVan.UI.SongList.Item
 
 		public void FavoriteClick()
 		{
-			var songRender = (SongVO) item.rowData;
-			onFavoriteBtnClickEvent.Invoke(songRender.id, this);
+			var songVo = (SongVO) item.rowData;
+			onFavoriteBtnClickEvent.Invoke(songVo.id, this);
 		}
 
 		public void BuyClick()
 		{
-			var songRender = (SongVO) item.rowData;
-			onBuyBtnClickEvent.Invoke(songRender.id, this);
+			var songVo = (SongVO) item.rowData;
+			onBuyBtnClickEvent.Invoke(songVo.id, this);
 		}
 	}
 
