@@ -70,8 +70,7 @@ namespace EvroVan.UI.Game {
         
         private float GetScreenBottomHeight()
         {
-            float screenHeight1 = Camera.main.WorldToScreenPoint(backBtn.transform.parent.transform.position).y;
-            float pixelValue = screenHeight1;
+            float pixelValue = Camera.main.WorldToScreenPoint(backBtn.transform.parent.transform.position).y;
             Debug.LogFormat("dev -> bottom height {0}", pixelValue);
             return pixelValue;
         }
