@@ -96,7 +96,7 @@ namespace EvroVan.UI.Skin
                     PreviewImage.GetComponent<Image>().sprite = previewImage;
                     ProgressMask.SetActive(true);
                     ProgressText.GetComponent<Text>().text = userPieceCount + "/" + pieceCount;
-                    ProgressBarNow.GetComponent<Image>().DOFillAmount(userPieceCount == 0 ? 0 : (float)userPieceCount / (float)pieceCount, 0.5f);
+                    ProgressBarNow.GetComponent<Image>().DOFillAmount(userPieceCount == 0 ? 0 : (float)userPieceCount / pieceCount, 0.5f);
                     Select_Border.SetActive(false);
                     break;
             }
