@@ -129,7 +129,7 @@ namespace EvroVan.UI.Home
 
             // 隔一个周期，重置一次time，让ownedCount +1
             coinRef = coinService.Get();
-            countDownTime = (int) GameConfig.WatchCoinAdRecoveryTime / 1000;
+            countDownTime = GameConfig.WatchCoinAdRecoveryTime / 1000;
         }
 
         public void UpdateView(object data = null)
