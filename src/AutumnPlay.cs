@@ -19,7 +19,7 @@ public class AutumnPlay : ThemeBase
     }
 
     IEnumerator DelayPlayEnvSound() {
-        yield return new WaitForSeconds(0.8f);
+        yield return new WaitForSeconds(envSoundDelay);
         EffectAudioManager.playSound(EffectSound.FallPlaySceneEnvSound, volume: 1f, path: "audios/effect_sounds");
     }
 }

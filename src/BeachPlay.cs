@@ -21,7 +21,7 @@ public class BeachPlay : ThemeBase
     }
 
     IEnumerator DelayPlayEnvSound() {
-        yield return new WaitForSeconds(0.8f);
+        yield return new WaitForSeconds(envSoundDelay);
         EffectAudioManager.playSound(EffectSound.BeachPlaySceneEnvSound, volume: 1f, path: "audios/effect_sounds");
     }
 }

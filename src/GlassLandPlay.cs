@@ -19,7 +19,7 @@ public class GlassLandPlay : ThemeBase
     }
 
     IEnumerator DelayPlayEnvSound() {
-        yield return new WaitForSeconds(0.8f);
+        yield return new WaitForSeconds(envSoundDelay);
         EffectAudioManager.playSound(EffectSound.GlassLandPlaySceneEnvSound, volume: 1f, path: "audios/effect_sounds");
     }
 }

@@ -19,7 +19,7 @@ public class PlayGroundPlay : ThemeBase
     }
 
     IEnumerator DelayPlayEnvSound() {
-        yield return new WaitForSeconds(0.8f);
+        yield return new WaitForSeconds(envSoundDelay);
         EffectAudioManager.playSound(EffectSound.PlayGroundPlaySceneEnvSound, volume: 0.3f, path: "audios/effect_sounds");
     }
 }

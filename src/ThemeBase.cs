@@ -7,7 +7,7 @@ using Elvinex.Util;
 
 public class ThemeBase : MonoBehaviour
 {
-    private float envSoundDelay = 0.8f;
+    protected float envSoundDelay = 0.8f;
 
     void Start()
     {

@@ -27,7 +27,7 @@ public class night_play : ThemeBase
     }
 
     IEnumerator DelayPlayEnvSound() {
-        yield return new WaitForSeconds(0.8f);
+        yield return new WaitForSeconds(envSoundDelay);
         EffectAudioManager.playSound(EffectSound.NightPlaySceneEnvSound, volume: 1f, path: "audios/effect_sounds");
     }
 

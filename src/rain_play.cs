@@ -30,7 +30,7 @@ public class rain_play : ThemeBase
     }
 
     IEnumerator DelayPlayEnvSound() {
-        yield return new WaitForSeconds(0.8f);
+        yield return new WaitForSeconds(envSoundDelay);
         EffectAudioManager.playSound(EffectSound.RainPlaySceneEnvSound, volume: 1f, path: "audios/effect_sounds");
     }
 
