@@ -38,12 +38,12 @@ public class FirstTimeTeachGameUi : MonoBehaviour
     public void SetData(Transform hitLineTransform)
     {
         float y = hitLineTransform.position.y;
-        Vector3 localPosition = clickPoint.transform.position;
-        localPosition.y = y;
-        clickPoint.transform.position = localPosition;
-        Vector3 hitLinePoisiotn = hitLineOnUi.transform.position;
-        hitLinePoisiotn.y = y;
-        hitLineOnUi.transform.position = hitLinePoisiotn;
+        Vector3 clickPointPosition = clickPoint.transform.position;
+        clickPointPosition.y = y;
+        clickPoint.transform.position = clickPointPosition;
+        Vector3 hitLinePosition = hitLineOnUi.transform.position;
+        hitLinePosition.y = y;
+        hitLineOnUi.transform.position = hitLinePosition;
         hitLineOnUi.GetComponent<Image>()
             .DOFade(0,0.5f)
             .From()
