@@ -49,8 +49,8 @@ namespace EvroVan.UI.Task
         {
             foreach (TaskResource a in taskList)
             {
-                GameObject collecttionItemUI = Instantiate(TaskItemPrefab, content.transform);
-                TaskItem taskItemScript = collecttionItemUI.GetComponent<TaskItem>();
+                GameObject taskItemUI = Instantiate(TaskItemPrefab, content.transform);
+                TaskItem taskItemScript = taskItemUI.GetComponent<TaskItem>();
                 taskItemScript.UpdateData(a, target);
             }
 
