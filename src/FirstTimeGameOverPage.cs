@@ -66,7 +66,7 @@ public class FirstTimeGameOverPage : WindowBase {
 
 	void PlayScoreRollSound() {
 		if (totalScore > 50) {
-			EffectAudioManager.playSound (EvroVan.Manager.Audio.EffectSound.GameOverScoreRoll);
+			EffectAudioManager.playSound (EffectSound.GameOverScoreRoll);
 		}
 	}
 
@@ -91,7 +91,7 @@ public class FirstTimeGameOverPage : WindowBase {
 			lightStars [starIndex].transform.DOScale (1.5f, 0.3f).From ().SetDelay (0.3f).OnComplete (delegate() {
 				playStarJumpAnimation (starIndex + 1);
 			});
-			EffectAudioManager.playSound (EvroVan.Manager.Audio.EffectSound.SingleGameGetStar);
+			EffectAudioManager.playSound (EffectSound.SingleGameGetStar);
 		} else {
 			UIUtils.FadeAll (backBtn.transform, 1.0f, 1f);
 		}

@@ -563,7 +563,7 @@ namespace EvroVan.UI.Home
             if (unlockSongIds.Count > 0)
             {
                 var levelUnlockPage = WindowManager.Show("LevelUnlockPage", 0.8f);
-                levelUnlockPage.GetComponent<global::EvroVan.UI.Home.Windows.LevelUnlockPage>().UpdateData(unlockSongIds);
+                levelUnlockPage.GetComponent<LevelUnlockPage>().UpdateData(unlockSongIds);
             }
             else
             {
