@@ -369,8 +369,8 @@ namespace EvroVan.UI.Home
 
         private void InitLifeRecoverCountDown()
         {
-            var lastRecoverTimestamp = Elvinex.Util.TimeUtil.GetTimeStampNow() - lifeService.GetLastRecoverTimestamp();
-            int lastCountDown = (int) (GameConfig.EnergyRecoverTime - lastRecoverTimestamp % GameConfig.EnergyRecoverTime);
+            var pastTime = Elvinex.Util.TimeUtil.GetTimeStampNow() - lifeService.GetLastRecoverTimestamp();
+            int lastCountDown = (int) (GameConfig.EnergyRecoverTime - pastTime % GameConfig.EnergyRecoverTime);
             lastCountDown /= 1000;
             countDownTime = lastCountDown;
             InvokeRepeating("CutDown", 0f, 1f);
@@ -563,7 +563,7 @@ namespace EvroVan.UI.Home
             if (unlockSongIds.Count > 0)
             {
                 var levelUnlockPage = WindowManager.Show("LevelUnlockPage", 0.8f);
-                levelUnlockPage.GetComponent<global::EvroVan.UI.Home.Windows.LevelUnlockPage>().UpdateData(unlockSongIds);
+                levelUnlockPage.GetComponent<LevelUnlockPage>().UpdateData(unlockSongIds);
             }
             else
             {
