@@ -96,7 +96,7 @@ namespace EvroVan.Game
             KeyNodeEvent.onLongKeyTouchStart.AddListener(OnLongKeyTouchStart);
             KeyNodeEvent.onLongKeyTouchEnd.AddListener(OnLongKeyTouchEnd);
             KeyNodeEvent.OnLongKeyComplete.AddListener(OnLongKeyComplete);
-            GameEvent.OnGetGiftBox.AddListener(OnGetGfitBox);
+            GameEvent.OnGetGiftBox.AddListener(OnGetGiftBox);
         }
 
         private void BindFirstTimeTeachEvent()
@@ -717,7 +717,7 @@ namespace EvroVan.Game
                 Cat.sprite = EvroVan.Manager.CatManager.CurrentCat.PlayCatNormal;
         }
 
-        public void OnGetGfitBox(GiftBox gift)
+        public void OnGetGiftBox(GiftBox gift)
         {
             _giftPos[gift.index] = -1;
         }
@@ -801,7 +801,7 @@ namespace EvroVan.Game
             KeyNodeEvent.onLongKeyTouchStart.RemoveListener(OnLongKeyTouchStart);
             KeyNodeEvent.onLongKeyTouchEnd.RemoveListener(OnLongKeyTouchEnd);
             KeyNodeEvent.OnLongKeyComplete.RemoveListener(OnLongKeyComplete);
-            GameEvent.OnGetGiftBox.RemoveListener(OnGetGfitBox);
+            GameEvent.OnGetGiftBox.RemoveListener(OnGetGiftBox);
         }
 
         public void DelayDo(System.Action action, float delaySeconds)

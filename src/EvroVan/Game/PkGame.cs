@@ -107,7 +107,7 @@ namespace EvroVan.Game
 			KeyNodeEvent.onLongKeyTouchEnd.AddListener(OnLongKeyTouchEnd);
 			KeyNodeEvent.OnLongKeyComplete.AddListener(OnLongKeyComplete);
 
-			GameEvent.OnGetGiftBox.AddListener(OnGetGfitBox);
+			GameEvent.OnGetGiftBox.AddListener(OnGetGiftBox);
 
 			//cat
 			if (GameConfig.ShowPlayCat)
@@ -659,7 +659,7 @@ namespace EvroVan.Game
 			}
 		}
 
-		public void OnGetGfitBox(GiftBox gift)
+		public void OnGetGiftBox(GiftBox gift)
 		{
 			this._giftPos[gift.index] = -1;
 		}
@@ -756,7 +756,7 @@ namespace EvroVan.Game
 			KeyNodeEvent.onLongKeyTouchStart.RemoveListener(OnLongKeyTouchStart);
 			KeyNodeEvent.onLongKeyTouchEnd.RemoveListener(OnLongKeyTouchEnd);
 			KeyNodeEvent.OnLongKeyComplete.RemoveListener(OnLongKeyComplete);
-			GameEvent.OnGetGiftBox.RemoveListener(OnGetGfitBox);
+			GameEvent.OnGetGiftBox.RemoveListener(OnGetGiftBox);
 		}
 
 
