@@ -119,7 +119,7 @@ namespace EvroVan.Game
             KeyNodeEvent.onLongKeyTouchEnd.RemoveListener(OnfirstLongKeyTouchEnd);
         }
 
-        public void HitLineFalsh(TweenCallback callback = null)
+        public void HitLineFlash(TweenCallback callback = null)
         {
             HitLine.gameObject.SetActive(true);
             DOTween.Sequence().Append(HitLine.DOFade(1, 0.6f))

@@ -131,7 +131,7 @@ namespace EvroVan.Game
 			this.HitLine.color = new Color(1,1,1,0);
 		}
 
-		public void HitLineFalsh(TweenCallback callback = null)
+		public void HitLineFlash(TweenCallback callback = null)
 		{
 			this.HitLine.gameObject.SetActive(true);
 			DOTween.Sequence()

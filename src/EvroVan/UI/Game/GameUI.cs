@@ -123,7 +123,7 @@ namespace EvroVan.UI.Game
                     StartPlaySong();
                 }, TimeCounterAnimationType.PunchScale);
                 game.CatTransIn();
-                game.HitLineFalsh();
+                game.HitLineFlash();
                 ShowEmptyStarBar();
                 scoreText.gameObject.SetActive(true);
                 EffectAudioManager.playSound(EffectSound.SingleGameCountDown, 1f,

@@ -305,7 +305,7 @@ namespace EvroVan.UI.Game
             {
                 game.AutoPlay = false;
                 NewStart();
-                game.HitLineFalsh();
+                game.HitLineFlash();
             });
 
         }
@@ -320,7 +320,7 @@ namespace EvroVan.UI.Game
             game.PlaySong(songVo, songJsonData);
             game.SetGameRunningStatus(true);
             game.CatTransIn();
-            game.HitLineFalsh();
+            game.HitLineFlash();
             scoreText.gameObject.SetActive(false);
             AndroidAudioTrackPlayer.preloadAudioPlayer(44100);
         }
