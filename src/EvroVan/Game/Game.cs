@@ -237,7 +237,7 @@ namespace EvroVan.Game
         {
             _isGameOver = false;
             PlaySongSection(_lastMissedSectionIndex, _lastMissedKeyIndex);
-            _lastCreatedKeyNode.CointinueStartMove();
+            _lastCreatedKeyNode.ContinueStartMove();
         }
 
         public void GenOnePreviewKeyNode()

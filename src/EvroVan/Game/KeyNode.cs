@@ -181,7 +181,7 @@ namespace EvroVan.Game
             speed = new Vector3(0f,0f,0f);
         }
         
-        public void CointinueStartMove()
+        public void ContinueStartMove()
         {
             speed = speedTmpSave;
         }

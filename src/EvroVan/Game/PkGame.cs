@@ -245,7 +245,7 @@ namespace EvroVan.Game
 		{
 			this._isGameOver = false;
 			PlaySongSection(_lastMissedSectionIndex, _lastMissedKeyIndex);
-			_lastCreatedKeyNode.CointinueStartMove();
+			_lastCreatedKeyNode.ContinueStartMove();
 		}
 
 		public void GenOnePreviewKeyNode()
