@@ -184,12 +184,12 @@ namespace EvroVan.Manager
             if (instance == null)
             {
                 instance = this;
-                ResetCanasAndCamera();
+                ResetCanvasAndCamera();
                 windowMap = new Dictionary<WindowBase, GameObject>();
             } 
         }
 
-        private void ResetCanasAndCamera()
+        private void ResetCanvasAndCamera()
         {
             canvas = GetComponent<Canvas>();
             if (canvas != null)
@@ -241,7 +241,7 @@ namespace EvroVan.Manager
             }
 
             sceneLoading.hideLoading();
-            ResetCanasAndCamera();
+            ResetCanvasAndCamera();
             isSceneLoading = false;
 
             if (completeAction != null)
