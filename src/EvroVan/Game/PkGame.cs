@@ -212,17 +212,17 @@ namespace EvroVan.Game
 			createKeyIndex = keyIndex;
 			_keyPlayStats.Clear();
 			currentTickTime = createSection.speed / 1000f / _currentSpeedRate;
-			if (currentTickTime < GameConfig.MaxSpeedLimite)
+			if (currentTickTime < GameConfig.MaxSpeedLimit)
 			{
-				currentTickTime = GameConfig.MaxSpeedLimite;
+				currentTickTime = GameConfig.MaxSpeedLimit;
 			}
 
 			if (sectionIndex < sections.Count - 1)
 			{
 				endTickTime = sections[sectionIndex + 1].speed / 1000f / _currentSpeedRate;
-				if (endTickTime < GameConfig.MaxSpeedLimite)
+				if (endTickTime < GameConfig.MaxSpeedLimit)
 				{
-					endTickTime = GameConfig.MaxSpeedLimite;
+					endTickTime = GameConfig.MaxSpeedLimit;
 				}
 			}
 			else

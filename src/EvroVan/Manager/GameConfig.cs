@@ -18,7 +18,7 @@ namespace EvroVan.Manager
 		public static float TickLength = 3f;
         
         // 最大速度限制，防止速度过快导致手指跟不上
-        public static float MaxSpeedLimite = 0.12f;
+        public static float MaxSpeedLimit = 0.12f;
 
 		// test switch
 		public static bool ShowPlayCat = true;
