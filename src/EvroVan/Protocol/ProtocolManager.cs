@@ -47,11 +47,11 @@ namespace EvroVan.Protocol
                 Debug.LogError("can't find SPLIT_BYTE");
                 return;
             }
-            int protocolLenth = splitIndex;
+            int protocolLength = splitIndex;
             int protocolDatalength = receiveBytes.Length - splitIndex - 1;
-            byte[] protocolBytes = new byte[protocolLenth];
+            byte[] protocolBytes = new byte[protocolLength];
             byte[] protocolData = new byte[protocolDatalength];
-            Array.Copy(receiveBytes, 0, protocolBytes, 0, protocolLenth);
+            Array.Copy(receiveBytes, 0, protocolBytes, 0, protocolLength);
             Array.Copy(receiveBytes, splitIndex + 1, protocolData, 0, protocolDatalength);
             
             string protocolName = Encoding.UTF8.GetString(protocolBytes);
