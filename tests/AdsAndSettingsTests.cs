@@ -129,13 +129,13 @@ public class AdsAndSettingsTests : IDisposable
     {
         var cadence = InterstitialAdManager.GetInstance();
         for (int i = 0; i < 2 * GameConfig.GameOverInterstitialAdCount; i++)
-            Assert.False(cadence.gameOverCheckIsShowInterstitalAd(GameConfig.GameOverInterstitialNeedStar - 1));
+            Assert.False(cadence.gameOverCheckIsShowInterstitialAd(GameConfig.GameOverInterstitialNeedStar - 1));
         int shownAt = Enumerable.Range(1, GameConfig.GameOverInterstitialAdCount)
-            .First(n => cadence.gameOverCheckIsShowInterstitalAd(GameConfig.GameOverInterstitialNeedStar));
+            .First(n => cadence.gameOverCheckIsShowInterstitialAd(GameConfig.GameOverInterstitialNeedStar));
         Assert.InRange(shownAt, 1, GameConfig.GameOverInterstitialAdCount);
         for (int i = 1; i < GameConfig.GameOverInterstitialAdCount; i++)
-            Assert.False(cadence.gameOverCheckIsShowInterstitalAd(GameConfig.GameOverInterstitialNeedStar));
-        Assert.True(cadence.gameOverCheckIsShowInterstitalAd(GameConfig.GameOverInterstitialNeedStar));
+            Assert.False(cadence.gameOverCheckIsShowInterstitialAd(GameConfig.GameOverInterstitialNeedStar));
+        Assert.True(cadence.gameOverCheckIsShowInterstitialAd(GameConfig.GameOverInterstitialNeedStar));
 
         var pool = Private<List<AdShowItem>>("interstitialShowItemList");
         var first = Collect(AdSDKManager.Instance.ShowInterstitial);

@@ -30,7 +30,7 @@ namespace EvroVan.Manager {
             Instance = new InterstitialAdManager();
         }
 
-        public bool gameOverCheckIsShowInterstitalAd(int getStar) {
+        public bool gameOverCheckIsShowInterstitialAd(int getStar) {
             if (getStar >= GameConfig.GameOverStarInterstitialAd && GameConfig.GameOverStarInterstitialAdSwitch == 1) {
                 count = 0;
                 return true;
@@ -53,7 +53,7 @@ namespace EvroVan.Manager {
         /// <summary>
         /// 显示插屏广告
         /// </summary>
-        void showInstertialAd() {
+        void showInterstitialAd() {
             count = 0;
             Debug.Log("展示插屏广告");
             AdSDKManager.Instance.ShowInterstitial((result) => { 

@@ -438,7 +438,7 @@ namespace EvroVan.UI.Game
 
         private void CheckIsShowInstertialAd(bool isWin)
         {
-            var isShowAD = InterstitialAdManager.GetInstance().gameOverCheckIsShowInterstitalAd(starCount);
+            var isShowAD = InterstitialAdManager.GetInstance().gameOverCheckIsShowInterstitialAd(starCount);
             if (isShowAD)
             {
                 AdSDKManager.Instance.ShowInterstitial((result) =>
