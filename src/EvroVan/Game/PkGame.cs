@@ -29,7 +29,7 @@ namespace EvroVan.Game
 
 		private float _currentSpeedRate = 1f;
 		[HideInInspector]
-		public ScoreChangeEvent speedRateChange = new ScoreChangeEvent();
+		public SpeedRateChangeEvent speedRateChange = new SpeedRateChangeEvent();
 
 		private int[] _giftPos;
 
@@ -777,7 +777,7 @@ namespace EvroVan.Game
 		}
 	}
 
-	public class ScoreChangeEvent : UnityEvent<float>
+	public class SpeedRateChangeEvent : UnityEvent<float>
 	{
 	}
 }
