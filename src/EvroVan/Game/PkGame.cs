@@ -511,8 +511,8 @@ namespace EvroVan.Game
 						NoteFx.Emit(Random.Range(1, 3));
 
 						HitRankFx.Clear();
-						var main = HitRankFx.textureSheetAnimation;
-						main.rowIndex= rankIndex;
+						var sheet = HitRankFx.textureSheetAnimation;
+						sheet.rowIndex= rankIndex;
 						HitRankFx.Emit(1);
 					}
 
@@ -558,14 +558,14 @@ namespace EvroVan.Game
 
 		private void LeftHandBack()
 		{
-			var main =CatHands[0].animation.lastAnimationName.IndexOf("1", System.StringComparison.Ordinal) != -1 ? "track1_back" : "track2_back";
-			CatHands[0].animation.Play(main, 1);
+			var back =CatHands[0].animation.lastAnimationName.IndexOf("1", System.StringComparison.Ordinal) != -1 ? "track1_back" : "track2_back";
+			CatHands[0].animation.Play(back, 1);
 		}
 
 		private void RightHandBack()
 		{
-			var main = CatHands[2].animation.lastAnimationName.IndexOf("1", System.StringComparison.Ordinal) != -1 ? "track1_back" : "track2_back";
-			CatHands[2].animation.Play(main, 1);
+			var back = CatHands[2].animation.lastAnimationName.IndexOf("1", System.StringComparison.Ordinal) != -1 ? "track1_back" : "track2_back";
+			CatHands[2].animation.Play(back, 1);
 		}
 
 		private void OnLongKeyTouchStart(KeyNode node)
@@ -606,8 +606,8 @@ namespace EvroVan.Game
 				var mainModule = LongCompleteFx.main;
 				float radius = 5 + node.keyCount;
 				mainModule.startSize = radius;
-				var main = LongCompleteFx.subEmitters.GetSubEmitterSystem(0).shape;
-				main.radius = radius/4;
+				var shape = LongCompleteFx.subEmitters.GetSubEmitterSystem(0).shape;
+				shape.radius = radius/4;
 				LongCompleteFx.Emit(1);
 			}
 		}
