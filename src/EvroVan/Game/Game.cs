@@ -421,7 +421,7 @@ namespace EvroVan.Game
                 createKeyIndex == _giftPos[PlayCount])
             {
                 Debug.Log("xiaoming -> fall gift");
-                var gift = (Instantiate(GiftBoxPrefab) as GameObject).GetComponent<GiftBox>();
+                var gift = Instantiate(GiftBoxPrefab).GetComponent<GiftBox>();
                 gift.index = PlayCount;
                 _lastCreatedKeyNode.AddGift(gift);
             }
@@ -732,7 +732,7 @@ namespace EvroVan.Game
                 var noteData = instrument.notes[index];
                 if (noteData != "0")
                 {
-                    PlayNote((InstrumentType) instrument.type, instrument.notes[index], i, sections[sectionIndex].speed);
+                    PlayNote(instrument.type, instrument.notes[index], i, sections[sectionIndex].speed);
                     ret = true;
                 }
             }
@@ -741,7 +741,7 @@ namespace EvroVan.Game
 
         private void PlayNote(InstrumentType type, string noteData, int channel, int speed)
         {
-            StartCoroutine(SongManager.Instance.Play((InstrumentType) type, noteData, channel, speed));
+            StartCoroutine(SongManager.Instance.Play(type, noteData, channel, speed));
         }
 
         private void PauseGameTest()
