@@ -378,7 +378,7 @@ namespace EvroVan.Game
                     longData.Add(true);
                     var keyCount = 1;
                     for (var i = createKeyIndex + 1; i < createSection.keys.Count; i++)
-                        if (createSection.keys[i] == -1)
+                        if (createSection.keys[i] == (int) KeyType.LongTail)
                         {
                             keyCount++;
                             var haveValue = false;
@@ -465,7 +465,7 @@ namespace EvroVan.Game
                     longData.Add(true);
                     var keyCount = 1;
                     for (var i = pauseCreateKeyIndex + 1; i < createSection.keys.Count; i++)
-                        if (createSection.keys[i] == -1)
+                        if (createSection.keys[i] == (int) KeyType.LongTail)
                         {
                             keyCount++;
                             var haveValue = false;

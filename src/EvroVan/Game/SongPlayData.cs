@@ -15,7 +15,7 @@ namespace EvroVan.Game {
             }
             SongSection lastSection = sections[sections.Count - 1];
             for (int i = lastSection.keys.Count - 1; i >= 0; i--) {
-                if (lastSection.keys[i] != 0) {
+                if (lastSection.keys[i] != (int) KeyType.None) {
                     totalCount += i + 1;
                     break;
                 }
