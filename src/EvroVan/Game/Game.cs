@@ -256,7 +256,6 @@ namespace EvroVan.Game
         {
             BindFirstTimeTeachEvent();
             firstTimeTeachUiStepPass = new UnityEvent();
-            firstTimeTeachUiStepPass = new UnityEvent();
         }
 
         public void FirstTimeTeachComplete()
