@@ -102,25 +102,25 @@ namespace EvroVan.Manager
             {
                 if (noteData.Contains(","))
                 {
-                    string[] arr1 = noteData.Split(',');
+                    string[] steps = noteData.Split(',');
                     float waitSeconds = 0;
-                    if (arr1.Length > 1)
+                    if (steps.Length > 1)
                     {
                         // The step time spreads the section speed, in milliseconds, over the
                         // steps. "C4,D4|E4,F4" at speed 600 gives 600/(1000*3) = 0.2 s: it plays
                         // C4, waits, plays D4 and E4 together, waits, then plays F4, with no wait
                         // after the last step.
-                        waitSeconds = speed / (1000f * arr1.Length);
+                        waitSeconds = speed / (1000f * steps.Length);
                     }
-                    for (int i = 0; i < arr1.Length; i++)
+                    for (int i = 0; i < steps.Length; i++)
                     {
-                        string note = arr1[i];
-                        string[] arr2 = note.Split('|');
-                        foreach (var str in arr2)
+                        string note = steps[i];
+                        string[] chord = note.Split('|');
+                        foreach (var str in chord)
                         {
                             PlayNoteData(type, channel, str);
                         }
-                        if (arr1.Length > 1 && i < arr1.Length - 1)
+                        if (steps.Length > 1 && i < steps.Length - 1)
                         {
                             yield return new WaitForSeconds(waitSeconds);
                         }
@@ -130,8 +130,8 @@ namespace EvroVan.Manager
                 {
                     if (noteData.Contains("|"))
                     {
-                        string[] arr2 = noteData.Split('|');
-                        foreach (var str in arr2)
+                        string[] chord = noteData.Split('|');
+                        foreach (var str in chord)
                         {
                             PlayNoteData(type, channel, str);
                         }
