@@ -15,8 +15,7 @@ namespace EvroVan.Manager.Audio
 			soundPool.Call ("load", soundName);
 		}
 		public static int play(string soundName, float volume){
-			int play = soundPool.Call<int> ("play", soundName, volume);
-			return play;
+			return soundPool.Call<int> ("play", soundName, volume);
 		}
 
 		public static void setVolume(int sampleId, float volume){

@@ -160,7 +160,7 @@ namespace EvroVan.Manager.Audio
 
 		private void androidSoundPoolPlay(string audioName, float volume = 1f){
 			String path = audioName+".mp3";
-			int soundId = AndroidSoundPoolPlayer.play (path, volume);
+			AndroidSoundPoolPlayer.play (path, volume);
 		}
 
 		private void openSLESBufferPlay(string audioName, float volume = 1f){

@@ -58,8 +58,7 @@ namespace EvroVan.Manager.Audio
 		/// <returns></returns>
 		static AudioClip GetAudioClip(string bundlePath, string audioName)
 		{
-			AudioClip res = AssetBundleManager.Load<AudioClip> (bundlePath, audioName);
-			return res;
+			return AssetBundleManager.Load<AudioClip> (bundlePath, audioName);
 		}
 
 		/// <summary>
