@@ -40,8 +40,8 @@ namespace EvroVan.Manager.Audio
 				for(int i = cutLength; i >= 0; --i){
 					GameObject g = playList [i];
 					if(g!=null){
-						AudioSource ass = g.GetComponent<AudioSource> ();
-						ass.Stop ();
+						AudioSource audioSource = g.GetComponent<AudioSource> ();
+						audioSource.Stop ();
 						Destroy (g);
 					}
 					playList.RemoveAt (i);
