@@ -20,9 +20,9 @@ namespace EvroVan.Manager.Native {
         /// <summary>
         /// 检测是否安装App
         /// </summary>
-        /// <param name="pageName">包名</param>
+        /// <param name="packageName">包名</param>
         /// <returns>true已安装；否则未安装</returns>
-        private static bool isInstallApp(string pageName)
+        private static bool isInstallApp(string packageName)
         {
             AndroidJavaClass jcPlayer = new AndroidJavaClass("com.unity3d.player.UnityPlayer");
             AndroidJavaObject currentActivity = jcPlayer.GetStatic<AndroidJavaObject>("currentActivity");
@@ -33,8 +33,8 @@ namespace EvroVan.Manager.Native {
             for (int i = 0; i < size; i++)
             {
                 AndroidJavaObject obj = packageInfos.Call<AndroidJavaObject>("get", i);
-                string packageNames = obj.Get<string>("packageName");
-                if (packageNames.CompareTo(pageName) == 0)
+                string installedName = obj.Get<string>("packageName");
+                if (installedName.CompareTo(packageName) == 0)
                 {
                     return true;
                 }
