@@ -106,7 +106,7 @@ namespace EvroVan.Game
             KeyNodeEvent.OnKeyMiss.AddListener(OnFirstPlayTeachUiKeyMiss);
             KeyNodeEvent.onSingleKeyTouch.AddListener(OnFirstTimeSingleKeyTouch);
             KeyNodeEvent.OnLongKeyComplete.AddListener(OnFirstLongKeyComplete);
-            KeyNodeEvent.onLongKeyTouchEnd.AddListener(OnfirstLongKeyTouchEnd);
+            KeyNodeEvent.onLongKeyTouchEnd.AddListener(OnFirstLongKeyTouchEnd);
         }
 
         private void RemoveFirstTimeTeachEvent()
@@ -116,7 +116,7 @@ namespace EvroVan.Game
             KeyNodeEvent.OnKeyMiss.RemoveListener(OnFirstPlayTeachUiKeyMiss);
             KeyNodeEvent.onSingleKeyTouch.RemoveListener(OnFirstTimeSingleKeyTouch);
             KeyNodeEvent.OnLongKeyComplete.RemoveListener(OnFirstLongKeyComplete);
-            KeyNodeEvent.onLongKeyTouchEnd.RemoveListener(OnfirstLongKeyTouchEnd);
+            KeyNodeEvent.onLongKeyTouchEnd.RemoveListener(OnFirstLongKeyTouchEnd);
         }
 
         public void HitLineFlash(TweenCallback callback = null)
@@ -329,7 +329,7 @@ namespace EvroVan.Game
             LongCompleteFx.Emit(1);
         }
 
-        private void OnfirstLongKeyTouchEnd(KeyNode node)
+        private void OnFirstLongKeyTouchEnd(KeyNode node)
         {
             firstTimeTeachUiStepPass.Invoke();
         }
