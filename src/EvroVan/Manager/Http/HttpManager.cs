@@ -7,7 +7,7 @@ namespace EvroVan.Manager.Http {
     public class HttpManager : MonoBehaviour {
         private static HttpManager instance;
 
-        private const int WEB_REQUEST_TIMEOUT = 5;
+        public const int WEB_REQUEST_TIMEOUT = 5;
 
         private HttpManager() { }
 

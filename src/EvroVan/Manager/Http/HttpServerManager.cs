@@ -90,15 +90,15 @@ namespace EvroVan.Manager.Http {
         }
 
         public static void Get(string url, IWebRequestCallback callback) {
-            HttpManager.Get(url, callback, GetHeaderDict(), 5);
+            HttpManager.Get(url, callback, GetHeaderDict(), HttpManager.WEB_REQUEST_TIMEOUT);
         }
 
         public static void Get(string url, Dictionary<string, string> queryDict, IWebRequestCallback callback) {
-            HttpManager.Get(url, queryDict, callback, GetHeaderDict(), 5);
+            HttpManager.Get(url, queryDict, callback, GetHeaderDict(), HttpManager.WEB_REQUEST_TIMEOUT);
         }
 
         public static void Post(string url, Dictionary<string, string> formFields, IWebRequestCallback callback) {
-            HttpManager.Post(url, formFields, callback, GetHeaderDict(), 5);
+            HttpManager.Post(url, formFields, callback, GetHeaderDict(), HttpManager.WEB_REQUEST_TIMEOUT);
         }
 
         private static Dictionary<string, string> GetHeaderDict() {
