@@ -47,7 +47,7 @@ namespace EvroVan.Manager
 
         public static string GetFirstServerUrl(ServerType serverType)
         {
-            var serverUrlList = GetServerUrl(serverType);
+            var serverUrlList = GetServerUrls(serverType);
             if (serverUrlList is null || serverUrlList.Count == 0)
             {
                 return null;
@@ -57,7 +57,7 @@ namespace EvroVan.Manager
             return serverUrlList[0];
         }
 
-        private static List<string> GetServerUrl(ServerType serverType)
+        private static List<string> GetServerUrls(ServerType serverType)
         {
             string type = serverType.Type();
             if (serverConfigList is null || !serverConfigList.ContainsKey(type) || serverConfigList[type].Count == 0)
