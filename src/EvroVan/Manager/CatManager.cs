@@ -172,19 +172,16 @@ namespace EvroVan.Manager
 		
         public static List<CatResource> getCatList()
         {
-            List<CatResource> list = catData.cats.Values.ToList<CatResource>();
-            return list;
+            return catData.cats.Values.ToList();
         }
 
         public static CatResource getCatById(int id)
         {
-            bool containId = catData.cats.ContainsKey(id);
-            if (!containId)
+            if (!catData.cats.ContainsKey(id))
             {
                 return null;
             }
-            CatResource catResource = catData.cats[id];
-            return catResource;
+            return catData.cats[id];
         }
 
         public static void setCat(int id)
