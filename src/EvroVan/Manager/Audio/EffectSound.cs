@@ -45,7 +45,7 @@ namespace EvroVan.Manager.Audio
         /// <summary>
         /// 首页获得体力弹窗出现
         /// </summary>
-        HomeGetLiftWindoeComeOut = 1001,
+        HomeGetLifeWindowComeOut = 1001,
         /// <summary>
         /// 首页主题或音乐解锁
         /// </summary>
