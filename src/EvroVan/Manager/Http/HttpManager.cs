@@ -74,15 +74,15 @@ namespace EvroVan.Manager.Http {
         }
 
 
-        public static void GetTexture2D(string uri, System.Action<Texture2D> callback,System.Action<int,string>  fallCallback =null) {
-            instance.StartCoroutine(GetImage(uri, callback, fallCallback));
+        public static void GetTexture2D(string uri, System.Action<Texture2D> callback,System.Action<int,string>  failCallback =null) {
+            instance.StartCoroutine(GetImage(uri, callback, failCallback));
         }
-        private static IEnumerator GetImage(string uri, System.Action<Texture2D> callback, System.Action<int, string> fallCallback) {
+        private static IEnumerator GetImage(string uri, System.Action<Texture2D> callback, System.Action<int, string> failCallback) {
             using (var www = UnityWebRequestTexture.GetTexture(uri)) {
                 yield return www.SendWebRequest();
 
                 if (www.isNetworkError || www.isHttpError) {
-                    fallCallback?.Invoke((int)www.responseCode, www.error);
+                    failCallback?.Invoke((int)www.responseCode, www.error);
                     Debug.Log(string.Format("GetImage error:{0}", www.error));
                 }
                 else {
