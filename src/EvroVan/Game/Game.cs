@@ -96,7 +96,7 @@ namespace EvroVan.Game
             KeyNodeEvent.onLongKeyTouchStart.AddListener(OnLongKeyTouchStart);
             KeyNodeEvent.onLongKeyTouchEnd.AddListener(OnLongKeyTouchEnd);
             KeyNodeEvent.OnLongKeyComplete.AddListener(OnLongKeyComplete);
-            GameEvent.OnGetGiftBox.AddListener(OnGetGfitBox);
+            GameEvent.OnGetGiftBox.AddListener(OnGetGiftBox);
         }
 
         private void BindFirstTimeTeachEvent()
@@ -106,7 +106,7 @@ namespace EvroVan.Game
             KeyNodeEvent.OnKeyMiss.AddListener(OnFirstPlayTeachUiKeyMiss);
             KeyNodeEvent.onSingleKeyTouch.AddListener(OnFirstTimeSingleKeyTouch);
             KeyNodeEvent.OnLongKeyComplete.AddListener(OnFirstLongKeyComplete);
-            KeyNodeEvent.onLongKeyTouchEnd.AddListener(OnfirstLongKeyTouchEnd);
+            KeyNodeEvent.onLongKeyTouchEnd.AddListener(OnFirstLongKeyTouchEnd);
         }
 
         private void RemoveFirstTimeTeachEvent()
@@ -116,10 +116,10 @@ namespace EvroVan.Game
             KeyNodeEvent.OnKeyMiss.RemoveListener(OnFirstPlayTeachUiKeyMiss);
             KeyNodeEvent.onSingleKeyTouch.RemoveListener(OnFirstTimeSingleKeyTouch);
             KeyNodeEvent.OnLongKeyComplete.RemoveListener(OnFirstLongKeyComplete);
-            KeyNodeEvent.onLongKeyTouchEnd.RemoveListener(OnfirstLongKeyTouchEnd);
+            KeyNodeEvent.onLongKeyTouchEnd.RemoveListener(OnFirstLongKeyTouchEnd);
         }
 
-        public void HitLineFalsh(TweenCallback callback = null)
+        public void HitLineFlash(TweenCallback callback = null)
         {
             HitLine.gameObject.SetActive(true);
             DOTween.Sequence().Append(HitLine.DOFade(1, 0.6f))
@@ -209,12 +209,12 @@ namespace EvroVan.Game
             createKeyIndex = keyIndex;
             _keyPlayStats.Clear();
             currentTickTime = createSection.speed / 1000f / _currentSpeedRate;
-            if (currentTickTime < GameConfig.MaxSpeedLimite) currentTickTime = GameConfig.MaxSpeedLimite;
+            if (currentTickTime < GameConfig.MaxSpeedLimit) currentTickTime = GameConfig.MaxSpeedLimit;
 
             if (sectionIndex < sections.Count - 1)
             {
                 endTickTime = sections[sectionIndex + 1].speed / 1000f / _currentSpeedRate;
-                if (endTickTime < GameConfig.MaxSpeedLimite) endTickTime = GameConfig.MaxSpeedLimite;
+                if (endTickTime < GameConfig.MaxSpeedLimit) endTickTime = GameConfig.MaxSpeedLimit;
             }
             else
             {
@@ -237,7 +237,7 @@ namespace EvroVan.Game
         {
             _isGameOver = false;
             PlaySongSection(_lastMissedSectionIndex, _lastMissedKeyIndex);
-            _lastCreatedKeyNode.CointinueStartMove();
+            _lastCreatedKeyNode.ContinueStartMove();
         }
 
         public void GenOnePreviewKeyNode()
@@ -255,7 +255,6 @@ namespace EvroVan.Game
         public void PlayFirstTimeTeach()
         {
             BindFirstTimeTeachEvent();
-            firstTimeTeachUiStepPass = new UnityEvent();
             firstTimeTeachUiStepPass = new UnityEvent();
         }
 
@@ -330,7 +329,7 @@ namespace EvroVan.Game
             LongCompleteFx.Emit(1);
         }
 
-        private void OnfirstLongKeyTouchEnd(KeyNode node)
+        private void OnFirstLongKeyTouchEnd(KeyNode node)
         {
             firstTimeTeachUiStepPass.Invoke();
         }
@@ -378,7 +377,7 @@ namespace EvroVan.Game
                     longData.Add(true);
                     var keyCount = 1;
                     for (var i = createKeyIndex + 1; i < createSection.keys.Count; i++)
-                        if (createSection.keys[i] == -1)
+                        if (createSection.keys[i] == (int) KeyType.LongTail)
                         {
                             keyCount++;
                             var haveValue = false;
@@ -421,7 +420,7 @@ namespace EvroVan.Game
                 createKeyIndex == _giftPos[PlayCount])
             {
                 Debug.Log("xiaoming -> fall gift");
-                var gift = (Instantiate(GiftBoxPrefab) as GameObject).GetComponent<GiftBox>();
+                var gift = Instantiate(GiftBoxPrefab).GetComponent<GiftBox>();
                 gift.index = PlayCount;
                 _lastCreatedKeyNode.AddGift(gift);
             }
@@ -465,7 +464,7 @@ namespace EvroVan.Game
                     longData.Add(true);
                     var keyCount = 1;
                     for (var i = pauseCreateKeyIndex + 1; i < createSection.keys.Count; i++)
-                        if (createSection.keys[i] == -1)
+                        if (createSection.keys[i] == (int) KeyType.LongTail)
                         {
                             keyCount++;
                             var haveValue = false;
@@ -717,7 +716,7 @@ namespace EvroVan.Game
                 Cat.sprite = EvroVan.Manager.CatManager.CurrentCat.PlayCatNormal;
         }
 
-        public void OnGetGfitBox(GiftBox gift)
+        public void OnGetGiftBox(GiftBox gift)
         {
             _giftPos[gift.index] = -1;
         }
@@ -732,7 +731,7 @@ namespace EvroVan.Game
                 var noteData = instrument.notes[index];
                 if (noteData != "0")
                 {
-                    PlayNote((InstrumentType) instrument.type, instrument.notes[index], i, sections[sectionIndex].speed);
+                    PlayNote(instrument.type, instrument.notes[index], i, sections[sectionIndex].speed);
                     ret = true;
                 }
             }
@@ -741,7 +740,7 @@ namespace EvroVan.Game
 
         private void PlayNote(InstrumentType type, string noteData, int channel, int speed)
         {
-            StartCoroutine(SongManager.Instance.Play((InstrumentType) type, noteData, channel, speed));
+            StartCoroutine(SongManager.Instance.Play(type, noteData, channel, speed));
         }
 
         private void PauseGameTest()
@@ -801,7 +800,7 @@ namespace EvroVan.Game
             KeyNodeEvent.onLongKeyTouchStart.RemoveListener(OnLongKeyTouchStart);
             KeyNodeEvent.onLongKeyTouchEnd.RemoveListener(OnLongKeyTouchEnd);
             KeyNodeEvent.OnLongKeyComplete.RemoveListener(OnLongKeyComplete);
-            GameEvent.OnGetGiftBox.RemoveListener(OnGetGfitBox);
+            GameEvent.OnGetGiftBox.RemoveListener(OnGetGiftBox);
         }
 
         public void DelayDo(System.Action action, float delaySeconds)

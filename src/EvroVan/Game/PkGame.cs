@@ -29,7 +29,7 @@ namespace EvroVan.Game
 
 		private float _currentSpeedRate = 1f;
 		[HideInInspector]
-		public ScoreChangeEvent speedRateChange = new ScoreChangeEvent();
+		public SpeedRateChangeEvent speedRateChange = new SpeedRateChangeEvent();
 
 		private int[] _giftPos;
 
@@ -107,7 +107,7 @@ namespace EvroVan.Game
 			KeyNodeEvent.onLongKeyTouchEnd.AddListener(OnLongKeyTouchEnd);
 			KeyNodeEvent.OnLongKeyComplete.AddListener(OnLongKeyComplete);
 
-			GameEvent.OnGetGiftBox.AddListener(OnGetGfitBox);
+			GameEvent.OnGetGiftBox.AddListener(OnGetGiftBox);
 
 			//cat
 			if (GameConfig.ShowPlayCat)
@@ -131,7 +131,7 @@ namespace EvroVan.Game
 			this.HitLine.color = new Color(1,1,1,0);
 		}
 
-		public void HitLineFalsh(TweenCallback callback = null)
+		public void HitLineFlash(TweenCallback callback = null)
 		{
 			this.HitLine.gameObject.SetActive(true);
 			DOTween.Sequence()
@@ -212,17 +212,17 @@ namespace EvroVan.Game
 			createKeyIndex = keyIndex;
 			_keyPlayStats.Clear();
 			currentTickTime = createSection.speed / 1000f / _currentSpeedRate;
-			if (currentTickTime < GameConfig.MaxSpeedLimite)
+			if (currentTickTime < GameConfig.MaxSpeedLimit)
 			{
-				currentTickTime = GameConfig.MaxSpeedLimite;
+				currentTickTime = GameConfig.MaxSpeedLimit;
 			}
 
 			if (sectionIndex < sections.Count - 1)
 			{
 				endTickTime = sections[sectionIndex + 1].speed / 1000f / _currentSpeedRate;
-				if (endTickTime < GameConfig.MaxSpeedLimite)
+				if (endTickTime < GameConfig.MaxSpeedLimit)
 				{
-					endTickTime = GameConfig.MaxSpeedLimite;
+					endTickTime = GameConfig.MaxSpeedLimit;
 				}
 			}
 			else
@@ -245,7 +245,7 @@ namespace EvroVan.Game
 		{
 			this._isGameOver = false;
 			PlaySongSection(_lastMissedSectionIndex, _lastMissedKeyIndex);
-			_lastCreatedKeyNode.CointinueStartMove();
+			_lastCreatedKeyNode.ContinueStartMove();
 		}
 
 		public void GenOnePreviewKeyNode()
@@ -511,8 +511,8 @@ namespace EvroVan.Game
 						NoteFx.Emit(Random.Range(1, 3));
 
 						HitRankFx.Clear();
-						var main = HitRankFx.textureSheetAnimation;
-						main.rowIndex= rankIndex;
+						var sheet = HitRankFx.textureSheetAnimation;
+						sheet.rowIndex= rankIndex;
 						HitRankFx.Emit(1);
 					}
 
@@ -558,14 +558,14 @@ namespace EvroVan.Game
 
 		private void LeftHandBack()
 		{
-			var main =CatHands[0].animation.lastAnimationName.IndexOf("1", System.StringComparison.Ordinal) != -1 ? "track1_back" : "track2_back";
-			CatHands[0].animation.Play(main, 1);
+			var back =CatHands[0].animation.lastAnimationName.IndexOf("1", System.StringComparison.Ordinal) != -1 ? "track1_back" : "track2_back";
+			CatHands[0].animation.Play(back, 1);
 		}
 
 		private void RightHandBack()
 		{
-			var main = CatHands[2].animation.lastAnimationName.IndexOf("1", System.StringComparison.Ordinal) != -1 ? "track1_back" : "track2_back";
-			CatHands[2].animation.Play(main, 1);
+			var back = CatHands[2].animation.lastAnimationName.IndexOf("1", System.StringComparison.Ordinal) != -1 ? "track1_back" : "track2_back";
+			CatHands[2].animation.Play(back, 1);
 		}
 
 		private void OnLongKeyTouchStart(KeyNode node)
@@ -606,8 +606,8 @@ namespace EvroVan.Game
 				var mainModule = LongCompleteFx.main;
 				float radius = 5 + node.keyCount;
 				mainModule.startSize = radius;
-				var main = LongCompleteFx.subEmitters.GetSubEmitterSystem(0).shape;
-				main.radius = radius/4;
+				var shape = LongCompleteFx.subEmitters.GetSubEmitterSystem(0).shape;
+				shape.radius = radius/4;
 				LongCompleteFx.Emit(1);
 			}
 		}
@@ -659,7 +659,7 @@ namespace EvroVan.Game
 			}
 		}
 
-		public void OnGetGfitBox(GiftBox gift)
+		public void OnGetGiftBox(GiftBox gift)
 		{
 			this._giftPos[gift.index] = -1;
 		}
@@ -756,7 +756,7 @@ namespace EvroVan.Game
 			KeyNodeEvent.onLongKeyTouchStart.RemoveListener(OnLongKeyTouchStart);
 			KeyNodeEvent.onLongKeyTouchEnd.RemoveListener(OnLongKeyTouchEnd);
 			KeyNodeEvent.OnLongKeyComplete.RemoveListener(OnLongKeyComplete);
-			GameEvent.OnGetGiftBox.RemoveListener(OnGetGfitBox);
+			GameEvent.OnGetGiftBox.RemoveListener(OnGetGiftBox);
 		}
 
 
@@ -777,7 +777,7 @@ namespace EvroVan.Game
 		}
 	}
 
-	public class ScoreChangeEvent : UnityEvent<float>
+	public class SpeedRateChangeEvent : UnityEvent<float>
 	{
 	}
 }

@@ -40,8 +40,8 @@ namespace EvroVan.Manager.Audio
 				for(int i = cutLength; i >= 0; --i){
 					GameObject g = playList [i];
 					if(g!=null){
-						AudioSource ass = g.GetComponent<AudioSource> ();
-						ass.Stop ();
+						AudioSource audioSource = g.GetComponent<AudioSource> ();
+						audioSource.Stop ();
 						Destroy (g);
 					}
 					playList.RemoveAt (i);
@@ -58,8 +58,7 @@ namespace EvroVan.Manager.Audio
 		/// <returns></returns>
 		static AudioClip GetAudioClip(string bundlePath, string audioName)
 		{
-			AudioClip res = AssetBundleManager.Load<AudioClip> (bundlePath, audioName);
-			return res;
+			return AssetBundleManager.Load<AudioClip> (bundlePath, audioName);
 		}
 
 		/// <summary>

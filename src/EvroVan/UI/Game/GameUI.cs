@@ -123,7 +123,7 @@ namespace EvroVan.UI.Game
                     StartPlaySong();
                 }, TimeCounterAnimationType.PunchScale);
                 game.CatTransIn();
-                game.HitLineFalsh();
+                game.HitLineFlash();
                 ShowEmptyStarBar();
                 scoreText.gameObject.SetActive(true);
                 EffectAudioManager.playSound(EffectSound.SingleGameCountDown, 1f,
@@ -438,7 +438,7 @@ namespace EvroVan.UI.Game
 
         private void CheckIsShowInstertialAd(bool isWin)
         {
-            var isShowAD = InterstitialAdManager.GetInstance().gameOverCheckIsShowInterstitalAd(starCount);
+            var isShowAD = InterstitialAdManager.GetInstance().gameOverCheckIsShowInterstitialAd(starCount);
             if (isShowAD)
             {
                 AdSDKManager.Instance.ShowInterstitial((result) =>
