@@ -57,7 +57,7 @@ namespace EvroVan.Manager {
             count = 0;
             Debug.Log("展示插屏广告");
             AdSDKManager.Instance.ShowInterstitial((result) => { 
-                if (result == AdShowResult.Playing) {
+                if (result == AdShowResult.Show) {
                     Debug.Log("广告正在展示 ad_game_over_interstitial");
                     ThirdPart.AnalyticsManager.Instance.LogSelectContentEvent("gg_game_over_interstitial_show", "ad");
                 } else if (result == AdShowResult.Success) {

@@ -17,8 +17,7 @@ namespace EvroVan.AdSDK.Common
         Show = 0,
         Success = 1,
         Skip = 2,
-        Failed = 3,
-        Playing = Show, Begin = Show, Showing = Show, Started = Show, LoadSuccess = Show, PLACE_NOT_VIEWED = Show
+        Failed = 3
     }
 
     /// <summary>

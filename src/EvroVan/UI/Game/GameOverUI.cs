@@ -177,7 +177,7 @@ namespace EvroVan.UI.Game {
         {
             AdSDKManager.Instance.ShowBanner((result) =>
             {
-                if (result == AdShowResult.Showing)
+                if (result == AdShowResult.Show)
                 {
                     Debug.Log("banner广告正在展示");
                     AnalyticsManager.Instance.LogSelectContentEvent("gg_game_over_bottom_show","ad");
@@ -249,7 +249,7 @@ namespace EvroVan.UI.Game {
         {
             AdSDKManager.Instance.ShowRewarded((result) =>
             {
-                if (result == AdShowResult.Showing)
+                if (result == AdShowResult.Show)
                 {
                     Debug.Log("广告正在观看 ad_game_over_center");
                     AnalyticsManager.Instance.LogSelectContentEvent("gg_game_over_center_show","ad");

@@ -341,7 +341,7 @@ namespace EvroVan.UI.Game
 			{
 				AdSDKManager.Instance.ShowRewarded((result) =>
 				{
-					if (result == AdShowResult.LoadSuccess)
+					if (result == AdShowResult.Show)
 					{
 						Debug.Log("广告正在观看 ad_game_over_center");
 						AnalyticsManager.Instance.LogSelectContentEvent("gg_pk_game_over_show", "button");

@@ -142,7 +142,7 @@ namespace EvroVan.UI.Game
             
             AdSDKManager.Instance.ShowRewarded((result) =>
             {
-                if (result == AdShowResult.Playing)
+                if (result == AdShowResult.Show)
                 {
                     Debug.Log($"广告正在观看 ad_game_over_resurrection");
                     AnalyticsManager.Instance.LogSelectContentEvent("gg_game_over_resurrection_show", "ad");

@@ -52,7 +52,7 @@ namespace EvroVan.UI.Home
                     Debug.Log("ad result" + result);
                     //开始播放广告,
                     //Started = 0,
-                    if (result == AdShowResult.Started)
+                    if (result == AdShowResult.Show)
                     {
                         Debug.Log("广告正在观看");
                         AnalyticsManager.Instance.LogSelectContentEvent("gg_common_get_coin_show", "ad");

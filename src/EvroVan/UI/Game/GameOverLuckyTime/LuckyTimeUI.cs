@@ -61,7 +61,7 @@ namespace EvroVan.UI.Game.GameOverLuckyTime
         this.FlashStar.Stop();
         AdSDKManager.Instance.ShowRewarded(result =>
         {
-            if (result == AdShowResult.Begin)
+            if (result == AdShowResult.Show)
             {
                 Debug.Log("幸运时刻广告正在展示");
                 AnalyticsManager.Instance.LogSelectContentEvent("gg_game_over_lucky_show",

@@ -72,7 +72,7 @@ namespace EvroVan.UI.Home.Windows
             AdSDKManager.Instance.ShowRewarded(result =>
             {
                 Debug.Log("ad result" + result);
-                if (result == AdShowResult.PLACE_NOT_VIEWED)
+                if (result == AdShowResult.Show)
                 { Debug.Log("广告正在观看"); }
                 if (result == AdShowResult.Success)
                 {

@@ -81,7 +81,7 @@ namespace EvroVan.UI.Home.Windows
             AdSDKManager.Instance.ShowRewarded(result =>
             {
                 Debug.Log("ad result" + result);
-                if (result == AdShowResult.PLACE_NOT_VIEWED)
+                if (result == AdShowResult.Show)
                 { 
                     Debug.Log("广告正在观看");
                     AnalyticsManager.Instance.LogSelectContentEvent($"gg_pop_get_coin_show", "ad");

@@ -115,7 +115,7 @@ namespace EvroVan.UI.Home.Windows
             AdSDKManager.Instance.ShowRewarded(result =>
             {
                 Debug.Log("ad result" + result);
-                if (result == AdShowResult.PLACE_NOT_VIEWED)
+                if (result == AdShowResult.Show)
                 {
                     Debug.Log("跳过了广告");
                     AnalyticsManager.Instance.LogSelectContentEvent($"gg_pop_get_energy_show", "ad");
