@@ -88,8 +88,7 @@ namespace EvroVan.AdSDK
         {
             try
             {
-                var configResourceName = ConfigResourceName.AdKeyAndroid;
-                adConfig = JsonManager.Load<AdConfig>(configResourceName);
+                adConfig = JsonManager.Load<AdConfig>(ConfigResourceName.AdKeyAndroid);
                 Debug.LogFormat("AdConfig is {0}", JsonUtil.SerializeToString(adConfig));
                 rewardedPlatformKeys = adConfig.rewarded;
                 interstitialPlatformKeys = adConfig.interstitial;
@@ -122,7 +121,7 @@ namespace EvroVan.AdSDK
         /// <param name="adShowCallback">Ad show callback.</param>
         public void ShowBanner(Action<AdShowResult> adShowCallback, float unityHeight = 500f, float pxHeight = 220f)
         {
-            if (CheckAndShowTestAd())
+            if (ShouldShowTestAd())
             {
                 TestAdManager.Instance.ShowBanner(string.Empty, adShowCallback);
                 
@@ -233,7 +232,7 @@ namespace EvroVan.AdSDK
 
         public void ShowInterstitial(Action<AdShowResult> adShowCallback)
         {
-            if (CheckAndShowTestAd())
+            if (ShouldShowTestAd())
             {
                 TestAdManager.Instance.ShowInterstitial(string.Empty, adShowCallback);
                 return;
@@ -336,7 +335,7 @@ namespace EvroVan.AdSDK
         {
             try
             {
-                if (CheckAndShowTestAd())
+                if (ShouldShowTestAd())
                 {
                     AdUtil.ShowLoading();
                     TestAdManager.Instance.ShowRewarded(string.Empty, adShowCallback);
@@ -590,7 +589,7 @@ namespace EvroVan.AdSDK
         /// </summary>
         public void PreLoadReward(int platformToPreLoad = AD_PLATFORM_TO_LOAD)
         {
-            if (CheckAndShowTestAd())
+            if (ShouldShowTestAd())
             {
                 Debug.Log("应展示测试广告， 预加载激励视频返回");
                 return;
@@ -637,7 +636,7 @@ namespace EvroVan.AdSDK
 
         public void PreLoadInterstitial(int platformToPreLoad = AD_PLATFORM_TO_LOAD)
         {
-            if (CheckAndShowTestAd())
+            if (ShouldShowTestAd())
             {
                 Debug.Log("应展示测试广告，预加载插屏广告返回");
                 return;
@@ -868,15 +867,12 @@ namespace EvroVan.AdSDK
         /// <param name="platform">Platform.</param>
         private bool CheckPlatform(string platform)
         {
-            bool result = AdPlatform.IsInPlatformKeyList(platform);
-            return result;
+            return AdPlatform.IsInPlatformKeyList(platform);
         }
         
-        private bool CheckAndShowTestAd()
+        private bool ShouldShowTestAd()
         {
-            AdCallBackStatus status = AdDevModeManager.GetStatus();
-            bool test = status != AdCallBackStatus.Normal;
-            return test;
+            return AdDevModeManager.GetStatus() != AdCallBackStatus.Normal;
         }
 
         private int RestOfList(List<AdShowItem> list, int index)
