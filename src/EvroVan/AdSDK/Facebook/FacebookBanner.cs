@@ -95,7 +95,7 @@ namespace EvroVan.AdSDK.Facebook
         private void BindEventHandler()
         {
             adView.adViewDidLoad += HandleAdDidLoad;
-            adView.adViewDidFailWithError += HandleAdDidFailWhitError;
+            adView.adViewDidFailWithError += HandleAdDidFailWithError;
         }
 
         #region 几种Banner广告加载事件回调
@@ -114,7 +114,7 @@ namespace EvroVan.AdSDK.Facebook
         /// banner广告加载失败回调
         /// </summary>
         /// <param name="error">失败原因</param>
-        private void HandleAdDidFailWhitError(string error)
+        private void HandleAdDidFailWithError(string error)
         {
             Debug.LogFormat("Facebook banner广告加载失败，adId: {0}, 原因：{1}", adKey, error);
             this.loadState = SingleAdLoadState.LoadFail;

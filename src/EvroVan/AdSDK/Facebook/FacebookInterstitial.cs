@@ -24,7 +24,7 @@ namespace EvroVan.AdSDK.Facebook
         {
             this.adLoadCallback = adLoadCallback;
 
-            if (loadState == default(SingleAdLoadState)) return;
+            if (loadState == SingleAdLoadState.Loading) return;
             
             Debug.LogFormat("FacebookInterstitial, RequestAd adId = {0}", this.adKey);
 
@@ -35,7 +35,7 @@ namespace EvroVan.AdSDK.Facebook
                 
                 interstitialAd = new InterstitialAd(adKey);
                 BindEventHandler();
-                interstitialAd.Register(GameObject.Find("AdGameObject"));
+                interstitialAd.Register(GameObject.Find(FacebookAdManager.BIND_GAME_OBJECT_NAME));
                 interstitialAd.LoadAd();
             }
             catch (Exception e)
@@ -75,7 +75,7 @@ namespace EvroVan.AdSDK.Facebook
         private void BindEventHandler()
         {
             interstitialAd.InterstitialAdDidLoad += HandleAdDidLoad;
-            interstitialAd.InterstitialAdDidFailWithError += HandleAdDidFailWhitError;
+            interstitialAd.InterstitialAdDidFailWithError += HandleAdDidFailWithError;
             interstitialAd.InterstitialAdDidClose += HandleAdDidClose;
         }
 
@@ -86,7 +86,7 @@ namespace EvroVan.AdSDK.Facebook
             if (adLoadCallback != null) adLoadCallback(loadState);
         }
 
-        void HandleAdDidFailWhitError(string error)
+        void HandleAdDidFailWithError(string error)
         {
             Debug.LogFormat("Facebook 插屏广告加载失败，adId: {0}, 原因：{1}", adKey, error);
             loadState = SingleAdLoadState.LoadFail;

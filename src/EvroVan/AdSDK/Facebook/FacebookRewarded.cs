@@ -25,7 +25,7 @@ namespace EvroVan.AdSDK.Facebook
         {
             this.adLoadCallback = adLoadCallback;
 
-            if (loadState == default(SingleAdLoadState)) return;
+            if (loadState == SingleAdLoadState.Loading) return;
             
             Debug.LogFormat("FacebookRewarded, RequestAd adId = {0}", this.adKey);
 
@@ -36,7 +36,7 @@ namespace EvroVan.AdSDK.Facebook
                 
                 rewardedVideoAd = new RewardedVideoAd(adKey);
                 BindEventHandler();
-                rewardedVideoAd.Register(GameObject.Find("AdGameObject"));
+                rewardedVideoAd.Register(GameObject.Find(FacebookAdManager.BIND_GAME_OBJECT_NAME));
                 rewardedVideoAd.LoadAd();
             }
             catch (Exception e)
@@ -76,7 +76,7 @@ namespace EvroVan.AdSDK.Facebook
         private void BindEventHandler()
         {
             rewardedVideoAd.rewardedVideoAdDidLoad += HandleAdDidLoad;
-            rewardedVideoAd.rewardedVideoAdDidFailWithError += HandleAdDidFailWhitError;
+            rewardedVideoAd.rewardedVideoAdDidFailWithError += HandleAdDidFailWithError;
             rewardedVideoAd.rewardedVideoAdDidClose += HandleAdDidClose;
 
             rewardedVideoAd.rewardedVideoAdComplete += HandleAdComplete;
@@ -90,7 +90,7 @@ namespace EvroVan.AdSDK.Facebook
             if (adLoadCallback != null) adLoadCallback(loadState);
         }
 
-        void HandleAdDidFailWhitError(string error)
+        void HandleAdDidFailWithError(string error)
         {
             Debug.LogFormat("Facebook 激励广告加载失败，adId: {0}, 原因：{1}", adKey, error);
             loadState = SingleAdLoadState.LoadFail;
