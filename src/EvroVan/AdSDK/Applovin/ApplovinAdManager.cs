@@ -70,13 +70,13 @@ namespace EvroVan.AdSDK.Applovin
         {
             Debug.LogFormat("Applovin 广告，加载失败 showType: {0}", showType);
 
-            if (showType.Equals("interstitial"))
+            if (showType.Equals(AdShowType.INTERSTITIAL))
             {
                 interstitialLoadState = SingleAdLoadState.LoadFail;
                 interstitialLoadCallback?.Invoke(interstitialLoadState);
             }
 
-            if (showType.Equals("rewarded"))
+            if (showType.Equals(AdShowType.REWARDED))
             {
                 rewardedLoadState = SingleAdLoadState.LoadFail;
                 rewardedLoadCallback?.Invoke(rewardedLoadState);
@@ -86,13 +86,13 @@ namespace EvroVan.AdSDK.Applovin
         void HandleApplovinLoaded(string showType)
         {
             Debug.LogFormat("Applovin 广告，加载成功 showType: {0}", showType);
-            if (showType.Equals("interstitial"))
+            if (showType.Equals(AdShowType.INTERSTITIAL))
             {
                 interstitialLoadState = SingleAdLoadState.LoadSuccess;
                 interstitialLoadCallback?.Invoke(interstitialLoadState);
             }
 
-            if (showType.Equals("rewarded"))
+            if (showType.Equals(AdShowType.REWARDED))
             {
                 rewardedLoadState = SingleAdLoadState.LoadSuccess;
                 rewardedLoadCallback?.Invoke(rewardedLoadState);
@@ -102,13 +102,13 @@ namespace EvroVan.AdSDK.Applovin
         void HandleApplovinFinish(string showType)
         {
             Debug.LogFormat("Applovin 广告关闭 showType: {0}", showType);
-            if (showType.Equals("interstitial"))
+            if (showType.Equals(AdShowType.INTERSTITIAL))
             {
                 interstitialLoadState = SingleAdLoadState.LoadFail;
                 interstitialShowCallback?.Invoke(AdShowResult.Success);
             }
 
-            if (showType.Equals("rewarded"))
+            if (showType.Equals(AdShowType.REWARDED))
             {
                 rewardedLoadState = SingleAdLoadState.LoadFail;
                 rewardedShowCallback?.Invoke(AdShowResult.Success);

@@ -28,7 +28,7 @@ namespace EvroVan.AdSDK.Unity
 
         public void ShowBanner(string adKey, Action<AdShowResult> adShowCallback)
         {
-            ShowAd("banner", adKey, adShowCallback);
+            ShowAd(AdShowType.BANNER, adKey, adShowCallback);
         }
 
         public void ShowBanner(string adKey, Action<AdShowResult> adShowCallback, float bannerHeight)
@@ -38,46 +38,46 @@ namespace EvroVan.AdSDK.Unity
 
         public void ShowRewarded(string adKey, Action<AdShowResult> adShowCallback)
         {
-            ShowAd("rewarded", adKey, adShowCallback);
+            ShowAd(AdShowType.REWARDED, adKey, adShowCallback);
         }
 
         public void ShowInterstitial(string adKey, Action<AdShowResult> adShowCallback)
         {
-            ShowAd("interstitial", adKey, adShowCallback);
+            ShowAd(AdShowType.INTERSTITIAL, adKey, adShowCallback);
         }
 
         public void PreLoadBanner(string adKey, Action<SingleAdLoadState> adLoadCallback)
         {
-            PreLoadAd("banner", adKey, adLoadCallback);
+            PreLoadAd(AdShowType.BANNER, adKey, adLoadCallback);
         }
 
         public void PreLoadInterstitial(string adKey, Action<SingleAdLoadState> adLoadCallback)
         {
-            PreLoadAd("interstitial", adKey, adLoadCallback);
+            PreLoadAd(AdShowType.INTERSTITIAL, adKey, adLoadCallback);
         }
 
         public void PreLoadRewarded(string adKey, Action<SingleAdLoadState> adLoadCallback)
         {
-            PreLoadAd("rewarded", adKey, adLoadCallback);
+            PreLoadAd(AdShowType.REWARDED, adKey, adLoadCallback);
         }
 
         public void PreLoadAd(string showType, string adKey, Action<SingleAdLoadState> adLoadCallback)
         {
             if (Advertisement.isInitialized && Advertisement.IsReady(adKey))
             {
-                if (showType.Equals("banner") && bannerLoadState == SingleAdLoadState.LoadFail)
+                if (showType.Equals(AdShowType.BANNER) && bannerLoadState == SingleAdLoadState.LoadFail)
                 {
                     adLoadCallback(SingleAdLoadState.LoadSuccess);
                     this.bannerLoadState = SingleAdLoadState.Owned;
                     Debug.Log("Unity PreLoadAd Banner广告准备成功， adKey:" + adKey);
                 }
-                else if (showType.Equals("interstitial") && interstitialLoadState == SingleAdLoadState.LoadFail)
+                else if (showType.Equals(AdShowType.INTERSTITIAL) && interstitialLoadState == SingleAdLoadState.LoadFail)
                 {
                     adLoadCallback(SingleAdLoadState.LoadSuccess);
                     this.interstitialLoadState = SingleAdLoadState.Owned;
                     Debug.Log("Unity PreLoadAd 插屏广告准备成功， adKey:" + adKey);
                 }
-                else if (showType.Equals("rewarded") && rewardedLoadState == SingleAdLoadState.LoadFail)
+                else if (showType.Equals(AdShowType.REWARDED) && rewardedLoadState == SingleAdLoadState.LoadFail)
                 {
                     Debug.Log(" adLoadCallback(SingleAdLoadState.LoadSuccess);" + adKey);
                     adLoadCallback(SingleAdLoadState.LoadSuccess);
@@ -198,17 +198,17 @@ namespace EvroVan.AdSDK.Unity
         private ShowOptions CreateShowOptionsByShowType(string showType)
         {
             ShowOptions adOption = new ShowOptions();
-            if (showType.Equals("banner"))
+            if (showType.Equals(AdShowType.BANNER))
             {
                 adOption.resultCallback = HandleBannerShowResult;
             }
 
-            if (showType.Equals("interstitial"))
+            if (showType.Equals(AdShowType.INTERSTITIAL))
             {
                 adOption.resultCallback = HandleInterstitialShowResult;
             }
 
-            if (showType.Equals("rewarded"))
+            if (showType.Equals(AdShowType.REWARDED))
             {
                 adOption.resultCallback = HandleRewardedShowResult;
             }
