@@ -49,7 +49,7 @@ public class TestFacebook: MonoBehaviour
 
   public void onLogoutClicked()
   {
-    Debug.Log("onLogoutCl1icked");
+    Debug.Log("onLogoutClicked");
     FacebookAuth.Logout();
   }
 

@@ -13,7 +13,7 @@ namespace EvroVan.ThirdPart
         private const string BUGLY_ANDROID_APP_ID = "BUGLY_ANDROID_APP_ID_PLACEHOLDER";
         private const string APPS_FLYER_DEV_KEY = "APPS_FLYER_DEV_KEY_PLACEHOLDER";
         private const string ANDROID_PACKAGE_NAME = "com.elvinexapp.evrovan";
-        private const string IOS_APP_ITUNS_ID = "IOS_APP_ID_PLACEHOLDER";
+        private const string IOS_APP_ITUNES_ID = "IOS_APP_ID_PLACEHOLDER";
 
         private static bool isInit;
 

@@ -10,7 +10,7 @@ namespace EvroVan.AdSDK.Common
         public Action<string> handleApplovinFinish;
         public Action<string> handleApplovinSkip;
 
-        private bool shouldApplovinRewraded;
+        private bool isApplovinRewardApproved;
 
         void Start()
         {
@@ -41,14 +41,14 @@ namespace EvroVan.AdSDK.Common
             }
             else if (ev.Contains("REWARDAPPROVEDINFO"))
             {
-                shouldApplovinRewraded = true;
+                isApplovinRewardApproved = true;
             }
             else if (ev.Contains("HIDDENREWARDED"))
             {
                 // Closed: finished only if the reward was approved, else skipped
-                if (shouldApplovinRewraded) handleApplovinFinish?.Invoke(AdShowType.REWARDED);
+                if (isApplovinRewardApproved) handleApplovinFinish?.Invoke(AdShowType.REWARDED);
                 else handleApplovinSkip?.Invoke(AdShowType.REWARDED);
-                shouldApplovinRewraded = false;
+                isApplovinRewardApproved = false;
             }
             else if (ev.Contains("HIDDENINTER"))
             {

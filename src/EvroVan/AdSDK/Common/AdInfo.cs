@@ -9,7 +9,7 @@ namespace EvroVan.AdSDK.Common
         public string id;
         public string type;
         public int currentLoadOrderIndex;  // 当前的index
-        public int successsLoadOrderIndex; // 成功加载的index
+        public int successLoadOrderIndex; // 成功加载的index
         public LoadState loadState = LoadState.Fail;
         public List<Dictionary<string, string>> order;
     }
