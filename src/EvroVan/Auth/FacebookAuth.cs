@@ -27,12 +27,12 @@ namespace EvroVan.Auth
             FB.LogOut();
         }
 
-        private static void InitFB(InitDelegate InitCallback, HideUnityDelegate OnHideUnity)
+        private static void InitFB(InitDelegate initCallback, HideUnityDelegate onHideUnity)
         {
             if (!FB.IsInitialized)
             {
                 // Initialize the Facebook SDK
-                FB.Init(InitCallback, OnHideUnity);
+                FB.Init(initCallback, onHideUnity);
             }
             else
             {

@@ -141,11 +141,10 @@ namespace EvroVan.AdSDK.Admob
 
         public static AdRequest CreateRequest()
         {
-            AdRequest request = AdSDKManager.TestMode ? new AdRequest.Builder()
+            return AdSDKManager.TestMode ? new AdRequest.Builder()
                 .AddTestDevice("YOUR_TEST_DEVICE_ID")
                 .Build() : new AdRequest.Builder()
                 .Build();
-            return request;
         }
     }
 }

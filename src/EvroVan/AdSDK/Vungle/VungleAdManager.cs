@@ -48,8 +48,7 @@ namespace EvroVan.AdSDK.Vungle
         private void InitVungle()
         {
             // We initialize the Vungle plugin with the app id.
-            var appId = string.Empty;
-            appId = Application.platform == RuntimePlatform.IPhonePlayer ? IOS_APP_ID : ANDROID_APP_ID;
+            var appId = Application.platform == RuntimePlatform.IPhonePlayer ? IOS_APP_ID : ANDROID_APP_ID;
             global::Vungle.init(appId);
         }
 
