@@ -84,7 +84,7 @@ public class TestFacebook: MonoBehaviour
     {
       // Replies with a non-zero code fall through silently: nothing is saved and nothing is
       // logged.
-      if (result.code == 0){
+      if (result.code == ResultCode.SUCCESS){
         UnityEngine.Debug.Log("FacebookLoginSuccess result->" + result);
 
         Facade.AuthService.SaveToken(result.data.token);

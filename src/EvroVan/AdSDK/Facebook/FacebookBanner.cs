@@ -75,9 +75,8 @@ namespace EvroVan.AdSDK.Facebook
                 }
                 else
                 {
-                    var content = string.Format("=======  开始调用Facebook banner广告的Show方法, 但广告未准备好, adId: {0}, loadState = {1}",
+                    Debug.LogFormat("=======  开始调用Facebook banner广告的Show方法, 但广告未准备好, adId: {0}, loadState = {1}",
                         adKey, loadState);
-                    Debug.Log(content);
                     adShowCallback.Invoke(AdShowResult.Failed);
                 }
             }
