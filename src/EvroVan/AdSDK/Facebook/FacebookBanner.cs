@@ -75,9 +75,8 @@ namespace EvroVan.AdSDK.Facebook
                 }
                 else
                 {
-                    var content = string.Format("=======  开始调用Facebook banner广告的Show方法, 但广告未准备好, adId: {0}, loadState = {1}",
+                    Debug.LogFormat("=======  开始调用Facebook banner广告的Show方法, 但广告未准备好, adId: {0}, loadState = {1}",
                         adKey, loadState);
-                    Debug.Log(content);
                     adShowCallback.Invoke(AdShowResult.Failed);
                 }
             }
@@ -95,7 +94,7 @@ namespace EvroVan.AdSDK.Facebook
         private void BindEventHandler()
         {
             adView.adViewDidLoad += HandleAdDidLoad;
-            adView.adViewDidFailWithError += HandleAdDidFailWhitError;
+            adView.adViewDidFailWithError += HandleAdDidFailWithError;
         }
 
         #region 几种Banner广告加载事件回调
@@ -114,7 +113,7 @@ namespace EvroVan.AdSDK.Facebook
         /// banner广告加载失败回调
         /// </summary>
         /// <param name="error">失败原因</param>
-        private void HandleAdDidFailWhitError(string error)
+        private void HandleAdDidFailWithError(string error)
         {
             Debug.LogFormat("Facebook banner广告加载失败，adId: {0}, 原因：{1}", adKey, error);
             this.loadState = SingleAdLoadState.LoadFail;
