@@ -6,6 +6,7 @@ using EvroVan.Enumeration.Resource;
 using EvroVan.Manager;
 using EvroVan.Manager.Resource;
 using EvroVan.Model;
+using EvroVan.Service.Common;
 using EvroVan.Service.InnerInterface;
 using EvroVan.VO;
 using Elvinex.BeanContainer;
@@ -51,7 +52,7 @@ namespace EvroVan.Service.Impl
             return cat;
         }
 
-        [Init(Order = 50)]
+        [Init(Order = ServiceInitOrderConstant.CAT_SERVICE)]
         public void Init()
         {
             catListCache = LoadCatList();

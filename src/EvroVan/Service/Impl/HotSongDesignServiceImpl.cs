@@ -5,6 +5,7 @@ using Elvinex.BeanContainer;
 using EvroVan.Enumeration.Resource;
 using EvroVan.Manager.Resource;
 using EvroVan.Model;
+using EvroVan.Service.Common;
 using EvroVan.Service.InnerInterface;
 using UnityEngine;
 
@@ -52,7 +53,7 @@ namespace EvroVan.Service.Impl
             return isHot;
         }
 
-        [Init(Order = 50)]
+        [Init(Order = ServiceInitOrderConstant.HOT_SONG_DESIGN_SERVICE)]
         public void Init()
         {
             hotSongDesignListCache = LoadHotSongDesignList();

@@ -50,7 +50,7 @@ namespace EvroVan.Service.Impl
             return allAdded;
         }
 
-        [Init(Order = 50)]
+        [Init(Order = ServiceInitOrderConstant.REWARD_SERVICE)]
         public void Init()
         {
             rewardDictionaryCache = LoadRewardDictionary();

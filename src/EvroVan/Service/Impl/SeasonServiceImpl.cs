@@ -32,7 +32,7 @@ namespace EvroVan.Service.Impl
         private Season currentSeason;
         private int lastSeasonId;
 
-        [Init(Order = 50)]
+        [Init(Order = ServiceInitOrderConstant.SEASON_SERVICE)]
         public void Init()
         {
             currentSeason = new Season();

@@ -8,6 +8,7 @@ using EvroVan.Enumeration;
 using EvroVan.Enumeration.Resource;
 using EvroVan.Manager.Resource;
 using EvroVan.Model;
+using EvroVan.Service.Common;
 using EvroVan.Service.InnerInterface;
 using UnityEngine;
 
@@ -71,7 +72,7 @@ namespace EvroVan.Service.Impl
             return d;
         }
 
-        [Init(Order = 50)]
+        [Init(Order = ServiceInitOrderConstant.SONG_DESIGN_SERVICE)]
         public void Init()
         {
             songDesignListCache = LoadSongDesignList();

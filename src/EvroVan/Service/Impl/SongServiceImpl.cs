@@ -7,6 +7,7 @@ using EvroVan.Enumeration.Resource.Type;
 using EvroVan.Game;
 using EvroVan.Manager.Resource;
 using EvroVan.Model;
+using EvroVan.Service.Common;
 using EvroVan.Service.InnerInterface;
 using EvroVan.VO;
 using System.Collections.Generic;
@@ -206,7 +207,7 @@ namespace EvroVan.Service.Impl
             return index;
         }
 
-        [Init(Order = 50)]
+        [Init(Order = ServiceInitOrderConstant.SONG_SERVICE)]
         public void Init()
         {
             songListCache = LoadSongList();

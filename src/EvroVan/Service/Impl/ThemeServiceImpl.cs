@@ -2,6 +2,7 @@ using Elvinex.BeanContainer;
 using EvroVan.Enumeration.Resource;
 using EvroVan.Manager.Resource;
 using EvroVan.Model;
+using EvroVan.Service.Common;
 using EvroVan.Service.InnerInterface;
 using System.Collections.Generic;
 using UnityEngine;
@@ -31,7 +32,7 @@ namespace EvroVan.Service.Impl
             return themeDictionaryCache[themeId];
         }
 
-        [Init(Order = 50)]
+        [Init(Order = ServiceInitOrderConstant.THEME_SERVICE)]
         public void Init()
         {
             themeListCache = LoadThemeList();

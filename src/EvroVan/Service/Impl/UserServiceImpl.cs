@@ -212,7 +212,7 @@ namespace EvroVan.Service.Impl
             return userCache.createTimestamp > TimeUtil.GetTodayMinTimestamp() && userDailyFirstLoginCache;
         }
 
-        [Init(Order = 20)]
+        [Init(Order = ServiceInitOrderConstant.USER_SERVICE)]
         public void Init()
         {
             userCache = LoadAndRefreshLoginTimestamp();
