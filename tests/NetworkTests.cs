@@ -323,7 +323,7 @@ public class NetworkTests : IClassFixture<NetworkTests.BootedGame>
             var mine = overs.First(o => o.userId == me.id);
             Assert.Equal((1, true), (mine.ranking, mine.isFinished));
             Assert.Equal(2, overs.First(o => o.userId == rival.UserId).ranking);
-            Assert.Equal(me.id, pk.GetPkGameOverRinkingData()[0].userId);
+            Assert.Equal(me.id, pk.GetPkGameOverRankingData()[0].userId);
             Assert.Equal(PkConfig.WinCupRewards[0], pk.GetSettlementData().cup);
             var season = OnServer(s => s.CurrentSeasonId());
             Assert.Equal(OnServer(s => s.DefaultCups()) + PkConfig.WinCupRewards[0], OnServer(s => s.GetCups(season, me.id).Cup));
@@ -379,7 +379,7 @@ public class NetworkTests : IClassFixture<NetworkTests.BootedGame>
             RunUntil(() => started);
             pk.SGameOver(true);
             RunUntil(() => over);
-            var (me, rival) = (pk.GetMyPkUserData(), pk.GetPkGameOverRinkingData().Last());
+            var (me, rival) = (pk.GetMyPkUserData(), pk.GetPkGameOverRankingData().Last());
             (rival.isAlive, rival.score) = (true, 1); // one filler still plays, ahead of the player
 
             page = (EvroVan.UI.Game.PkGameOverPage)WindowManager.Show("PkGameOverPage", 0.5f); // as PkGameUI does
@@ -387,7 +387,7 @@ public class NetworkTests : IClassFixture<NetworkTests.BootedGame>
             Assert.Empty(errors);
             Assert.Equal("+" + pk.GetSettlementData().cup, page.getCupNumText.text);
             string Row(int i, string text) => page.rankingItem[i].transform.Find(text).GetComponent<UnityEngine.UI.Text>().text;
-            Assert.Equal(pk.GetPkGameOverRinkingData().Select(u => u.nickname), Enumerable.Range(0, 4).Select(i => Row(i, "NameText")));
+            Assert.Equal(pk.GetPkGameOverRankingData().Select(u => u.nickname), Enumerable.Range(0, 4).Select(i => Row(i, "NameText")));
             // the player's synced score passes the rival's, then syncs again: it lands in the player's new row
             PkEvent.scoreSync.Invoke(new PkScoreSyncData { userId = me.userId, score = 5 });
             PkEvent.scoreSync.Invoke(new PkScoreSyncData { userId = me.userId, score = 6 });

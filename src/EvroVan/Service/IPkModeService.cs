@@ -82,7 +82,7 @@ namespace EvroVan.Service
         /// 获取当局排名数据
         /// </summary>
         /// <returns></returns>
-        List<PkUserData> GetPkGameOverRinkingData();
+        List<PkUserData> GetPkGameOverRankingData();
 
         /// <summary>
         /// 是否已经登录服务器

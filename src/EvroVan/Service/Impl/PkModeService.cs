@@ -402,7 +402,7 @@ namespace EvroVan.Service.Impl
             return room.GetSettlementReward();
         }
 
-        public List<PkUserData> GetPkGameOverRinkingData()
+        public List<PkUserData> GetPkGameOverRankingData()
         {
             return room.GetRankingData();
         }

@@ -253,7 +253,7 @@ namespace EvroVan.UI.Game
 
 		private void ShowRankingData()
 		{
-			List<PkUserData> userData = Facade.PkModeService.GetPkGameOverRinkingData();
+			List<PkUserData> userData = Facade.PkModeService.GetPkGameOverRankingData();
 			aLiveUserDatalist.Clear();
 			for (int i = 0; i < userData.Count; i++)
 			{
