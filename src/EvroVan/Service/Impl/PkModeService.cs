@@ -494,12 +494,12 @@ namespace EvroVan.Service.Impl
             }
             var getCupNum = ComputeCupNumByRanking(userOverData.ranking);
             var getCoinNum = ComputeGetCoinNumByRanking(userOverData.ranking);
-            var getFoolNum = ComputeGetFoolNumByRanking(userOverData.ranking);
+            var getFishNum = ComputeGetFishNumByRanking(userOverData.ranking);
             Constant.Facade.TrophyService.Add(getCupNum);
             Constant.Facade.UserService.IncreaseCoin(getCoinNum);
-            Constant.Facade.UserService.IncreaseCatFood(getFoolNum);
+            Constant.Facade.UserService.IncreaseCatFood(getFishNum);
             
-            room.SetSettlementReward(getCoinNum, getCupNum, getFoolNum);
+            room.SetSettlementReward(getCoinNum, getCupNum, getFishNum);
         }
 
         private int ComputeCupNumByRanking(int ranking)
@@ -523,7 +523,7 @@ namespace EvroVan.Service.Impl
             }
         }
 
-        private int ComputeGetFoolNumByRanking(int ranking)
+        private int ComputeGetFishNumByRanking(int ranking)
         {
             switch (ranking)
             {
