@@ -371,7 +371,7 @@ namespace EvroVan.Service.Impl
                 isFinished = userOverData.Finish,
                 
             };
-            if ((long) userOverData.UserId == myPkUserData.userId)
+            if (userOverData.UserId == myPkUserData.userId)
             {
                 Settlement(tempOverUserData);
             }
