@@ -411,8 +411,8 @@ namespace EvroVan.Service.Impl
         {
             if (room != null)
             {
-                var dictRoomData = room.GetRoomAllUserData();
-                foreach (var roomData in dictRoomData)
+                var roomUserDataList = room.GetRoomAllUserData();
+                foreach (var roomData in roomUserDataList)
                 {
                     if (roomData.userId == myPkUserData.userId)
                     {
@@ -464,8 +464,8 @@ namespace EvroVan.Service.Impl
 
         public PkUserData GetPkUserDataByUserId(int userId)
         {
-            var dictRoomData = GetRoomAllUserData();
-            foreach (var roomData in dictRoomData)
+            var roomUserDataList = GetRoomAllUserData();
+            foreach (var roomData in roomUserDataList)
             {
                 if (roomData.userId == userId)
                 {

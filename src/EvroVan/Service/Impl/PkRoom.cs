@@ -131,9 +131,9 @@ namespace EvroVan.Service.Impl {
                 var userId = myPkUserData.userId;
                 var ranking = 4;
                 
-                foreach (var userData in dRoomUserData.Keys)
+                foreach (var roomUserId in dRoomUserData.Keys)
                 {
-                    if (!dRoomUserData[userData].isAlive)
+                    if (!dRoomUserData[roomUserId].isAlive)
                     {
                         ranking--;
                     }
@@ -167,11 +167,11 @@ namespace EvroVan.Service.Impl {
         {
             List<PkUserData> list = new List<PkUserData>();
             List<PkUserData> listAlive = GetUserByIsAlive(true);
-            List<PkUserData> listFalse = GetUserByIsAlive(false);
+            List<PkUserData> listNotAlive = GetUserByIsAlive(false);
             listAlive.Sort((x, y) => {
                 return y.score.CompareTo(x.score);
             });
-            listFalse.Sort((x, y) => {
+            listNotAlive.Sort((x, y) => {
                 return x.ranking.CompareTo(y.ranking);
             });
 
@@ -179,7 +179,7 @@ namespace EvroVan.Service.Impl {
             {
                 list.Add(userData);
             }
-            foreach (var userData in listFalse)
+            foreach (var userData in listNotAlive)
             {
                 list.Add(userData);
             }
