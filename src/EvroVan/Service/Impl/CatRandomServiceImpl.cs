@@ -111,11 +111,11 @@ namespace EvroVan.Service.Impl
         public void Init()
         {
             Debug.Log("=================================Catrandom init");
-            catRandomCache = LoadAndRefesh();
+            catRandomCache = LoadAndRefresh();
         }
 
 
-        private CatRandom LoadAndRefesh()
+        private CatRandom LoadAndRefresh()
         {
             CatRandom catRandom = ServiceDataUtil.Get<CatRandom>("CatRandom");
             if (catRandom == null)

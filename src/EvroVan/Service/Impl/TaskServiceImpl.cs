@@ -89,7 +89,7 @@ namespace EvroVan.Service.Impl
             SubscribeEvent();
             allTaskListCache = LoadTaskList();
             userTaskDictCache = LoadAndRefreshUserTaskIfNeed(allTaskListCache);
-            randomTaskDictCache = LoadAndRefreshRandomTaskInNeed(allTaskListCache);
+            randomTaskDictCache = LoadAndRefreshRandomTaskIfNeed(allTaskListCache);
         }
 
         private void SubscribeEvent()
@@ -226,7 +226,7 @@ namespace EvroVan.Service.Impl
             return userTaskDict;
         }
 
-        private Dictionary<int, RandomTask> LoadAndRefreshRandomTaskInNeed(List<EvroVan.Model.Task> allTaskList)
+        private Dictionary<int, RandomTask> LoadAndRefreshRandomTaskIfNeed(List<EvroVan.Model.Task> allTaskList)
         {
             var randomTaskDict = ServiceDataUtil.Get<Dictionary<int, RandomTask>>("RandomTask");
             var randomTaskList = allTaskList.FindAll(t => t.conditionType == ConditionType.Random);
