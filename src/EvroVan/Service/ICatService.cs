@@ -13,7 +13,7 @@ namespace EvroVan.Service
     {
         List<Cat> ListCats();
 
-        Cat GetCatById(int catd);
+        Cat GetCatById(int catId);
         
         /// <summary>
         /// 通过id获取猫信息

@@ -20,6 +20,6 @@ namespace EvroVan.Service.InnerInterface
 
         bool AddTaskReward(int id, int taskId);
 
-        bool AddAchievementReward(List<int> rewardId, int achievementId);
+        bool AddAchievementReward(List<int> rewardIds, int achievementId);
     }
 }
