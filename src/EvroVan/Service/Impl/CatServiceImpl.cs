@@ -45,11 +45,10 @@ namespace EvroVan.Service.Impl
 
         public Cat GetCatById(int catId)
         {
-            Cat cat = catListCache.Find((c) =>
+            return catListCache.Find((c) =>
             {
                 return c.id == catId;
             });
-            return cat;
         }
 
         [Init(Order = ServiceInitOrderConstant.CAT_SERVICE)]
@@ -118,8 +117,7 @@ namespace EvroVan.Service.Impl
 
         public CatVo GetCatVoById(int catId)
         {
-            var catvo = catVoListCache.Find(cat => cat.id == catId);
-            return catvo;
+            return catVoListCache.Find(cat => cat.id == catId);
         }
 
         public void SetCatById(int catId)

@@ -165,7 +165,7 @@ namespace EvroVan.Service.Impl
 
         private ItemOwn CreateOneNewItemOwn(int itemId, ItemType type, ItemTakeType takeType)
         {
-            var itemOwn = new ItemOwn
+            return new ItemOwn
             {
                 itemId = itemId,
                 type = type,
@@ -175,7 +175,6 @@ namespace EvroVan.Service.Impl
                 takeId = 0,
                 timestamp = TimeUtil.GetTimeStampNow()
             };
-            return itemOwn;
         }
 
         private bool IsItemTypeErrorOrIsCoin(ItemType type)

@@ -46,8 +46,7 @@ namespace EvroVan.Service.Impl
         private Language GetLanguage()
         {
             string languageCode = userService.Get().language;
-            Language language = Language.ParseFromCodeOrText(languageCode);
-            return language;
+            return Language.ParseFromCodeOrText(languageCode);
         }
 
         public void ProcessAlbum(List<AlbumVO> albumVoList)

@@ -193,13 +193,12 @@ namespace EvroVan.Service.Impl {
 
         public PkSettlementData GetSettlementReward()
         {
-            var pkSettlementData = new PkSettlementData
+            return new PkSettlementData
             {
                 coin = getCoinNum,
                 cup = getCupNum,
                 fish = getFishNum
             };
-            return pkSettlementData;
         }
 
         public PkRoomStatus GetRoomStatus()

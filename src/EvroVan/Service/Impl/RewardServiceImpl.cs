@@ -60,8 +60,7 @@ namespace EvroVan.Service.Impl
         {
             Debug.Log("Load Reward data");
             var rewardList = JsonManager.Load<List<Reward>>(ConfigResourceName.Reward);
-            var dictionary = rewardList.ToDictionary(r => r.id);
-            return dictionary;
+            return rewardList.ToDictionary(r => r.id);
         }
         
         public Reward Get(int id)

@@ -253,8 +253,7 @@ namespace EvroVan.Service.Impl
 
         private static SongPlayData GetSongPlayData(string songPath)
         {
-            SongPlayData songPlayData = JsonManager.Load<SongPlayData>(ResourceType.Song.GetResourcePath(songPath));
-            return songPlayData ?? new SongPlayData();
+            return JsonManager.Load<SongPlayData>(ResourceType.Song.GetResourcePath(songPath)) ?? new SongPlayData();
         }
     }
 }

@@ -162,9 +162,7 @@ namespace EvroVan.Service.Impl
         private List<EvroVan.Model.Task> LoadTaskList()
         {
             Debug.Log("Load Task data");
-            List<EvroVan.Model.Task> taskList = JsonManager.Load<List<EvroVan.Model.Task>>(ConfigResourceName.Task);
-
-            return taskList;
+            return JsonManager.Load<List<EvroVan.Model.Task>>(ConfigResourceName.Task);
         }
 
         private Dictionary<int, UserTask> LoadAndRefreshUserTaskIfNeed(List<EvroVan.Model.Task> taskList)
