@@ -125,7 +125,7 @@ namespace EvroVan.Service.Impl
             Debug.Log("网络断开");
         }
 
-        private void OnUserChange(User userInfo)
+        private void OnUserChange(User user)
         {
             Debug.Log("user change");
             SocketClient.Disconnect();
