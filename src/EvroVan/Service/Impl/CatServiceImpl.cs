@@ -6,6 +6,7 @@ using EvroVan.Enumeration.Resource;
 using EvroVan.Manager;
 using EvroVan.Manager.Resource;
 using EvroVan.Model;
+using EvroVan.Service.Common;
 using EvroVan.Service.InnerInterface;
 using EvroVan.VO;
 using Elvinex.BeanContainer;
@@ -44,14 +45,13 @@ namespace EvroVan.Service.Impl
 
         public Cat GetCatById(int catId)
         {
-            Cat cat = catListCache.Find((c) =>
+            return catListCache.Find((c) =>
             {
                 return c.id == catId;
             });
-            return cat;
         }
 
-        [Init(Order = 50)]
+        [Init(Order = ServiceInitOrderConstant.CAT_SERVICE)]
         public void Init()
         {
             catListCache = LoadCatList();
@@ -117,8 +117,7 @@ namespace EvroVan.Service.Impl
 
         public CatVo GetCatVoById(int catId)
         {
-            var catvo = catVoListCache.Find(cat => cat.id == catId);
-            return catvo;
+            return catVoListCache.Find(cat => cat.id == catId);
         }
 
         public void SetCatById(int catId)

@@ -125,7 +125,7 @@ namespace EvroVan.Service.Impl
             Debug.Log("网络断开");
         }
 
-        private void OnUserChange(User userInfo)
+        private void OnUserChange(User user)
         {
             Debug.Log("user change");
             SocketClient.Disconnect();
@@ -371,7 +371,7 @@ namespace EvroVan.Service.Impl
                 isFinished = userOverData.Finish,
                 
             };
-            if ((long) userOverData.UserId == myPkUserData.userId)
+            if (userOverData.UserId == myPkUserData.userId)
             {
                 Settlement(tempOverUserData);
             }
@@ -402,7 +402,7 @@ namespace EvroVan.Service.Impl
             return room.GetSettlementReward();
         }
 
-        public List<PkUserData> GetPkGameOverRinkingData()
+        public List<PkUserData> GetPkGameOverRankingData()
         {
             return room.GetRankingData();
         }
@@ -411,8 +411,8 @@ namespace EvroVan.Service.Impl
         {
             if (room != null)
             {
-                var dictRoomData = room.GetRoomAllUserData();
-                foreach (var roomData in dictRoomData)
+                var roomUserDataList = room.GetRoomAllUserData();
+                foreach (var roomData in roomUserDataList)
                 {
                     if (roomData.userId == myPkUserData.userId)
                     {
@@ -464,8 +464,8 @@ namespace EvroVan.Service.Impl
 
         public PkUserData GetPkUserDataByUserId(int userId)
         {
-            var dictRoomData = GetRoomAllUserData();
-            foreach (var roomData in dictRoomData)
+            var roomUserDataList = GetRoomAllUserData();
+            foreach (var roomData in roomUserDataList)
             {
                 if (roomData.userId == userId)
                 {
@@ -494,12 +494,12 @@ namespace EvroVan.Service.Impl
             }
             var getCupNum = ComputeCupNumByRanking(userOverData.ranking);
             var getCoinNum = ComputeGetCoinNumByRanking(userOverData.ranking);
-            var getFoolNum = ComputeGetFoolNumByRanking(userOverData.ranking);
+            var getFishNum = ComputeGetFishNumByRanking(userOverData.ranking);
             Constant.Facade.TrophyService.Add(getCupNum);
             Constant.Facade.UserService.IncreaseCoin(getCoinNum);
-            Constant.Facade.UserService.IncreaseCatFood(getFoolNum);
+            Constant.Facade.UserService.IncreaseCatFood(getFishNum);
             
-            room.SetSettlementReward(getCoinNum, getCupNum, getFoolNum);
+            room.SetSettlementReward(getCoinNum, getCupNum, getFishNum);
         }
 
         private int ComputeCupNumByRanking(int ranking)
@@ -523,7 +523,7 @@ namespace EvroVan.Service.Impl
             }
         }
 
-        private int ComputeGetFoolNumByRanking(int ranking)
+        private int ComputeGetFishNumByRanking(int ranking)
         {
             switch (ranking)
             {

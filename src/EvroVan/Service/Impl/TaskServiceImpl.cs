@@ -89,7 +89,7 @@ namespace EvroVan.Service.Impl
             SubscribeEvent();
             allTaskListCache = LoadTaskList();
             userTaskDictCache = LoadAndRefreshUserTaskIfNeed(allTaskListCache);
-            randomTaskDictCache = LoadAndRefreshRandomTaskInNeed(allTaskListCache);
+            randomTaskDictCache = LoadAndRefreshRandomTaskIfNeed(allTaskListCache);
         }
 
         private void SubscribeEvent()
@@ -162,9 +162,7 @@ namespace EvroVan.Service.Impl
         private List<EvroVan.Model.Task> LoadTaskList()
         {
             Debug.Log("Load Task data");
-            List<EvroVan.Model.Task> taskList = JsonManager.Load<List<EvroVan.Model.Task>>(ConfigResourceName.Task);
-
-            return taskList;
+            return JsonManager.Load<List<EvroVan.Model.Task>>(ConfigResourceName.Task);
         }
 
         private Dictionary<int, UserTask> LoadAndRefreshUserTaskIfNeed(List<EvroVan.Model.Task> taskList)
@@ -226,7 +224,7 @@ namespace EvroVan.Service.Impl
             return userTaskDict;
         }
 
-        private Dictionary<int, RandomTask> LoadAndRefreshRandomTaskInNeed(List<EvroVan.Model.Task> allTaskList)
+        private Dictionary<int, RandomTask> LoadAndRefreshRandomTaskIfNeed(List<EvroVan.Model.Task> allTaskList)
         {
             var randomTaskDict = ServiceDataUtil.Get<Dictionary<int, RandomTask>>("RandomTask");
             var randomTaskList = allTaskList.FindAll(t => t.conditionType == ConditionType.Random);
