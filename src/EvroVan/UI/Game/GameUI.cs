@@ -393,7 +393,7 @@ namespace EvroVan.UI.Game
             game.SetGameRunningStatus(false);
             if (reviveTime >= GameConfig.ReviveCount)
             {
-                CheckIsShowInstertialAd(false);
+                CheckIsShowInterstitialAd(false);
             }
             else
             {
@@ -407,7 +407,7 @@ namespace EvroVan.UI.Game
                         Debug.Log("打点");
                         ShowResumePreparePage();
                     });
-                    ui.OnCancelRevive.AddListener(() => { CheckIsShowInstertialAd(false); });
+                    ui.OnCancelRevive.AddListener(() => { CheckIsShowInterstitialAd(false); });
                 }
 
                 AndroidAudioTrackPlayer.releaseAudioPlayer();
@@ -431,12 +431,12 @@ namespace EvroVan.UI.Game
             }
             else
             {
-                CheckIsShowInstertialAd(true);
+                CheckIsShowInterstitialAd(true);
             }
         }
 
 
-        private void CheckIsShowInstertialAd(bool isWin)
+        private void CheckIsShowInterstitialAd(bool isWin)
         {
             var isShowAD = InterstitialAdManager.GetInstance().gameOverCheckIsShowInterstitialAd(starCount);
             if (isShowAD)
